@@ -1,0 +1,101 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CALVAVO.Controls
+{
+    /// <summary>
+    /// Holds four int octets. Each has a string counterpart for text entry.
+    /// </summary>
+    public class IPAddressCtrl : Control
+    {
+        public static readonly DependencyProperty Octet1Property = DependencyProperty.Register("Octet1", typeof(int), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet2Property = DependencyProperty.Register("Octet2", typeof(int), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet3Property = DependencyProperty.Register("Octet3", typeof(int), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet4Property = DependencyProperty.Register("Octet4", typeof(int), typeof(IPAddressCtrl));
+
+        public static readonly DependencyProperty Octet1StringProperty = DependencyProperty.Register("Octet1String", typeof(string), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet2StringProperty = DependencyProperty.Register("Octet2String", typeof(string), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet3StringProperty = DependencyProperty.Register("Octet3String", typeof(string), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet4StringProperty = DependencyProperty.Register("Octet4String", typeof(string), typeof(IPAddressCtrl));
+
+
+        public IPAddressCtrl()
+        {
+        }
+
+        public int Octet1
+        {
+            get { return (int)GetValue(Octet1Property); }
+            set { SetValue(Octet1Property, value); }
+        }
+
+        public int Octet2
+        {
+            get { return (int)GetValue(Octet2Property); }
+            set { SetValue(Octet2Property, value); }
+        }
+
+        public int Octet3
+        {
+            get { return (int)GetValue(Octet3Property); }
+            set { SetValue(Octet3Property, value); }
+        }
+
+        public int Octet4
+        {
+            get { return (int)GetValue(Octet4Property); }
+            set { SetValue(Octet4Property, value); }
+        }
+
+        /// <summary>
+        /// The setter stores 0 for text that does not parse, such as empty, null or "abc", so the
+        /// getter then returns "0". int.TryParse accepts surrounding spaces and a sign, so " 12 "
+        /// gives 12 and "-3" gives -3. No 0-255 range is applied here.
+        /// </summary>
+        public string Octet1String
+        {
+            get 
+            { 
+                return Octet1.ToString(); 
+            }
+            set 
+            {
+                int octet1;
+                Octet1 = int.TryParse(value, out octet1) ? octet1 : 0;
+            }
+        }
+
+        /// <summary>
+        /// Same parse rule as Octet1String.
+        /// </summary>
+        public string Octet2String
+        {
+            get { return Octet2.ToString(); }
+            set
+            {
+                int octet2;
+                Octet2 = int.TryParse(value, out octet2) ? octet2 : 0;
+            }
+        }
+
+        public string Octet3String
+        {
+            get { return Octet3.ToString(); }
+            set
+            {
+                int octet3;
+                Octet3 = int.TryParse(value, out octet3) ? octet3 : 0;
+            }
+        }
+
+        public string Octet4String
+        {
+            get { return Octet4.ToString(); }
+            set
+            {
+                int octet4;
+                Octet4 = int.TryParse(value, out octet4) ? octet4 : 0;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CALVAVO.Views.Dialogs
+{
+    public partial class EditPropertiesView : UserControl
+    {
+        public EditPropertiesView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace CALVAVO.Views.Functional
+{
+    /// <summary>
+    /// Interaction logic for FunctionalView.xaml
+    /// </summary>
+    public partial class FunctionalView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML; named elements stay null until it has run.
+        /// </summary>
+        public FunctionalView()
+        {
+            InitializeComponent();
+        }
+    }
+}

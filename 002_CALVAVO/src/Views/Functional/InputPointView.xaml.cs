@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace CALVAVO.Views.Functional
+{
+    /// <summary>
+    /// Interaction logic for InputPointView.xaml
+    /// </summary>
+    public partial class InputPointView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML; named elements stay null until it has run.
+        /// </summary>
+        public InputPointView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using System.Windows;
+
+using Microsoft.Win32;
+
+using CALVAVO.utilities;
+using FileDialog = System.Windows.Forms.FileDialog;
+
+namespace CALVAVO.Views.Functional
+{
+    public partial class Toolbar : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the page menu is declared there.
+        /// </summary>
+        public Toolbar()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,60 @@
+#pragma warning disable 1591
+
+namespace CALVAVO.Views {
+    using System;
+    using System.Diagnostics;
+    using System.Windows;
+    using System.Windows.Automation;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Ink;
+    using System.Windows.Markup;
+    using System.Windows.Media.Animation;
+    using System.Windows.Media.Effects;
+    using System.Windows.Media.Media3D;
+    using System.Windows.Media.TextFormatting;
+    using System.Windows.Shell;
+    using CALVAVO;
+    
+    
+    /// <summary>
+    /// WiringDiagramView
+    /// </summary>
+    public partial class WiringDiagramView : System.Windows.Controls.UserControl, System.Windows.Markup.INameScope, System.Windows.Markup.IComponentConnector {
+        
+        internal System.Windows.Controls.ContentControl WiringContent;
+        
+        private bool _contentLoaded;
+        
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public void InitializeComponent() {
+            if (_contentLoaded) {
+                return;
+            }
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/CALVAVO;component/views/wiringdiagramview.xaml", System.UriKind.Relative);
+            
+            #line 1 "..\..\..\..\Views\WiringDiagramView.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+            
+            #line default
+            #line hidden
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
+            switch (connectionId)
+            {
+            case 1:
+            this.WiringContent = ((System.Windows.Controls.ContentControl)(target));
+            return;
+            }
+            this._contentLoaded = true;
+        }
+    }
+}
+
+#pragma warning restore 1591

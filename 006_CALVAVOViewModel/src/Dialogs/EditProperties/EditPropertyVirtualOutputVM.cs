@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using CALVAVO.Common.WeakEvents;
+using CALVAVO.Model.Property.Selections;
+
+namespace CALVAVO.ViewModel.Dialogs.EditProperties
+{
+	/// <summary>
+	/// Vieew Model of Editing Virtual Status Output Properties
+	/// </summary>
+	public class EditPropertyVirtualOutputVM : EditPropertyVM<VirtualStatusOutputNumber>
+	{
+		private int _selected;
+		private List<string> _outputs = new List<string>();
+
+		/// <summary>
+		/// Initializes a new EditPropertyVirtualOutputVM for specified Property
+		/// and a parent VM to synchronize this instance with other instances.
+		/// </summary>
+		public EditPropertyVirtualOutputVM(EditPropertiesVM parent, VirtualStatusOutputNumber property)
+			: base(parent, property)
+		{
+			_selected = _property.Value;
+			ResetOutputs();
+			Property.PropertyChanged += Property_PropertyChanged;
+		}
+
+		/// <summary>
+		/// Event reaction on property change
+		/// </summary>
+		private void Property_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			RaisePropertyChanged(() => Outputs);
+		}
+
+		/// <summary>
+		/// Gets or sets the outputs, which are available to select.
+		/// </summary>
+		public List<string> Outputs
+		{
+			get
+			{
+				return _outputs;
+			}
+			set
+			{
+				_outputs = value;
+				RaisePropertyChanged("Outputs");
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the selected output item.
+		/// </summary>
+		public int SelectedOutput
+		{
+			get
+			{
+				// Numbers are zero-based but shown one-based, so value 2 appears as "VSO3".
+				string tempName = $"VSO{_selected + 1}";
+
+				int i = 0;
+				for (; i < Outputs.Count; i++)
+					if (tempName == Outputs[i])
+						break;
+
+				// If the name is not in the list, the index ends up equal to Outputs.Count.
+				_selected = i;
+
+				return _selected;
+			}
+			set
+			{
+				// The three-character "VSO" prefix is stripped before parsing; "VSO3" gives 3,
+				// stored as value 2.
+				int.TryParse(Outputs[value].Remove(0, 3), out _selected);
+
+				// _selected holds the one-based number here but a list index after the getter
+				// runs.
+				_property.Value = _selected - 1;
+				RaisePropertyChanged("SelectedOutput");
+			}
+		}
+
+		/// <summary>
+		/// Refreshes the available outputs.
+		/// </summary>
+		private void ResetOutputs()
+		{
+			List<string> options = new List<string>();
+			// Only numbers the project reports as available for this owner are offered, built once
+			// at construction.
+			foreach (Model.Query.Result<int> o in _parent.Project.QueryAvailableVirtualStatusNumbers(Property.Owner.Parent))
+				if (o.IsAvailable)
+					options.Add("VSO" + (o.Value + 1).ToString());
+
+			Outputs = options;
+		}
+	}
+}
