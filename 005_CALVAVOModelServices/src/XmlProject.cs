@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using CALVAVO.Model.Interfaces;
 
-namespace CALVAVO.ViewModel.Communication
+namespace CALVAVO.Model.Services
 {
     public class XmlProject
     {
@@ -28,12 +29,14 @@ namespace CALVAVO.ViewModel.Communication
         /// wrapped in XmlProjectWritingException. That limit matches the output buffer size in
         /// BinaryProject.ToXml.
         /// </summary>
-        public XmlProject(Model.Project project)
+        public XmlProject(Model.Project project) : this(project, new XMLConfigurationWriter())
+        {
+        }
+
+        public XmlProject(Model.Project project, IXMLConfigurationWriter writer)
         {
             try
             {
-                CALVAVO.Model.Services.XMLConfigurationWriter writer = new CALVAVO.Model.Services.XMLConfigurationWriter();
-
                 _stream = writer.WriteToStream(project);
 
                 if (_stream.Length > 1000000)
@@ -78,10 +81,13 @@ namespace CALVAVO.ViewModel.Communication
 
         public Model.Project ToProject()
         {
+            return ToProject(new XMLConfigurationReader());
+        }
+
+        public Model.Project ToProject(XMLConfigurationReader xmlReader)
+        {
             try
             {
-                CALVAVO.Model.Services.XMLConfigurationReader xmlReader = new CALVAVO.Model.Services.XMLConfigurationReader();
-
                 _stream.Position = 0;
                 return xmlReader.ReadFromStream(_stream);
             }
@@ -90,17 +96,15 @@ namespace CALVAVO.ViewModel.Communication
                 throw new XmlProjectParsingException(ex);
             }
         }
+
         /// <summary>
-        /// Same as ToProject, except the reader builds a WiringDiagramProject through the supplied
+        /// Same as ToProject, except the reader builds the project through the supplied
         /// constructor delegate.
         /// </summary>
-        public Model.Project ToWiringDiagramProject()
+        public Model.Project ToProject(Func<CALVAVO.Model.Property.Owner, CALVAVO.Model.Property.Owner, CALVAVO.Model.Property.Owner, bool, CALVAVO.Model.Project> construct)
         {
             try
             {
-                Func<CALVAVO.Model.Property.Owner, CALVAVO.Model.Property.Owner, CALVAVO.Model.Property.Owner, bool, CALVAVO.Model.Project> construct =
-                       (p, sm, sd, b1) => new ViewModel.WiringDiagram.WiringDiagramProject(p, sm, sd, b1);
-
                 CALVAVO.Model.Services.XMLConfigurationReader xmlReader = new CALVAVO.Model.Services.XMLConfigurationReader();
 
                 _stream.Position = 0;

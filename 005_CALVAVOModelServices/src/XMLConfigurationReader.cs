@@ -1,0 +1,259 @@
+namespace CALVAVO.Model.Services
+{
+    #region Using Directives
+
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Xml.Linq;
+    using CALVAVO.Device;
+    using ModuleDescriptor = CALVAVO.Model.ModuleDescriptor;
+    using CALVAVO.Model.Element;
+    using CALVAVO.Model.Functional;
+    using CALVAVO.Model.Property;
+    using CALVAVO.Model.Property.Enumerations;
+    using CALVAVO.Model.Terminals;
+    using CALVAVO.Networking;
+
+    #endregion
+
+    /// <summary>
+    /// Reads the .xsc XML that XMLConfigurationWriter writes back into a project. Anything it
+    /// cannot read ends in an exception.
+    /// </summary>
+    public class XMLConfigurationReader
+    {
+        #region Fields
+
+        /// <summary>The enumeration each choice list holds, by property type.</summary>
+        private static readonly Dictionary<PropertyType, Type> _ChoiceTypes = new Dictionary<PropertyType, Type>
+        {
+            { PropertyType.ModuleType, typeof(ModuleType) },
+            { PropertyType.Circuit, typeof(CircuitType) },
+            { PropertyType.InputClass, typeof(InputClassType) }
+        };
+
+        #endregion Fields
+
+        #region Methods
+
+        public Project ReadFromStream(Stream stream)
+        {
+            return ReadFromStream(stream, (projectProperties, controllerProperties, ethernetProperties, autoCreateSafetyOutputs) =>
+                new Project(projectProperties, controllerProperties, ethernetProperties, autoCreateSafetyOutputs,
+                    ModuleDescriptor.Lookup(controllerProperties.ModuleType.Value).MasterId));
+        }
+
+        /// <summary>Reads the project, having it made by construct (for a project class of the caller's).</summary>
+        public Project ReadFromStream(Stream stream, Func<Owner, Owner, Owner, bool, Project> construct)
+        {
+            XElement root = XDocument.Load(stream).Root;
+            if (root == null || root.Name != "Project")
+            {
+                throw new FormatException("Not a project file");
+            }
+
+            XElement[] moduleNodes = Required(root, "Modules").Elements("Module").ToArray();
+            var pages = new Dictionary<int, Page>();
+            var modules = new Dictionary<int, Module>();
+            Func<int, Page> page = number => pages[number];
+            Func<int, Module> module = slot => modules[slot];
+
+            Owner controllerProperties = ReadOwner(moduleNodes.First(m => Int(m, "Slot") == 0), page, module);
+            Project project = construct(ReadOwner(Required(root, "ProjectProperties"), page, module), controllerProperties,
+                ReadOwner(Required(root, "EthernetProperties"), page, module), false);
+            if (project.MasterId != Int(root, "MasterId"))
+            {
+                throw new FormatException("The controller does not belong to the project's family");
+            }
+            project.AutoConfig = (bool)root.Attribute("AutoConfig");
+            modules[0] = project.Modules[0];
+            foreach (XElement node in moduleNodes.Where(m => Int(m, "Slot") != 0))
+            {
+                var added = new Module(Int(node, "Slot"), ReadOwner(node, page, module));
+                modules[added.SlotNumber] = added;
+                project.Modules.Add(added);
+            }
+
+            pages[1] = project.FunctionalPages[0];
+            foreach (XElement node in Required(root, "Pages").Elements("Page").Where(p => Int(p, "Number") != 1))
+            {
+                var added = new Page(Int(node, "Number"));
+                pages[added.Number] = added;
+                project.FunctionalPages.Add(added);
+            }
+
+            var elements = new List<Element.Base>();
+            foreach (XElement node in Required(root, "Elements").Elements("Element"))
+            {
+                elements.Add(ReadElement(project, node, ReadOwner(node, page, module), module));
+            }
+
+            foreach (XElement node in Required(root, "Connections").Elements("Connection"))
+            {
+                Owner from = elements[Int(node, "From")].Properties, to = elements[Int(node, "To")].Properties;
+                project.FunctionalConnections.Add(new Connection(
+                    from.Find<OutputNode>(Parse<PropertyType>(node, "FromNode")),
+                    to.Find<InputNode>(Parse<PropertyType>(node, "ToNode"))));
+            }
+
+            ReadChains(Required(root, "IsdChains"), project.ISDInputsArr);
+            ReadChains(Required(root, "IsdChainsAuto"), project.ISDInputsArr2);
+            project.ISDDeviceNames.AddRange(Required(root, "IsdDeviceNames").Elements("Name").Select(n => n.Value));
+            project.FeatureIDRecalculate();
+            return project;
+        }
+
+        private static Element.Base ReadElement(Project project, XElement node, Owner properties, Func<int, Module> module)
+        {
+            var type = Parse<ElementType>(node, "Type");
+            Module parent = properties.Module != null ? properties.Module.Value : null;
+            Element.Base element;
+            switch ((string)node.Attribute("Class"))
+            {
+                case "SafetyInput":
+                    project.Inputs.Add((SafetyInput)(element = new SafetyInput(type, parent, properties)));
+                    break;
+                case "SafetyOutput":
+                    project.SafetyOutputs.Add((SafetyOutput)(element = new SafetyOutput(parent, properties)));
+                    break;
+                case "StatusOutput":
+                    project.StatusOutputs.Add((StatusOutput)(element = new StatusOutput(type, parent, properties)));
+                    break;
+                case "VirtualStatusOutput":
+                    project.VirtualStatusOutputs.Add((VirtualStatusOutput)(element = new VirtualStatusOutput(type, properties)));
+                    break;
+                case "VirtualNonSafetyInput":
+                    project.VirtualNonSafetyInputs.Add((VirtualNonSafetyInput)(element = new VirtualNonSafetyInput(type, properties)));
+                    break;
+                case "Block":
+                    project.FunctionBlocks.Add((Block)(element = new Block(Parse<CategoryType>(node, "Category"), type, properties)));
+                    break;
+                default:
+                    throw new FormatException("Unknown element class " + (string)node.Attribute("Class"));
+            }
+
+            var user = element as IUser;
+            foreach (XElement terminal in node.Elements("Terminal"))
+            {
+                user.TerminalUser.Terminals.Add(module(Int(terminal, "Slot")).Terminals.First(t => t.Number == Int(terminal, "Number")));
+            }
+            return element;
+        }
+
+        private static void ReadChains(XElement node, List<ISDInput>[] chains)
+        {
+            XElement[] chainNodes = node.Elements("Chain").ToArray();
+            for (int index = 0; index < chains.Length && index < chainNodes.Length; index++)
+            {
+                chains[index].AddRange(chainNodes[index].Elements("Device")
+                    .Select(d => new ISDInput((string)d.Attribute("Name"), Parse<IsdNodeType>(d, "Type"))));
+            }
+        }
+
+        private static Owner ReadOwner(XElement node, Func<int, Page> page, Func<int, Module> module)
+        {
+            return new Owner(node.Elements("Property").Select(p => ReadProperty(p, page, module)));
+        }
+
+        private static Property.Base ReadProperty(XElement node, Func<int, Page> page, Func<int, Module> module)
+        {
+            var type = Parse<PropertyType>(node, "Type");
+            switch ((string)node.Attribute("Kind"))
+            {
+                case "Delay":
+                    var delay = new Delay(Time(node, "Lower"), Time(node, "Upper"), Parse<DelayType>(node, "Value"), Time(node, "Time"));
+                    return delay;
+                case "EthernetSettings":
+                    return new EthernetSettings
+                    {
+                        IPAddress = Address(node, "IPAddress"),
+                        SubnetMask = Address(node, "SubnetMask"),
+                        GatewayAddress = Address(node, "GatewayAddress"),
+                        EthernetEnabled = (bool)node.Attribute("EthernetEnabled"),
+                        LinkOption = Parse<LinkOptionType>(node, "LinkOption"),
+                        QuickSetIPFlag = (bool)node.Attribute("QuickSetIPFlag"),
+                        CveEnabled = (bool)node.Attribute("CveEnabled"),
+                        LveEnabled = (bool)node.Attribute("LveEnabled"),
+                        ControllerName = (string)node.Attribute("ControllerName")
+                    };
+                case "ModbusSettings":
+                    return new ModbusSettings
+                    {
+                        SwapCharacterBytes = (bool)node.Attribute("SwapCharacterBytes"),
+                        NumericalFormat32Bit = Parse<NumericalFormat32Bit>(node, "NumericalFormat32Bit")
+                    };
+                case "EIPPCCCSettings":
+                    return new EIPPCCCSettings
+                    {
+                        SwapCharacterBytes = (bool)node.Attribute("SwapCharacterBytes"),
+                        NumericalFormat32Bit = Parse<NumericalFormat32Bit>(node, "NumericalFormat32Bit"),
+                        StringLengthType = Parse<StringLengthType>(node, "StringLengthType")
+                    };
+                case "NetworkTimeout":
+                    return new NetworkTimeout((bool)node.Attribute("Enabled"), Time(node, "Value"));
+                case "ActuationCode":
+                    return new ActuationCode(Int(node, "Value"));
+                case "Location":
+                    return new Location(new PageLocation(page(Int(node, "Page")), Int(node, "Row"), Int(node, "Column")));
+                case "ModuleReference":
+                    return new ModuleReference(module(Int(node, "Slot")));
+                case "TextString":
+                    return new TextString(type, node.Value, (string)node.Attribute("Prefix"));
+                case "Integer":
+                    return new Integer(type, Int(node, "Value"), Int(node, "Minimum"), Int(node, "Maximum"));
+                case "Boolean":
+                    return new Property.Boolean(type, (bool)node.Attribute("Value"));
+                case "InputNode":
+                    return new InputNode(type);
+                case "OutputNode":
+                    return new OutputNode(type);
+                default:
+                    Type enumType;
+                    if (!_ChoiceTypes.TryGetValue(type, out enumType))
+                    {
+                        throw new FormatException("Unknown property " + type + " of kind " + (string)node.Attribute("Kind"));
+                    }
+                    var choices = ((string)node.Attribute("Choices")).Split(',').Select(c => Enum.Parse(enumType, c)).ToArray();
+                    var typedChoices = Array.CreateInstance(enumType, choices.Length);
+                    Array.Copy(choices, typedChoices, choices.Length);
+                    return (Property.Base)Activator.CreateInstance(typeof(ChoiceList<>).MakeGenericType(enumType),
+                        type, typedChoices, Enum.Parse(enumType, (string)node.Attribute("Value")));
+            }
+        }
+
+        private static XElement Required(XElement node, string name)
+        {
+            XElement child = node.Element(name);
+            if (child == null)
+            {
+                throw new FormatException("Missing " + name);
+            }
+            return child;
+        }
+
+        private static int Int(XElement node, string name)
+        {
+            return int.Parse((string)node.Attribute(name), CultureInfo.InvariantCulture);
+        }
+
+        private static TimeSpan Time(XElement node, string name)
+        {
+            return TimeSpan.FromMilliseconds(long.Parse((string)node.Attribute(name), CultureInfo.InvariantCulture));
+        }
+
+        private static T Parse<T>(XElement node, string name)
+        {
+            return (T)System.Enum.Parse(typeof(T), (string)node.Attribute(name));
+        }
+
+        private static IPv4Address Address(XElement node, string name)
+        {
+            return new IPv4Address { Text = (string)node.Attribute(name) };
+        }
+
+        #endregion Methods
+    }
+}
