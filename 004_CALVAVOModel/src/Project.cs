@@ -31,7 +31,7 @@ namespace CALVAVO.Model
         #region Fields
 
         private readonly ObservableCollection<Module> _Modules = new ObservableCollection<Module>();
-        private readonly ObservableCollection<SafetyInput> _Inputs = new ObservableCollection<SafetyInput>();
+        private readonly ObservableCollection<Input> _Inputs = new ObservableCollection<Input>();
         private readonly ObservableCollection<SafetyOutput> _SafetyOutputs = new ObservableCollection<SafetyOutput>();
         private readonly ObservableCollection<StatusOutput> _StatusOutputs = new ObservableCollection<StatusOutput>();
         private readonly ObservableCollection<VirtualStatusOutput> _VirtualStatusOutputs = new ObservableCollection<VirtualStatusOutput>();
@@ -143,7 +143,7 @@ namespace CALVAVO.Model
 
         public ObservableCollection<Module> Modules { get { return _Modules; } }
 
-        public ObservableCollection<SafetyInput> Inputs { get { return _Inputs; } }
+        public ObservableCollection<Input> Inputs { get { return _Inputs; } }
 
         public ObservableCollection<SafetyOutput> SafetyOutputs { get { return _SafetyOutputs; } }
 

@@ -113,8 +113,8 @@ namespace CALVAVO.Model.Services
             Element.Base element;
             switch ((string)node.Attribute("Class"))
             {
-                case "SafetyInput":
-                    project.Inputs.Add((SafetyInput)(element = new SafetyInput(type, parent, properties)));
+                case "Input":
+                    project.Inputs.Add((Input)(element = new Input(type, parent, properties)));
                     break;
                 case "SafetyOutput":
                     project.SafetyOutputs.Add((SafetyOutput)(element = new SafetyOutput(parent, properties)));
@@ -128,11 +128,16 @@ namespace CALVAVO.Model.Services
                 case "VirtualNonSafetyInput":
                     project.VirtualNonSafetyInputs.Add((VirtualNonSafetyInput)(element = new VirtualNonSafetyInput(type, properties)));
                     break;
-                case "Block":
-                    project.FunctionBlocks.Add((Block)(element = new Block(Parse<CategoryType>(node, "Category"), type, properties)));
-                    break;
                 default:
-                    throw new FormatException("Unknown element class " + (string)node.Attribute("Class"));
+                    // Blocks are of the class named, Block or one derived from it.
+                    Type blockClass = typeof(Block).Assembly.GetTypes()
+                        .FirstOrDefault(t => t.Name == (string)node.Attribute("Class") && typeof(Block).IsAssignableFrom(t));
+                    if (blockClass == null)
+                    {
+                        throw new FormatException("Unknown element class " + (string)node.Attribute("Class"));
+                    }
+                    project.FunctionBlocks.Add((Block)(element = (Block)Activator.CreateInstance(blockClass, Parse<CategoryType>(node, "Category"), type, properties)));
+                    break;
             }
 
             var user = element as IUser;

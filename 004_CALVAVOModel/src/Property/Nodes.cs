@@ -6,6 +6,13 @@ namespace CALVAVO.Model.Property
 
     #endregion
 
+    /// <summary>Whether a node is shown, and so can be connected.</summary>
+    public enum NodeVisibility
+    {
+        Visible,
+        Hidden
+    }
+
     /// <summary>
     /// A point where a functional connection ends; the connections themselves are held by the
     /// project, and Owner.Parent is the element the node belongs to.

@@ -17,7 +17,7 @@ namespace CALVAVO.Tests.Model
             Project project = ProjectFactory.NewProject(ModuleType.SC26_2);
             Assert.Equal(2, project.BuildErrors.Count);
 
-            SafetyInput input = ProjectFactory.AddInput(project, project.Modules[0], "ES1", 1);
+            Input input = ProjectFactory.AddInput(project, project.Modules[0], "ES1", 1);
             ProjectFactory.Connect(project, input, project.SafetyOutputs[0]);
             ProjectFactory.Connect(project, input, project.SafetyOutputs[1]);
             Assert.Empty(project.BuildErrors);
@@ -104,7 +104,7 @@ namespace CALVAVO.Tests.Model
             project.Modules.Add(module);
             Assert.Equal("M3:I1", ProjectFactory.AddInput(project, module, "I1", 1).FullName);
 
-            var unplaced = new SafetyInput(ElementType.EStop, null, new Owner(new TextString(PropertyType.Name, "I2")));
+            var unplaced = new Input(ElementType.EStop, null, new Owner(new TextString(PropertyType.Name, "I2")));
             Assert.Throws<ArgumentNullException>(() => unplaced.FullName);
             Assert.Throws<ArgumentNullException>(() => unplaced.ParentModule);
         }

@@ -18,9 +18,9 @@ namespace CALVAVO.Tests.Model
             return new Project(Project.DefaultProjectProperties, descriptor.CreateDefaultProperties(), Project.DefaultEthernetProperties, true, descriptor.MasterId);
         }
 
-        public static SafetyInput AddInput(Project project, Module module, string name, params int[] terminals)
+        public static Input AddInput(Project project, Module module, string name, params int[] terminals)
         {
-            var input = new SafetyInput(ElementType.EStop, module, new Owner(
+            var input = new Input(ElementType.EStop, module, new Owner(
                 new TextString(PropertyType.Name, name, "I"),
                 new ModuleReference(module),
                 new ChoiceList<CircuitType>(PropertyType.Circuit, new[] { CircuitType.TwoNc, CircuitType.OneC }, CircuitType.TwoNc),

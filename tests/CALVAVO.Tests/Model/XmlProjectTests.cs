@@ -41,7 +41,7 @@ namespace CALVAVO.Tests.Model
             {
                 project.Modules.Add(new Module(1, ModuleDescriptor.Lookup(ModuleType.XS8si).CreateDefaultProperties()));
             }
-            SafetyInput input = ProjectFactory.AddInput(project, project.Modules.Last(), "ES1", 1, 2);
+            Input input = ProjectFactory.AddInput(project, project.Modules.Last(), "ES1", 1, 2);
             ProjectFactory.Connect(project, input, project.SafetyOutputs[0]);
             project.VirtualStatusOutputs.Add(new VirtualStatusOutput(ElementType.UserOutput, new Owner(
                 new TextString(PropertyType.Name, "VSO1", "VSO"), new Integer(PropertyType.VirtualStatusOutputNumber, 3, 1, 64))));

@@ -1,21 +1,5 @@
 namespace CALVAVO.Model
 {
-    /// <summary>How the two channels of a dual-channel input relate.</summary>
-    public enum InputClassType
-    {
-        Equivalent,
-        Discrepant
-    }
-
-    /// <summary>Kinds of device on an ISD chain.</summary>
-    public enum IsdNodeType
-    {
-        Unknown,
-        EmergencyStop,
-        SafeGuard,
-        OptoSafetySensor
-    }
-
     /// <summary>One device on an ISD chain.</summary>
     public class ISDInput
     {
