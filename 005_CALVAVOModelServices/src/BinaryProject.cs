@@ -170,7 +170,7 @@ namespace CALVAVO.Model.Services
         public BinaryProject(byte[] binaryBuffer, uint binaryBufferSize, uint binaryCRC, byte[] notesBuffer, uint notesBufferSize, uint notesCRC)
         {
             var xsc = SCPCGUI.Utilities.Struct.Deserialize<CALVAVO.XM.ScConfigH.SC_PCIHeader_t>(notesBuffer);
-            if (xsc.IsValid)
+            if (!xsc.IsValid)
             {
                 throw new ArgumentException("notesBuffer");
             }
@@ -891,7 +891,7 @@ namespace CALVAVO.Model.Services
             }
             UInt64 randT = (UInt64)(BitConverter.ToUInt32(randBytes, 0) & 0x7FFFFFFF);
             randT = (randT << 16) + randT;
-            randT = randT & 0xFCFC0F;
+            randT = randT & 0xFC000F; // random bits below and above the PIN's bits 4 to 17
             return BitConverter.GetBytes(_factor * ((temp << 4) + randT) ^ R1);
         }
         private static string ConvertToPasswordFromBytes(Byte[] convertedPasswordBytes)

@@ -52,6 +52,17 @@ namespace CALVAVO.Networking
       _AddressBytes[3] = (byte)((integerVal >> 0) & 0x000000ff);
     }
 
+    ///<summary>Constructor from the four address bytes, most significant first</summary>
+    public IPv4Address(byte[] addressBytes) {
+      if (addressBytes == null) {
+        throw (new ArgumentNullException("addressBytes"));
+      }
+      if (addressBytes.Length != ADDRESS_SIZE_BYTES) {
+        throw (new ArgumentOutOfRangeException("addressBytes", "Expecting " + ADDRESS_SIZE_BYTES + " address bytes"));
+      }
+      addressBytes.CopyTo(_AddressBytes, 0);
+    }
+
     ///<summary>Indicates if the supplied IP address is same as this IP address</summary>
     public bool DoesMatch(IPv4Address otherIPAddress) {
       if (otherIPAddress == null) {

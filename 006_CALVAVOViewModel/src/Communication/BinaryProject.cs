@@ -277,9 +277,9 @@ namespace CALVAVO.ViewModel.Communication
         public BinaryProject(System.Byte[] binaryBuffer, UInt32 binaryBufferSize, UInt32 binaryCRC, System.Byte[] notesBuffer, UInt32 notesBufferSize, UInt32 notesCRC)
         {
             ScConfigH.SC_PCIHeader_t header = Struct.Deserialize<ScConfigH.SC_PCIHeader_t>(notesBuffer);
-            // The notes buffer is rejected when its header deserializes as valid, and an
+            // The notes buffer is rejected unless its header deserializes as valid, and an
             // ArgumentException is thrown in that case.
-            if (header.IsValid)
+            if (!header.IsValid)
             {
                 throw new ArgumentException("notesBuffer");
             }

@@ -982,7 +982,7 @@ namespace CALVAVO.ViewModel.Communication
 				BinaryProject binProj = null;
 				// The factory-default file is chosen by GetFacDefault, which depends on whether
 				// the connected device's root is SC10.
-				BinaryProject.ReadFactoryDefault(ref binProj, GetFacDefault());
+				BinaryProject.ReadFactoryDefault(out binProj, GetFacDefault());
 
 				// The send runs only if the reset dialog closes with Continue.
 				Action actionLaunch = new Action(() => new SendConfigurationVM(binProj, Device).OnFactoryDefault(null));
