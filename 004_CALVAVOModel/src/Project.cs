@@ -41,7 +41,7 @@ namespace CALVAVO.Model
         private readonly ObservableCollection<Connection> _FunctionalConnections = new ObservableCollection<Connection>();
         private readonly List<ISDInput>[] _ISDInputsArr = Enumerable.Range(0, ISD_CHAINS).Select(i => new List<ISDInput>()).ToArray();
         private readonly List<ISDInput>[] _ISDInputsArr2 = Enumerable.Range(0, ISD_CHAINS).Select(i => new List<ISDInput>()).ToArray();
-        private readonly List<string> _ISDDeviceNames = new List<string>();
+        private readonly List<string> _ISDDeviceNames = Enumerable.Repeat(string.Empty, ISD_CHAINS).ToList();
         private readonly int _MasterId;
         private int _FeatureID;
 
@@ -165,7 +165,14 @@ namespace CALVAVO.Model
         /// <summary>The devices on each ISD chain when the chains were configured automatically.</summary>
         public List<ISDInput>[] ISDInputsArr2 { get { return _ISDInputsArr2; } }
 
+        /// <summary>The name of each ISD chain's device list, one per chain; empty where unnamed.</summary>
         public List<string> ISDDeviceNames { get { return _ISDDeviceNames; } }
+
+        /// <summary>The inputs that stand for ISD chains.</summary>
+        public IEnumerable<Input> ISDInputs
+        {
+            get { return _Inputs.Where(i => i.Type == ElementType.ISD); }
+        }
 
         /// <summary>Whether the ISD chains were configured automatically.</summary>
         public bool AutoConfig { get; set; }
@@ -226,7 +233,7 @@ namespace CALVAVO.Model
 
         public bool HasISDInput()
         {
-            return _Inputs.Any(i => i.Type == ElementType.ISD) || _ISDInputsArr.Any(chain => chain.Count > 0);
+            return ISDInputs.Any() || _ISDInputsArr.Any(chain => chain.Count > 0);
         }
 
         public void FeatureIDRecalculate()

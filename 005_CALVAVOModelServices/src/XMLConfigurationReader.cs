@@ -101,7 +101,11 @@ namespace CALVAVO.Model.Services
 
             ReadChains(Required(root, "IsdChains"), project.ISDInputsArr);
             ReadChains(Required(root, "IsdChainsAuto"), project.ISDInputsArr2);
-            project.ISDDeviceNames.AddRange(Required(root, "IsdDeviceNames").Elements("Name").Select(n => n.Value));
+            string[] names = Required(root, "IsdDeviceNames").Elements("Name").Select(n => n.Value).ToArray();
+            for (int index = 0; index < project.ISDDeviceNames.Count && index < names.Length; index++)
+            {
+                project.ISDDeviceNames[index] = names[index];
+            }
             project.FeatureIDRecalculate();
             return project;
         }

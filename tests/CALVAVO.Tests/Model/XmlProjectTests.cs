@@ -46,7 +46,7 @@ namespace CALVAVO.Tests.Model
             project.VirtualStatusOutputs.Add(new VirtualStatusOutput(ElementType.UserOutput, new Owner(
                 new TextString(PropertyType.Name, "VSO1", "VSO"), new Integer(PropertyType.VirtualStatusOutputNumber, 3, 1, 64))));
             project.ISDInputsArr[2].Add(new ISDInput("Door 1", IsdNodeType.SafeGuard));
-            project.ISDDeviceNames.Add("Door 1");
+            project.ISDDeviceNames[2] = "Door 1";
             project.FeatureIDRecalculate();
 
             var stream = new MemoryStream();
@@ -80,7 +80,7 @@ namespace CALVAVO.Tests.Model
             Assert.Same(read.SafetyOutputs[0], connection.Input.Owner.Parent);
             Assert.Equal("Door 1", read.ISDInputsArr[2].Single().NodeName);
             Assert.Equal(IsdNodeType.SafeGuard, read.ISDInputsArr[2].Single().NodeType);
-            Assert.Equal(new[] { "Door 1" }, read.ISDDeviceNames);
+            Assert.Equal(project.ISDDeviceNames, read.ISDDeviceNames);
             Assert.Equal(project.FeatureID, read.FeatureID);
         }
 
