@@ -6,6 +6,7 @@ namespace CALVAVO.Model
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using CALVAVO.Common.Collections;
     using CALVAVO.Device;
     using CALVAVO.Model.Element;
     using CALVAVO.Model.Functional;
@@ -19,7 +20,7 @@ namespace CALVAVO.Model
     /// elements on them, the functional pages and connections, and the project and network
     /// properties.
     /// </summary>
-    public class Project
+    public partial class Project
     {
         #region Constants
 
@@ -30,7 +31,7 @@ namespace CALVAVO.Model
 
         #region Fields
 
-        private readonly ObservableCollection<Module> _Modules = new ObservableCollection<Module>();
+        private readonly BulkObservableCollection<Module> _Modules = new BulkObservableCollection<Module>();
         private readonly ObservableCollection<Input> _Inputs = new ObservableCollection<Input>();
         private readonly ObservableCollection<SafetyOutput> _SafetyOutputs = new ObservableCollection<SafetyOutput>();
         private readonly ObservableCollection<StatusOutput> _StatusOutputs = new ObservableCollection<StatusOutput>();
@@ -69,6 +70,7 @@ namespace CALVAVO.Model
                 throw new ArgumentException("Slot 0 takes a controller of family " + masterId, "initialControllerProperties");
             }
             _Modules.Add(controller);
+            WatchFunctionalCollections();
             _FunctionalPages.Add(new Page(1));
 
             if (autoCreateSafetyOutputs)
@@ -141,7 +143,7 @@ namespace CALVAVO.Model
             set { ProjectProperties.Author.Value = value; }
         }
 
-        public ObservableCollection<Module> Modules { get { return _Modules; } }
+        public BulkObservableCollection<Module> Modules { get { return _Modules; } }
 
         public ObservableCollection<Input> Inputs { get { return _Inputs; } }
 
@@ -265,7 +267,7 @@ namespace CALVAVO.Model
                 new ModuleReference(module),
                 new ChoiceList<CircuitType>(PropertyType.Circuit, new[] { CircuitType.TwoC, CircuitType.OneC }, CircuitType.TwoC),
                 new Delay(TimeSpan.Zero, TimeSpan.FromSeconds(300), DelayType.NONE, TimeSpan.Zero),
-                new InputNode(),
+                new InputNodePrimary(),
                 new Location(new PageLocation(_FunctionalPages[0], _SafetyOutputs.Count * 2, 0)));
         }
 

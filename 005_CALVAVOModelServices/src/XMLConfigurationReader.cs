@@ -216,9 +216,9 @@ namespace CALVAVO.Model.Services
                 case "Boolean":
                     return new Property.Boolean(type, (bool)node.Attribute("Value"));
                 case "InputNode":
-                    return new InputNode(type);
+                    return InputNode.Create(type);
                 case "OutputNode":
-                    return new OutputNode(type);
+                    return OutputNode.Create(type);
                 default:
                     Type enumType;
                     if (!_ChoiceTypes.TryGetValue(type, out enumType))

@@ -88,7 +88,9 @@ namespace CALVAVO.Model.Services
 
         private static XElement WriteProperty(Property.Base property)
         {
-            var node = new XElement("Property", new XAttribute("Type", property.Type), new XAttribute("Kind", property.GetType().Name));
+            // A node is written by its base kind; its Type tells the reader which node kind it is.
+            string kind = property is InputNode ? "InputNode" : property is OutputNode ? "OutputNode" : property.GetType().Name;
+            var node = new XElement("Property", new XAttribute("Type", property.Type), new XAttribute("Kind", kind));
 
             var delay = property as Delay;
             var ethernet = property as EthernetSettings;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalaSoft.MvvmLight;
 using CALVAVO.Model;
 using System.Linq;
-using LanguageResources;
 using CALVAVO.Common.Collections;
 
 namespace CALVAVO.ViewModel

@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
-using LanguageResources;
 using CALVAVO.Common.Collections;
 using CALVAVO.Model;
 using CALVAVO.ViewModel.Command;

@@ -1,10 +1,8 @@
 using System;
 using System.ComponentModel;
-using CALVAVO.Communications;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
-using LanguageResources;
 using GalaSoft.MvvmLight.Messaging;
 using System.Xml.Serialization;
 using System.Xml;

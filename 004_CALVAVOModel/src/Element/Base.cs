@@ -3,6 +3,8 @@ namespace CALVAVO.Model.Element
     #region Using Directives
 
     using System;
+    using System.ComponentModel;
+    using CALVAVO.Common.WeakEvents;
     using CALVAVO.Model.Property;
 
     #endregion
@@ -21,6 +23,17 @@ namespace CALVAVO.Model.Element
         protected Owner _Properties;
 
         #endregion Fields
+
+        #region Events
+
+        /// <summary>Raised when the properties are replaced or one of them changes.</summary>
+        public event EventHandler Updated;
+
+        /// <summary>The Updated event, for weak subscriptions.</summary>
+        public static readonly WeakEventInfo<Base> UpdatedEventInfo =
+            new WeakEventInfo<Base>((element, handler) => element.Updated += handler, (element, handler) => element.Updated -= handler);
+
+        #endregion Events
 
         #region Constructors
 
@@ -61,8 +74,20 @@ namespace CALVAVO.Model.Element
             get { return _Properties; }
             set
             {
+                if (_Properties != null)
+                {
+                    foreach (Property.Base property in _Properties)
+                    {
+                        property.PropertyChanged -= Property_PropertyChanged;
+                    }
+                }
                 _Properties = value;
                 _Properties.Parent = this;
+                foreach (Property.Base property in _Properties)
+                {
+                    property.PropertyChanged += Property_PropertyChanged;
+                }
+                OnUpdated();
             }
         }
 
@@ -72,5 +97,23 @@ namespace CALVAVO.Model.Element
         }
 
         #endregion Properties
+
+        #region Methods
+
+        private void Property_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnUpdated();
+        }
+
+        private void OnUpdated()
+        {
+            var handler = Updated;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        #endregion Methods
     }
 }

@@ -24,6 +24,9 @@ namespace CALVAVO.Model.Functional
         {
             get { return _Number; }
         }
+
+        /// <summary>The project whose FunctionalPages hold this page; null while it is in none.</summary>
+        public Project Project { get; internal set; }
     }
 
     /// <summary>A place on a functional page; equal when page and grid cell are equal.</summary>

@@ -95,6 +95,9 @@ namespace CALVAVO.Model.Property
 
         public Boolean EthercatEnabled { get { return Find<Boolean>(PropertyType.EthercatEnabled); } }
 
+        /// <summary>Whether expansion modules can be added to the controller; null when not held.</summary>
+        public Boolean IsExpandable { get { return Find<Boolean>(PropertyType.IsExpandable); } }
+
         #endregion Properties
 
         #region Methods

@@ -534,11 +534,11 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             // 6, 7, 8, 9 and 12 of the first word; the other bits get no comment.
             if (textKey == Language.TextKey.ISD_Header_FurtherInformation)
             {
-                description = GetDescription(deviceName, Language.TextKey.OperatingVoltageWarning);
+                description = GetDescription(deviceName, Language.TextKey.OPERATING_VOLTAGE_WARNING);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{0}";
                 lines.Add(line);
 
-                description = GetDescription(deviceName, Language.TextKey.OperatingVoltageError);
+                description = GetDescription(deviceName, Language.TextKey.OPERATING_VOLTAGE_ERROR);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{1}";
                 lines.Add(line);
 
@@ -550,23 +550,23 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{5}";
                 lines.Add(line);
 
-                description = GetDescription(deviceName, Language.TextKey.InternalTemperature);
+                description = GetDescription(deviceName, Language.TextKey.INTERNAL_TEMPERATURE);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{6}";
                 lines.Add(line);
 
-                description = GetDescription(deviceName, Language.TextKey.ActuatorDistance);
+                description = GetDescription(deviceName, Language.TextKey.ACTUATOR_DISTANCE);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{7}";
                 lines.Add(line);
 
-                description = GetDescription(deviceName, Language.TextKey.SupplyVoltage);
+                description = GetDescription(deviceName, Language.TextKey.SUPPLY_VOLTAGE);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{8}";
                 lines.Add(line);
 
-                description = GetDescription(deviceName, Language.TextKey.OutputSwitchOffTime);
+                description = GetDescription(deviceName, Language.TextKey.OUTPUT_SWITCH_OFF_TIME);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{9}";
                 lines.Add(line);
 
-                description = GetDescription(deviceName, Language.TextKey.RangeWarningCount);
+                description = GetDescription(deviceName, Language.TextKey.RANGE_WARNING_COUNT);
                 line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{12}";
                 lines.Add(line);
             }

@@ -8,12 +8,9 @@ using CALVAVO.Language;
 using CALVAVO.Model;
 using CALVAVO.Model.Interfaces;
 using CALVAVO.Model.Services;
-using CALVAVO.Networking2.Service;
 using CALVAVO.ViewModel.Analyzing;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Dialogs;
-using CALVAVO.ViewModel.Exceptions;
-using CALVAVO.ViewModel.Exceptions.LockRecovery;
 
 namespace CALVAVO.ViewModel.Samples
 {

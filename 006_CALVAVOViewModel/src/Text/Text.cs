@@ -11,11 +11,11 @@ using CALVAVO.Model.CheckList;
 using CALVAVO.Model.FunctionBlock;
 using CALVAVO.Model.Functional;
 using CALVAVO.Model.Property;
-using CALVAVO.Model.Property.InputNode;
 using CALVAVO.Model.Query;
 using CALVAVO.Model.Services;
 using CALVAVO.Model.Terminals;
 using CALVAVO.Networking;
+using ModuleDescriptor = CALVAVO.Device.ModuleDescriptor;
 using CALVAVO.ViewModel.Communication;
 
 namespace CALVAVO.ViewModel.Text

@@ -1,0 +1,27 @@
+namespace CALVAVO.Model.CheckList
+{
+    /// <summary>
+    /// The problems the build check list reports. Each is shown through its
+    /// CHECKLISTMESSAGETYPE_..._FORMAT text, which takes the name of the element concerned as {0}.
+    /// CONFIGURATION_EMPTY comes first (value 0): a project whose base module is not expandable
+    /// shows BUILD_ISNOTEXPANDABLE for it instead.
+    /// </summary>
+    public enum CheckListMessageType
+    {
+        CONFIGURATION_EMPTY,
+        ATLEAST_ONE_SAFETY_OUTPUT_MUST_BE_CONNECTED,
+        ENABLING_DEVICE_ED_NODE_NEEDS_ED_INPUT_AS_CONTRIBUTOR,
+        FUNCTION_BLOCK_REQUIRES_CONNECTIONS,
+        INPUT_REQUIRES_CONNECTION,
+        INPUT_REQUIRES_CONNECTION_OR_MANUAL_RESET_OPTION,
+        INPUT_REQUIRES_CONNECTION_OR_TRACKING_INPUT,
+        LOGIC_BLOCK_REQUIRES_CONNECTIONS,
+        MANUAL_RESET_INPUT_NEEDED_WITH_RESET_OPTION_MANUAL_POWER_UP,
+        MANUAL_RESET_MANUAL_POWERUP_NEEDS_USER,
+        SAFETY_OUTPUT_NOT_USED,
+        SAFETY_OUTPUT_REQUIRES_CONNECTIONS,
+        TWO_HAND_CONTROL_BLOCK_REQUIRES_AT_LEAST_ONE_MUTED_THC_INPUT,
+        VIRTUALNONSAFETYINPUT_NEEDS_INDUSTRIAL_ETHERNET,
+        VIRTUAL_STATUS_ASSIGNMENTS_EMPTY
+    }
+}

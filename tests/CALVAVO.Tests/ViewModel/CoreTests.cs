@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CALVAVO.ViewModel;
+using CALVAVO.ViewModel.Command;
+using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Messages;
+using CALVAVO.ViewModel.Text;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+
+namespace CALVAVO.Tests.ViewModel
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void StandardCommandAsksItsTestAndRaisesCanExecuteChanged()
+        {
+            bool allowed = false;
+            int runs = 0;
+            var command = new StandardCommand(() => runs++, () => allowed) { Label = new StringTextVM("Go") };
+            int raised = 0;
+            command.CanExecuteChanged += (s, e) => raised++;
+
+            Assert.False(command.CanExecute(null));
+            command.Execute(null);
+            Assert.Equal(0, runs);
+
+            allowed = true;
+            command.RaiseCanExecuteChanged();
+            Assert.Equal(1, raised);
+            Assert.True(command.CanExecute(null));
+            command.Execute(null);
+            Assert.Equal(1, runs);
+            Assert.Equal("Go", command.Label.Translate(null));
+
+            Assert.True(new StandardCommand(() => { }).CanExecute(null));
+        }
+
+        [Fact]
+        public void GenericAndEditModeCommandsPassTheParameter()
+        {
+            string seen = null;
+            var command = new StandardCommand<string>(s => seen = s, s => s != "no");
+            Assert.False(command.CanExecute("no"));
+            command.Execute("yes");
+            Assert.Equal("yes", seen);
+
+            int runs = 0;
+            var edit = new EditModeCommand(new Messenger(), () => runs++, () => runs == 0);
+            edit.Execute(null);
+            edit.Execute(null);
+            Assert.Equal(1, runs);
+            Assert.False(edit.CanExecute(null));
+
+            int? edited = null;
+            new EditModeCommand<int>(new Messenger(), i => edited = i).Execute(7);
+            Assert.Equal(7, edited);
+        }
+
+        [Fact]
+        public void DialogStackHoldsEachShownDialogUntilItCloses()
+        {
+            // RootVM lives on the default messenger, as in the program; it is disposed at the end.
+            var root = new RootVM(new TestSettings(), new TestDialogs());
+            try
+            {
+                Assert.Same(root, RootVM.Find(Messenger.Default));
+
+                var alert = new AlertVM(new StringTextVM("Stop")) { ShowWarningIcon = true };
+                alert.Show();
+                var error = new ExceptionDialogVM(new InvalidOperationException("broken"), new StringTextVM("Failed"), true, false);
+                Messenger.Default.Send(new ShowDialogMessage(error));
+                Assert.Equal(new DialogBase[] { alert, error }, root.DialogStack);
+                Assert.Equal("broken", error.ExceptionMessage);
+                Assert.Equal(string.Empty, error.Details);
+
+                bool closed = false;
+                alert.RequestClose += (s, e) => closed = true;
+                alert.CancelCloseCommand.Execute(null);
+                Assert.True(closed);
+                Assert.Equal(new DialogBase[] { error }, root.DialogStack);
+
+                error.Close();
+                Assert.Empty(root.DialogStack);
+
+                // A dialog added directly (as App does) also leaves when it closes.
+                var grid = new KVPGridDialogVM(new CALVAVO.Common.Collections.BulkObservableCollection<KVPInfo>(), new CALVAVO.Common.Collections.BulkObservableCollection<System.Windows.Input.ICommand>());
+                root.DialogStack.Add(grid);
+                grid.Close();
+                Assert.Empty(root.DialogStack);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+
+            Assert.Null(RootVM.Find(Messenger.Default));
+            new AlertVM(new StringTextVM("after")).Show();
+            Assert.Empty(root.DialogStack);
+        }
+
+        [Fact]
+        public void RootVMStartsInTheStoredLanguageOrEnglishAndRaisesModel()
+        {
+            var settings = new TestSettings { Language = "xx-unknown" };
+            var root = new RootVM(settings, new TestDialogs());
+            try
+            {
+                Assert.Equal("en", root.CurrentLanguage.IetfLanguageTag);
+                Assert.Contains(root.Languages, l => l.IetfLanguageTag == "en");
+
+                var raised = new List<string>();
+                root.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+                root.ModelFile = new FileInfo("a.xsc");
+                root.Model = null;
+                root.Model = CALVAVO.Tests.Model.ProjectFactory.NewProject(CALVAVO.Device.ModuleType.SC26_2);
+                Assert.Equal(new[] { "ModelFile", "Model" }, raised);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void KVPInfoListsTheProjectPropertiesWithTheirValues()
+        {
+            var project = CALVAVO.Tests.Model.ProjectFactory.NewProject(CALVAVO.Device.ModuleType.SC26_2);
+            project.Author = "Ada";
+
+            var rows = KVPInfo.FromProperties(project.ProjectProperties, KVPInfo.KVPLocation.QuickView).ToArray();
+
+            Assert.Equal(project.ProjectProperties.Count(), rows.Length);
+            KVPInfo author = rows.Single(r => r.Property == project.ProjectProperties.Author);
+            Assert.Equal("Ada", author.Value.Translate(null));
+            Assert.False(string.IsNullOrEmpty(author.Key.Translate(CALVAVO.Language.Translations.EnglishCulture)));
+        }
+
+        private sealed class TestSettings : ISettingsProvider
+        {
+            public void RecordFile(FileInfo savedFile) { }
+            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
+            public void Persist() { }
+            public DirectoryInfo LastDirectory { get; set; }
+            public string Language { get; set; }
+            public bool ShowAboutOnStartup { get; set; }
+            public bool ShowResponseTimeDifferenceAlert { get; set; }
+            public bool EuroIcons { get; set; }
+            public string LastEthernetProtocol { get; set; }
+        }
+
+        private sealed class TestDialogs : IDialogProvider
+        {
+            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
+            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
+            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
+            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
+            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
+            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
+            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
+        }
+    }
+}
