@@ -57,7 +57,7 @@ namespace CALVAVO.Language
 
         /// <summary>
         /// The translations of the program: English plus the language files found in
-        /// <see cref="DefaultLanguagesFolder"/> when this is first read.
+        /// <see cref="DefaultLanguagesFolder"/> when this is first read (and again on <see cref="Reload"/>).
         /// </summary>
         public static Translations Current
         {
@@ -69,6 +69,18 @@ namespace CALVAVO.Language
                         _current = Load(DefaultLanguagesFolder);
                     return _current;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Reads the languages folder again, so that <see cref="Current"/> has the files the
+        /// language editor has just saved.
+        /// </summary>
+        public static void Reload()
+        {
+            lock (_sync)
+            {
+                _current = Load(DefaultLanguagesFolder);
             }
         }
 

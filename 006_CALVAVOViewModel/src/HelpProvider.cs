@@ -40,6 +40,14 @@ namespace CALVAVO.ViewModel
 
     public void OnHelp() 
     {
+        ShowHelp(CurrentTabHelpTopic());
+    }
+
+    /// <summary>
+    /// The topic of the tab shown (RootVM.CurrentTabSelection), as OnHelp opens it.
+    /// </summary>
+    public HelpTopic? CurrentTabHelpTopic() 
+    {
         // Any tab not listed here leaves the topic null, which opens "about this document".
         HelpTopic? helpTopic = null;
         if (rootVM.CurrentTabSelection.DataContext == rootVM.Equipment) 
@@ -71,7 +79,7 @@ namespace CALVAVO.ViewModel
             helpTopic = HelpTopic.LIVE_MODE;
         }
         
-        ShowHelp(helpTopic);
+        return helpTopic;
     }
 
     public void ShowHelp(HelpTopic? helpTopic) {
@@ -99,6 +107,13 @@ namespace CALVAVO.ViewModel
     }
 
     public void ShowHelp(ElementType elementType) {
+      ShowHelp(GetHelpTopic(elementType));
+    }
+
+    /// <summary>
+    /// The topic of an element type, as ShowHelp(ElementType) opens it.
+    /// </summary>
+    public HelpTopic GetHelpTopic(ElementType elementType) {
       HelpTopic helpTopic = HelpTopic.ABOUT_THIS_DOCUMENT;
 
       // The table is filled lazily on the first call and reused afterwards; Add would throw if it
@@ -191,7 +206,7 @@ namespace CALVAVO.ViewModel
       }
 
       // Element types not in the table fall back to "about this document".
-      ShowHelp(helpTopic);
+      return helpTopic;
     }
     #endregion
   }

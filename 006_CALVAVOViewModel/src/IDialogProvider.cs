@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.Text;
 
 namespace CALVAVO.ViewModel
@@ -45,6 +46,11 @@ namespace CALVAVO.ViewModel
         bool BannerMessageBoxShow(string mainText, string titleText, string buttonText);
 
         SaveCancelResult AskCountChanged();
+
+        /// <summary>
+        /// Shows the language editor beside the main window; returns at once.
+        /// </summary>
+        void ShowLanguageEditor(LanguageEditorVM editor);
 
         /// <summary>
         /// Asks a question with the given choices; returns the choice taken, or null when the

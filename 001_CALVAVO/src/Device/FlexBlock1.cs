@@ -20,6 +20,9 @@ namespace CALVAVO.Device
     ///<summary>Whether the parsed block holds a network password of the user's own</summary>
     private bool _NetworkPasswordSecured;
 
+    ///<summary>What the controller told about the block when it was read</summary>
+    private FlexBlockInfo _BlockInfo;
+
     ///<summary>Returns the block's bytes</summary>
     public byte[] Block1Buffer {
       get {
@@ -42,6 +45,18 @@ namespace CALVAVO.Device
     ///<summary>Reads the settings from the block's bytes</summary>
     public void ParseBuffer() {
       _NetworkPasswordSecured = _Block1Buffer[0] == NETWORK_PASSWORD_SET;
+    }
+
+    ///<summary>Keeps what the controller told about the block (number, size, CRC) with the block read from it</summary>
+    public void SetBlockInfo(FlexBlockInfo blockInfo) {
+      _BlockInfo = blockInfo;
+    }
+
+    ///<summary>What the controller told about the block when it was read; null for a block not read from a controller</summary>
+    public FlexBlockInfo BlockInfo {
+      get {
+        return _BlockInfo;
+      }
     }
 
     ///<summary>Indicates if the user has set a network password of their own</summary>

@@ -1,10 +1,12 @@
+using System;
+
 namespace CALVAVO.GaldeNo
 {
     /// <summary>
-    /// One entry of a controller's fault log. Only the two error-code kinds the program shows
-    /// are here so far: the general kind of the fault (named after the GENERALERRORCODETYPE_ texts)
-    /// and the advanced code, which is shown by its name. The entry's fields, and the values of
-    /// both kinds as the controller sends them, come with the controller communication.
+    /// One entry of a controller's fault log (FAULT_LOG_READ): its number, when it happened (time
+    /// since the controller powered up), the general kind of the fault (named after the
+    /// GENERALERRORCODETYPE_ texts), the advanced code, which is shown by its name, and the object
+    /// and source it names. Both sides read and write an entry with Read and Write.
     /// </summary>
     public class FaultLogRecord
     {
@@ -22,9 +24,48 @@ namespace CALVAVO.GaldeNo
             UNSUPPORTED
         }
 
-        /// <summary>The detailed fault code; its members come with the controller communication.</summary>
-        public enum AdvancedErrorCodeType
+        /// <summary>
+        /// The detailed fault code as the controller sends it. No code has a name of its own yet, so
+        /// a code shows as its number.
+        /// </summary>
+        public enum AdvancedErrorCodeType : ushort
         {
+        }
+
+        public ushort FaultNumber { get; set; }
+
+        /// <summary>Time since the controller powered up.</summary>
+        public TimeSpan Time { get; set; }
+
+        public GeneralErrorCodeType GeneralErrorCode { get; set; }
+
+        public AdvancedErrorCodeType AdvancedErrorCode { get; set; }
+
+        public ushort ObjectIndex { get; set; }
+
+        public byte SourceID { get; set; }
+
+        public static FaultLogRecord Read(GaldeNoReader reader)
+        {
+            return new FaultLogRecord
+            {
+                FaultNumber = reader.UInt16(),
+                Time = TimeSpan.FromSeconds(reader.UInt32()),
+                GeneralErrorCode = (GeneralErrorCodeType)reader.Byte(),
+                AdvancedErrorCode = (AdvancedErrorCodeType)reader.UInt16(),
+                ObjectIndex = reader.UInt16(),
+                SourceID = reader.Byte()
+            };
+        }
+
+        public void Write(GaldeNoWriter writer)
+        {
+            writer.UInt16(FaultNumber)
+                  .UInt32((uint)Time.TotalSeconds)
+                  .Byte((byte)GeneralErrorCode)
+                  .UInt16((ushort)AdvancedErrorCode)
+                  .UInt16(ObjectIndex)
+                  .Byte(SourceID);
         }
     }
 }

@@ -6,6 +6,9 @@ using System.Windows.Media;
 
 namespace CALVAVO.Behaviors
 {
+    /// <summary>
+    /// Selects all text when the box gains keyboard focus or is double-clicked.
+    /// </summary>
     public class SelectAllTextOnFocusBehavior : Behavior<TextBox>
     {
         protected override void OnAttached()

@@ -6,6 +6,10 @@ using System.Windows.Interactivity;
 
 namespace CALVAVO.Behaviors
 {
+    /// <summary>
+    /// Accepts only characters 0x20 to 0xFF inclusive. Tab, line breaks and anything above 0xFF are
+    /// rejected.
+    /// </summary>
     public class StandardCharactersOnlyBehavior : Behavior<TextBox>
     {
         protected override void OnAttached()

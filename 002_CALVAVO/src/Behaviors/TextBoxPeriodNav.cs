@@ -4,6 +4,10 @@ using System.Windows.Interactivity;
 
 namespace CALVAVO.Behaviors
 {
+    /// <summary>
+    /// Both the main-keyboard period and the numpad decimal key move focus to the next control. The
+    /// key is handled, so a period is never typed into the box.
+    /// </summary>
     public class TextBoxPeriodNav : Behavior<TextBox>
     {
         protected override void OnAttached()

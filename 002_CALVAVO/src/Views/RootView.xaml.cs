@@ -7,7 +7,6 @@ using CALVAVO.Controls;
 using CALVAVO.Common;
 using CALVAVO.ViewModel;
 using System.Windows.Media.Media3D;
-using CALVAVO.ViewModel.ConfigurationSummary;
 
 namespace CALVAVO.Views
 {

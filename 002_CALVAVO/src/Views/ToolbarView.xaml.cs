@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using GalaSoft.MvvmLight.Messaging;
-using CALVAVO.Views.Equipment;
 using CALVAVO.Controls;
 using CALVAVO.ViewModel;
 using System.Windows.Markup;

@@ -6,7 +6,6 @@ using CALVAVO.Language;
 using CALVAVO.Model;
 using CALVAVO.Model.Interfaces;
 using CALVAVO.Model.Services;
-using CALVAVO.ViewModel.Analyzing;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Dialogs;
 

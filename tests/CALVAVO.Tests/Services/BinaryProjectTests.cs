@@ -12,7 +12,11 @@ using Xunit;
 
 namespace CALVAVO.Tests.Services
 {
-    /// <summary>BinaryProject keeps its record state in static fields, so its tests run in one class.</summary>
+    /// <summary>
+    /// BinaryProject keeps its record state in static fields, so its tests run in one class, and
+    /// not beside the RootVM tests that open .xcc files (FileJobsTests).
+    /// </summary>
+    [Collection("RootVM")]
     public class BinaryProjectTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "calvavo-" + Guid.NewGuid().ToString("N"));

@@ -12,6 +12,7 @@ using Xunit;
 
 namespace CALVAVO.Tests.ViewModel
 {
+    [Collection("RootVM")]
     public class CoreTests
     {
         [Fact]
@@ -116,7 +117,8 @@ namespace CALVAVO.Tests.ViewModel
                 root.ModelFile = new FileInfo("a.xsc");
                 root.Model = null;
                 root.Model = CALVAVO.Tests.Model.ProjectFactory.NewProject(CALVAVO.Device.ModuleType.SC26_2);
-                Assert.Equal(new[] { "ModelFile", "Model" }, raised);
+                // RootVM starts with a new project, so clearing it raises Model too.
+                Assert.Equal(new[] { "ModelFile", "Model", "Model" }, raised);
             }
             finally
             {
@@ -163,6 +165,7 @@ namespace CALVAVO.Tests.ViewModel
             public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
             public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
             public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
+            public void ShowLanguageEditor(LanguageEditorVM editor) { }
             public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }

@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+
+namespace CALVAVO.GaldeNo
+{
+  ///<summary>
+  /// A network link to a controller at an address and port, plain TCP or TLS (SslStream) as its
+  /// TCPStreamType says. A Prefer kind whose TLS link cannot be opened (refused, or the handshake
+  /// or certificate check fails) opens plain TCP on PlainPort instead.
+  ///</summary>
+  public class TCPClientInstance : GaldeNoClient
+  {
+    ///<summary>The controller's plain TCP port</summary>
+    public const int DEFAULT_PLAIN_PORT = 63752;
+
+    private readonly IPAddress _Address;
+    private readonly int _Port;
+    private readonly TCPStreamType _StreamType;
+    private TcpClient _TcpClient;
+    private bool _IsTls;
+
+    public TCPClientInstance(IPAddress address, int port, TCPStreamType streamType) {
+      if (address == null) {
+        throw (new ArgumentNullException("address"));
+      }
+      _Address = address;
+      _Port = port;
+      _StreamType = streamType;
+      PlainPort = DEFAULT_PLAIN_PORT;
+    }
+
+    public override ClientType Type {
+      get {
+        return ClientType.TCPClient;
+      }
+    }
+
+    public override string Name {
+      get {
+        return _Address + ":" + _Port;
+      }
+    }
+
+    public IPAddress Address {
+      get {
+        return _Address;
+      }
+    }
+
+    public int Port {
+      get {
+        return _Port;
+      }
+    }
+
+    public TCPStreamType StreamType {
+      get {
+        return _StreamType;
+      }
+    }
+
+    ///<summary>The plain TCP port a Prefer kind falls back to</summary>
+    public int PlainPort { get; set; }
+
+    ///<summary>True when the open link runs over TLS</summary>
+    public bool IsTls {
+      get {
+        return _IsTls;
+      }
+    }
+
+    protected override Stream OpenStream() {
+      switch (_StreamType) {
+        case TCPStreamType.TLS_Secured:
+          return OpenTls(true);
+        case TCPStreamType.TLS_unSecured:
+          return OpenTls(false);
+        case TCPStreamType.PreferTLS_Secured:
+        case TCPStreamType.PreferTLS_unSecured:
+          try {
+            return OpenTls(_StreamType == TCPStreamType.PreferTLS_Secured);
+          }
+          catch (Exception e) when (e is IOException || e is SocketException || e is AuthenticationException) {
+            return OpenPlain(PlainPort);
+          }
+        default:
+          return OpenPlain(_Port);
+      }
+    }
+
+    protected override void CloseStream() {
+      if (_TcpClient != null) {
+        _TcpClient.Close();
+        _TcpClient = null;
+      }
+      _IsTls = false;
+    }
+
+    private TcpClient Connect(int port) {
+      var client = new TcpClient(_Address.AddressFamily);
+      try {
+        // Connect has no time-out of its own, so the wait is bounded by Timeout.
+        if (!client.ConnectAsync(_Address, port).Wait(Timeout)) {
+          throw (new IOException("No connection to " + _Address + ":" + port + " within " + Timeout + " ms"));
+        }
+      }
+      catch (AggregateException e) {
+        client.Close();
+        throw (e.InnerException is SocketException ? (Exception)e.InnerException : new IOException(e.InnerException.Message, e.InnerException));
+      }
+      catch (Exception) {
+        client.Close();
+        throw;
+      }
+      client.NoDelay = true;
+      return client;
+    }
+
+    private Stream OpenPlain(int port) {
+      _TcpClient = Connect(port);
+      _IsTls = false;
+      return _TcpClient.GetStream();
+    }
+
+    private Stream OpenTls(bool checkCertificate) {
+      TcpClient client = Connect(_Port);
+      try {
+        client.ReceiveTimeout = Timeout;
+        client.SendTimeout = Timeout;
+        RemoteCertificateValidationCallback validation = null;
+        if (!checkCertificate) {
+          validation = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) => true;
+        }
+        var ssl = new SslStream(client.GetStream(), false, validation);
+        ssl.AuthenticateAsClient(_Address.ToString(), null, SslProtocols.Tls12, false);
+        _TcpClient = client;
+        _IsTls = true;
+        return ssl;
+      }
+      catch (Exception) {
+        client.Close();
+        throw;
+      }
+    }
+  }
+}

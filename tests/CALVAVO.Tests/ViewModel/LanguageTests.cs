@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using CALVAVO.Language;
+using CALVAVO.ViewModel;
+using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Messages;
+using CALVAVO.ViewModel.Text;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+
+namespace CALVAVO.Tests.ViewModel
+{
+    /// <summary>
+    /// The language editor saves into the folder Translations reads (%APPDATA%\BSCXLanguages); each
+    /// test puts back the Welsh file that was there before (or removes its own).
+    /// </summary>
+    [Collection("RootVM")]
+    public class LanguageTests : IDisposable
+    {
+        private static readonly CultureInfo Welsh = CultureInfo.GetCultureInfo("cy");
+        private readonly string _file = Path.Combine(Translations.DefaultLanguagesFolder, "cy.xml");
+        private readonly byte[] _before;
+
+        public LanguageTests()
+        {
+            if (File.Exists(_file))
+            {
+                _before = File.ReadAllBytes(_file);
+                File.Delete(_file);
+            }
+            Translations.Reload();
+        }
+
+        public void Dispose()
+        {
+            if (_before != null)
+                File.WriteAllBytes(_file, _before);
+            else if (File.Exists(_file))
+                File.Delete(_file);
+            Translations.Reload();
+        }
+
+        /// <summary>App's -dumplang row filter.</summary>
+        private static IEnumerable<LanguageEditorRowVM> Missing(LanguageEditorVM editor)
+        {
+            return editor.Rows.Where(r => r.EnglishHash != r.TranslationEnHash);
+        }
+
+        [Fact]
+        public void ATranslationWhoseEnglishChangedIsTheRowDumpLanguagesReports()
+        {
+            var root = new RootVM(new TestSettings(), new TestDialogs());
+            try
+            {
+                var editor = new LanguageEditorVM(root, Welsh);
+                foreach (LanguageEditorRowVM row in editor.Rows)
+                    row.Translation = "cy " + row.OriginalEnglish;
+                var raised = new List<string>();
+                root.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+                editor.SaveCommand.Execute(null);
+
+                Assert.Contains("Languages", raised);
+                Assert.Contains(root.Languages, l => l.Name == "cy");
+                Assert.Equal("cy Language", Translations.Current[Welsh][TextKey.MENU_LANGUAGE]);
+                Assert.Empty(Missing(new LanguageEditorVM(root, Welsh)));
+
+                // The English text changed after the translation was made: its stored hash is another.
+                var document = new XmlDocument();
+                document.Load(_file);
+                XmlElement text = document.DocumentElement.ChildNodes.OfType<XmlElement>().Single(e => e.GetAttribute("id") == "MENU_LANGUAGE");
+                text.SetAttribute("enHash", (Translations.Current.GetEnglishHash(TextKey.MENU_LANGUAGE) + 1).ToString(CultureInfo.InvariantCulture));
+                document.Save(_file);
+                Translations.Reload();
+
+                LanguageEditorRowVM changed = Assert.Single(Missing(new LanguageEditorVM(root, Welsh)));
+                Assert.Equal(TextKey.MENU_LANGUAGE, changed.TextKey);
+                Assert.Equal("cy Language", changed.Translation);
+                Assert.Equal("Language", changed.OriginalEnglish);
+
+                // Translating it again makes it a translation of the English text now.
+                changed.Translation = "Iaith";
+                Assert.Equal(changed.EnglishHash, changed.TranslationEnHash);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void EditTranslationOpensTheEditorOnThatTextAndSavingKeepsTheOthersEnglish()
+        {
+            var settings = new TestSettings();
+            var root = new RootVM(settings, new TestDialogs());
+            try
+            {
+                root.CurrentLanguage = Welsh;
+                Assert.Equal("cy", settings.Language);
+
+                // TranslatedText sends it on the default messenger.
+                Messenger.Default.Send(new EditTranslationMessage(TextKey.MENU_SAVE));
+
+                var editor = Assert.IsType<LanguageEditorVM>(Assert.Single(root.DialogStack));
+                Assert.Equal(Welsh, editor.Culture);
+                Assert.Equal(TextKey.MENU_SAVE, editor.SelectedRow.TextKey);
+                // A language with no file yet has no texts of its own: every row is missing.
+                Assert.Equal(string.Empty, editor.SelectedRow.Translation);
+                Assert.Equal(editor.Rows.Count, Missing(editor).Count());
+
+                editor.SelectedRow.Translation = "Cadw";
+                editor.SaveCommand.Execute(null);
+
+                Assert.Empty(root.DialogStack);
+                Assert.Equal("Cadw", Translations.Current[Welsh][TextKey.MENU_SAVE]);
+                Assert.Equal("Language", Translations.Current[Welsh][TextKey.MENU_LANGUAGE]);
+                Assert.DoesNotContain(Missing(new LanguageEditorVM(root, Welsh)), r => r.TextKey == TextKey.MENU_SAVE);
+            }
+            finally
+            {
+                root.CurrentLanguage = Translations.EnglishCulture;
+                root.Dispose();
+            }
+        }
+
+        private sealed class TestSettings : ISettingsProvider
+        {
+            public void RecordFile(FileInfo savedFile) { }
+            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
+            public void Persist() { }
+            public DirectoryInfo LastDirectory { get; set; }
+            public string Language { get; set; }
+            public bool ShowAboutOnStartup { get; set; }
+            public bool ShowResponseTimeDifferenceAlert { get; set; }
+            public bool EuroIcons { get; set; }
+            public string LastEthernetProtocol { get; set; }
+        }
+
+        private sealed class TestDialogs : IDialogProvider
+        {
+            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
+            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
+            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
+            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
+            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
+            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
+            public void ShowLanguageEditor(LanguageEditorVM editor) { }
+            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
+        }
+    }
+}

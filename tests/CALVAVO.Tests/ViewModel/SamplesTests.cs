@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CALVAVO.Model;
+using CALVAVO.ViewModel;
+using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Samples;
+using CALVAVO.ViewModel.Text;
+using Xunit;
+
+namespace CALVAVO.Tests.ViewModel
+{
+    [Collection("RootVM")]
+    public class SamplesTests
+    {
+        [Fact]
+        public void EachListFindsItsSampleAndOpeningOneGivesItsProject()
+        {
+            SampleProject general = Assert.Single(SampleProject.SampleApplications());
+            SampleProject sc10 = Assert.Single(SampleProject.SampleApplicationsSc10());
+            Assert.Equal("General.Emergency-Stop.xsc", general.ToString());
+            Assert.Equal("SC10Samples.Emergency-Stop.xsc", sc10.ToString());
+            Assert.Equal("1. Emergency Stop", general.Name);
+            Assert.Equal("1. Emergency Stop", sc10.Name);
+            Assert.Equal(new[] { "General" }, SampleProject.RootFolder.Children.OfType<SampleProjectFolder>().Select(f => f.Name));
+            Assert.Equal(new[] { "SC10Samples" }, SampleProject.RootFolder.ChildrenSc10.OfType<SampleProjectFolder>().Select(f => f.Name));
+
+            var root = new RootVM(new TestSettings(), new TestDialogs());
+            try
+            {
+                root.ModelFile = new FileInfo("earlier.xsc");
+                sc10.OpenCommand.Execute(null);
+
+                Assert.Equal("SC10-2 emergency stop", root.Model.ProjectName);
+                Assert.Equal(4, root.Model.MasterId);
+                Assert.True(root.IsSC10);
+                Assert.Null(root.ModelFile);
+                Assert.Equal(@"Samples\SC10Samples\Emergency-Stop", root.SampleProjectPath);
+
+                general.OpenCommand.Execute(null);
+                Assert.Equal("SC26-2 emergency stop", root.Model.ProjectName);
+                Assert.False(root.IsSC10);
+                Assert.Single(root.Model.Inputs);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CancellingTheSaveQuestionKeepsTheChangedProject()
+        {
+            var dialogs = new TestDialogs();
+            var root = new RootVM(new TestSettings(), dialogs);
+            try
+            {
+                Project project = root.Model;
+                project.Author = "Ada";
+                Assert.False(root.ModelIsSaved);
+
+                SampleProject.SampleApplications().Single().OpenCommand.Execute(null);
+
+                Assert.Equal(1, dialogs.Asked);
+                Assert.Same(project, root.Model);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        private sealed class TestSettings : ISettingsProvider
+        {
+            public void RecordFile(FileInfo savedFile) { }
+            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
+            public void Persist() { }
+            public DirectoryInfo LastDirectory { get; set; }
+            public string Language { get; set; }
+            public bool ShowAboutOnStartup { get; set; }
+            public bool ShowResponseTimeDifferenceAlert { get; set; }
+            public bool EuroIcons { get; set; }
+            public string LastEthernetProtocol { get; set; }
+        }
+
+        private sealed class TestDialogs : IDialogProvider
+        {
+            public int Asked { get; private set; }
+
+            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
+            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
+            public SaveCancelResult AskSaveDontCancel() { Asked++; return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
+            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
+            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
+            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
+            public void ShowLanguageEditor(LanguageEditorVM editor) { }
+            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
+        }
+    }
+}
