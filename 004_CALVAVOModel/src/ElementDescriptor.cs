@@ -18,6 +18,12 @@ namespace CALVAVO.Model
 
         public ElementType ElementType { get; private set; }
 
+        /// <summary>The group elements of this kind belong to.</summary>
+        public CategoryType CategoryType
+        {
+            get { return ElementDescriptorDictionary.CategoryOf(ElementType); }
+        }
+
         #endregion Properties
     }
 }

@@ -132,6 +132,9 @@ namespace CALVAVO.Model
 
         public int SlotNumber { get; private set; }
 
+        /// <summary>The project whose Modules hold this module; null while it is in none.</summary>
+        public Project Project { get; internal set; }
+
         public Owner Properties { get; set; }
 
         public ModuleDescriptor Descriptor

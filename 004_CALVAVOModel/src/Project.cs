@@ -71,6 +71,7 @@ namespace CALVAVO.Model
             }
             _Modules.Add(controller);
             WatchFunctionalCollections();
+            WatchModules();
             _FunctionalPages.Add(new Page(1));
 
             if (autoCreateSafetyOutputs)
@@ -96,7 +97,7 @@ namespace CALVAVO.Model
                     new TextString(PropertyType.ProjectName, string.Empty),
                     new TextString(PropertyType.ConfigurationName, string.Empty),
                     new TextString(PropertyType.Author, string.Empty),
-                    new TextString(PropertyType.Note, string.Empty));
+                    new Property.TextStrings.Note(string.Empty));
             }
         }
 
@@ -111,8 +112,8 @@ namespace CALVAVO.Model
                     new EIPPCCCSettings(),
                     new ActuationCode(0),
                     new NetworkTimeout(false, TimeSpan.FromMilliseconds(1000)),
-                    new Property.Boolean(PropertyType.ProfinetEnabled, false),
-                    new Property.Boolean(PropertyType.EthercatEnabled, false));
+                    new Property.Booleans.ProfinetEnabled(false),
+                    new Property.Booleans.EthercatEnabled(false));
             }
         }
 
@@ -259,16 +260,61 @@ namespace CALVAVO.Model
             }
         }
 
-        /// <summary>The properties of a safety output on the given module: name, module, circuit, delay, nodes, place.</summary>
+        /// <summary>
+        /// Takes the network settings given (a controller's) into the project's own, value by
+        /// value, and recalculates the feature ID they bear on.
+        /// </summary>
+        public void UpdateEthernetProperties(Owner properties)
+        {
+            EthernetSettings from = properties.EthernetSettings, to = EthernetProperties.EthernetSettings;
+            to.IPAddress = from.IPAddress;
+            to.SubnetMask = from.SubnetMask;
+            to.GatewayAddress = from.GatewayAddress;
+            to.EthernetEnabled = from.EthernetEnabled;
+            to.LinkOption = from.LinkOption;
+            to.QuickSetIPFlag = from.QuickSetIPFlag;
+            to.CveEnabled = from.CveEnabled;
+            to.LveEnabled = from.LveEnabled;
+            to.ControllerName = from.ControllerName;
+            EthernetProperties.ModbusSettings.SwapCharacterBytes = properties.ModbusSettings.SwapCharacterBytes;
+            EthernetProperties.ModbusSettings.NumericalFormat32Bit = properties.ModbusSettings.NumericalFormat32Bit;
+            EthernetProperties.EIPPCCCSettings.SwapCharacterBytes = properties.EIPPCCCSettings.SwapCharacterBytes;
+            EthernetProperties.EIPPCCCSettings.NumericalFormat32Bit = properties.EIPPCCCSettings.NumericalFormat32Bit;
+            EthernetProperties.EIPPCCCSettings.StringLengthType = properties.EIPPCCCSettings.StringLengthType;
+            EthernetProperties.ActuationCode.Value = properties.ActuationCode.Value;
+            EthernetProperties.NetworkTimeout.Enabled = properties.NetworkTimeout.Enabled;
+            EthernetProperties.NetworkTimeout.Value = properties.NetworkTimeout.Value;
+            FeatureIDRecalculate();
+        }
+
+        /// <summary>The ISD chains live mode must watch: a bit per chain that has devices (issue 14's live mode).</summary>
+        public uint IsdChannelRequired()
+        {
+            uint channels = 0;
+            for (int chain = 0; chain < _ISDInputsArr.Length; chain++)
+            {
+                if (_ISDInputsArr[chain].Count > 0)
+                {
+                    channels |= 1u << chain;
+                }
+            }
+            return channels;
+        }
+
+        /// <summary>
+        /// The properties of a safety output on the given module: name, module, circuit, delay,
+        /// an input node taking several signals, and a place in the last column of the first page,
+        /// below the outputs already made.
+        /// </summary>
         public Owner CreateDefaultSafetyOutputProperties(Module module, string name)
         {
             return new Owner(
                 new TextString(PropertyType.Name, name, "SO"),
                 new ModuleReference(module),
-                new ChoiceList<CircuitType>(PropertyType.Circuit, new[] { CircuitType.TwoC, CircuitType.OneC }, CircuitType.TwoC),
-                new Delay(TimeSpan.Zero, TimeSpan.FromSeconds(300), DelayType.NONE, TimeSpan.Zero),
-                new InputNodePrimary(),
-                new Location(new PageLocation(_FunctionalPages[0], _SafetyOutputs.Count * 2, 0)));
+                new Circuit(new[] { CircuitType.TwoC, CircuitType.OneC }, CircuitType.TwoC),
+                new SafetyOutputDelay(TimeSpan.Zero, TimeSpan.FromSeconds(300), DelayType.NONE, TimeSpan.Zero),
+                new InputNodePrimary { MaximumConnections = Constants.MAXIMUM_INPUT_NODE_CONNECTIONS },
+                new Location(new PageLocation(_FunctionalPages[0], _SafetyOutputs.Count * 2, Constants.FUNCTIONAL_DIAGRAM_COLUMNS - 1)));
         }
 
         #endregion Methods

@@ -5,6 +5,8 @@ namespace CALVAVO.Model
     using System;
     using System.Collections.Generic;
     using System.Collections.Specialized;
+    using System.Linq;
+    using CALVAVO.Model.Element;
     using CALVAVO.Model.Functional;
     using CALVAVO.Model.Property;
     using CALVAVO.Model.Query;
@@ -29,30 +31,28 @@ namespace CALVAVO.Model
         #region Properties
 
         /// <summary>
-        /// How many more status outputs the project can take. The project-wide limit is not known
-        /// to the model yet (equipment rules), so this throws until it is.
+        /// How many more status outputs the project can take: an SC10 controller takes
+        /// MAXIMUM_SC10_STATUS_OUTPUTS; otherwise each takes a free terminal of the project.
         /// </summary>
         public int TotalRemainingStatusOutputs
         {
-            get { throw new NotImplementedException("The project limit of status outputs is not in the model yet."); }
+            get
+            {
+                return _MasterId == 4 ? Math.Max(0, Constants.MAXIMUM_SC10_STATUS_OUTPUTS - _StatusOutputs.Count)
+                    : QueryAvailableTerminals(null, CircuitPin.Convertible_SSO, null).Count(t => t.IsAvailable);
+            }
         }
 
-        /// <summary>
-        /// How many more virtual status outputs the project can take. The limit is not known to the
-        /// model yet, so this throws until it is.
-        /// </summary>
+        /// <summary>How many more virtual status outputs the project can take (MAXIMUM_VIRTUAL_STATUS_OUTPUTS in all).</summary>
         public int TotalRemainingVirtualStatusOutputs
         {
-            get { throw new NotImplementedException("The project limit of virtual status outputs is not in the model yet."); }
+            get { return Constants.MAXIMUM_VIRTUAL_STATUS_OUTPUTS - _VirtualStatusOutputs.Count; }
         }
 
-        /// <summary>
-        /// How many more function blocks the project can take. The limit is not known to the model
-        /// yet, so this throws until it is.
-        /// </summary>
+        /// <summary>How many more function blocks the project can take (MAXIMUM_FUNCTION_BLOCKS in all).</summary>
         public int TotalRemainingFunctionBlocks
         {
-            get { throw new NotImplementedException("The project limit of function blocks is not in the model yet."); }
+            get { return Math.Max(0, Constants.MAXIMUM_FUNCTION_BLOCKS - _FunctionBlocks.Count); }
         }
 
         #endregion Properties
@@ -61,13 +61,204 @@ namespace CALVAVO.Model
 
         /// <summary>
         /// The terminals of a module (all modules when null) that can serve the given pin, each
-        /// with whether it is still free for the user asking (null: any user). Which terminals
-        /// serve which pin is not in the model yet, so this throws until it is.
+        /// with whether it is still free for the user asking (null: any user): the model keeps no
+        /// terminal from a pin, so every terminal serves, and is free while fewer than its
+        /// MaximumUsers other elements are wired to it.
         /// </summary>
         public IEnumerable<Result<Terminal>> QueryAvailableTerminals(Module module, CircuitPin pin, IUser user)
         {
-            throw new NotImplementedException("The terminal rules per circuit pin are not in the model yet.");
+            IUser[] others = Elements.OfType<IUser>().Where(u => u != user).ToArray();
+            return (module != null ? new[] { module } : _Modules.ToArray()).SelectMany(m => m.Terminals)
+                .Select(t => new Result<Terminal>(t) { IsAvailable = others.Count(u => u.TerminalUser.Terminals.Contains(t)) < t.MaximumUsers });
         }
+
+        #region Pages
+
+        /// <summary>Adds a page after the others, numbered one above the highest.</summary>
+        public Page AddFunctionalPage()
+        {
+            var page = new Page(_FunctionalPages.Max(p => p.Number) + 1);
+            _FunctionalPages.Add(page);
+            return page;
+        }
+
+        /// <summary>
+        /// Removes the page; refused (false) while an element stands on it or it is the only page.
+        /// </summary>
+        public bool DeleteFunctionalPage(Page page)
+        {
+            if (_FunctionalPages.Count < 2 || !_FunctionalPages.Contains(page) || Elements.Any(e => IsOnPage(e, page)))
+            {
+                return false;
+            }
+            return _FunctionalPages.Remove(page);
+        }
+
+        /// <summary>
+        /// Moves an element to another place on the functional pages; refused (false) when the
+        /// place lies outside its page or another element takes any of its rows there.
+        /// </summary>
+        public bool MoveFunctionalElement(Element.Base element, PageLocation location)
+        {
+            if (element.Properties.MasterLocation == null || !_FunctionalPages.Contains(location.Page)
+                || !location.Page.IsFree(location.Column, location.Row, element.GridRowHeight, element))
+            {
+                return false;
+            }
+            element.Properties.MasterLocation.Value = location;
+            return true;
+        }
+
+        private static bool IsOnPage(Element.Base element, Page page)
+        {
+            Location location = element.Properties.MasterLocation;
+            return location != null && location.Value != null && location.Value.Page == page;
+        }
+
+        #endregion Pages
+
+        #region Blocks
+
+        /// <summary>The kinds of block, each available while the project takes more function blocks.</summary>
+        public IEnumerable<Result<BlockElementDescriptor>> QueryAddableFunctionalElements()
+        {
+            bool available = TotalRemainingFunctionBlocks > 0;
+            return BlockElementDescriptor.All.Select(d => new Result<BlockElementDescriptor>(d) { IsAvailable = available });
+        }
+
+        /// <summary>
+        /// The properties a new block of this kind starts with: the first free name of its prefix,
+        /// its nodes, and a place at the top of the second column of the first page.
+        /// </summary>
+        public Owner CreateDefaultBlockProperties(BlockElementDescriptor descriptor)
+        {
+            var properties = new List<Property.Base>
+            {
+                new TextString(PropertyType.Name, NextFreeName(descriptor.NamePrefix), descriptor.NamePrefix),
+                new Location(new PageLocation(_FunctionalPages[0], 0, 1))
+            };
+            bool primary = true;
+            foreach (PropertyType type in descriptor.InputNodes)
+            {
+                InputNode node = InputNode.Create(type);
+                node.MaximumConnections = primary ? descriptor.PrimaryConnections : 1;
+                properties.Add(node);
+                primary = false;
+            }
+            properties.Add(OutputNode.Create(PropertyType.OutputNodePrimary));
+            return new Owner(properties);
+        }
+
+        /// <summary>Adds a block of the kind with the given properties.</summary>
+        public Block AddNewFunctionalBlock(BlockElementDescriptor descriptor, Owner properties)
+        {
+            var block = new Block(descriptor.Category, descriptor.ElementType, properties);
+            _FunctionBlocks.Add(block);
+            return block;
+        }
+
+        /// <summary>Removes the block together with the connections to and from it.</summary>
+        public void DeleteFunctionalBlock(Block block)
+        {
+            DeleteConnections(block);
+            _FunctionBlocks.Remove(block);
+        }
+
+        /// <summary>The prefix followed by the lowest number from 1 that no element's name uses yet.</summary>
+        private string NextFreeName(string prefix)
+        {
+            var names = new HashSet<string>(Elements.Where(e => e.Properties.Name != null).Select(e => e.Properties.Name.Value));
+            int number = 1;
+            while (names.Contains(prefix + number))
+            {
+                number++;
+            }
+            return prefix + number;
+        }
+
+        #endregion Blocks
+
+        #region Connections
+
+        /// <summary>
+        /// Whether the wiring rules allow a connection from the output node to the input node,
+        /// and if not, why: both nodes on one element (SAME_BLOCK), a node hidden
+        /// (NODE_COLLAPSED_OUTPUT, NODE_COLLAPSED_INPUT), the two already connected
+        /// (SHORT_CIRCUIT), the input node taking no more signals (NODE_FULL_INPUT), or the signal
+        /// coming back to its own element (INFINITE_LOOP).
+        /// </summary>
+        public ConnectionErrorType CheckConnection(OutputNode output, InputNode input)
+        {
+            Element.Base from = output.Owner.Parent, to = input.Owner.Parent;
+            if (from == to)
+            {
+                return ConnectionErrorType.SAME_BLOCK;
+            }
+            if (output.Visibility == NodeVisibility.Hidden)
+            {
+                return ConnectionErrorType.NODE_COLLAPSED_OUTPUT;
+            }
+            if (input.Visibility == NodeVisibility.Hidden)
+            {
+                return ConnectionErrorType.NODE_COLLAPSED_INPUT;
+            }
+            if (input.Sources.Any(s => s.Node == output))
+            {
+                return ConnectionErrorType.SHORT_CIRCUIT;
+            }
+            if (input.ConnectedSourcesCount >= input.MaximumConnections)
+            {
+                return ConnectionErrorType.NODE_FULL_INPUT;
+            }
+            if (Reaches(to, from))
+            {
+                return ConnectionErrorType.INFINITE_LOOP;
+            }
+            return ConnectionErrorType.OK;
+        }
+
+        /// <summary>
+        /// Connects the output node to the input node when the wiring rules allow it; gives the
+        /// rule's answer (OK when connected).
+        /// </summary>
+        public ConnectionErrorType Connect(OutputNode output, InputNode input)
+        {
+            ConnectionErrorType error = CheckConnection(output, input);
+            if (error == ConnectionErrorType.OK)
+            {
+                _FunctionalConnections.Add(new Connection(output, input));
+            }
+            return error;
+        }
+
+        /// <summary>Whether a signal leaving the first element arrives, through the connections, at the second.</summary>
+        private static bool Reaches(Element.Base start, Element.Base target)
+        {
+            var visited = new HashSet<Element.Base>();
+            var pending = new Queue<Element.Base>();
+            pending.Enqueue(start);
+            while (pending.Count > 0)
+            {
+                foreach (OutputNode node in pending.Dequeue().Properties.OfType<OutputNode>())
+                {
+                    foreach (InputNode destination in node.Destinations)
+                    {
+                        Element.Base element = destination.Owner.Parent;
+                        if (element == target)
+                        {
+                            return true;
+                        }
+                        if (element != null && visited.Add(element))
+                        {
+                            pending.Enqueue(element);
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
+        #endregion Connections
 
         private void WatchFunctionalCollections()
         {

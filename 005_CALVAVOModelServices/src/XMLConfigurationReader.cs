@@ -13,7 +13,9 @@ namespace CALVAVO.Model.Services
     using CALVAVO.Model.Element;
     using CALVAVO.Model.Functional;
     using CALVAVO.Model.Property;
+    using CALVAVO.Model.Property.Booleans;
     using CALVAVO.Model.Property.Enumerations;
+    using CALVAVO.Model.Property.ProjectObjects;
     using CALVAVO.Model.Terminals;
     using CALVAVO.Networking;
 
@@ -32,7 +34,27 @@ namespace CALVAVO.Model.Services
         {
             { PropertyType.ModuleType, typeof(ModuleType) },
             { PropertyType.Circuit, typeof(CircuitType) },
-            { PropertyType.InputClass, typeof(InputClassType) }
+            { PropertyType.InputClass, typeof(InputClassType) },
+            { PropertyType.MutingMode, typeof(MutingModeType) },
+            { PropertyType.OneShotMode, typeof(OneShotType) },
+            { PropertyType.ResetOptions, typeof(ManualResetOptionType) },
+            { PropertyType.OutputControl, typeof(OutputControlType) },
+            { PropertyType.BypassOverrideMode, typeof(BypassOverrideModeType) },
+            { PropertyType.Simultaneity, typeof(SimultaneityType) }
+        };
+
+        /// <summary>The kinds of Boolean, by property type (each kind has its own).</summary>
+        private static readonly Dictionary<PropertyType, Func<bool, Property.Boolean>> _BooleanKinds = new Dictionary<PropertyType, Func<bool, Property.Boolean>>
+        {
+            { PropertyType.HasAnalogInput, v => new HasAnalogInput(v) },
+            { PropertyType.HasIsd, v => new HasIsd(v) },
+            { PropertyType.HasEthernet, v => new HasEthernet(v) },
+            { PropertyType.DisplaySupport, v => new HasDisplay(v) },
+            { PropertyType.IsExpandable, v => new IsExpandable(v) },
+            { PropertyType.IsSingleSignalInitiation, v => new IsSingleSignalInitiation(v) },
+            { PropertyType.ProfinetEnabled, v => new ProfinetEnabled(v) },
+            { PropertyType.EthercatEnabled, v => new EthercatEnabled(v) },
+            { PropertyType.Is24VoltageModel, v => new Is24VoltageModel(v) }
         };
 
         #endregion Fields
@@ -94,9 +116,12 @@ namespace CALVAVO.Model.Services
             foreach (XElement node in Required(root, "Connections").Elements("Connection"))
             {
                 Owner from = elements[Int(node, "From")].Properties, to = elements[Int(node, "To")].Properties;
-                project.FunctionalConnections.Add(new Connection(
-                    from.Find<OutputNode>(Parse<PropertyType>(node, "FromNode")),
-                    to.Find<InputNode>(Parse<PropertyType>(node, "ToNode"))));
+                var connection = new Connection(from.Find<OutputNode>(Parse<PropertyType>(node, "FromNode")), to.Find<InputNode>(Parse<PropertyType>(node, "ToNode")));
+                project.FunctionalConnections.Add(connection);
+                InputNode.Source source = connection.Input.Sources.First(s => s.Node == connection.Output);
+                source.Polarity = (string)node.Attribute("Polarity") == "NormallyOpen" ? NodePolarity.NormallyOpen : NodePolarity.NormallyClosed;
+                source.IsMuted = (bool?)node.Attribute("Muted") ?? false;
+                source.MonitoringLimit.Value = node.Attribute("MonitoringLimit") != null ? Time(node, "MonitoringLimit") : TimeSpan.Zero;
             }
 
             ReadChains(Required(root, "IsdChains"), project.ISDInputsArr);
@@ -119,6 +144,9 @@ namespace CALVAVO.Model.Services
             {
                 case "Input":
                     project.Inputs.Add((Input)(element = new Input(type, parent, properties)));
+                    break;
+                case "AdjustableValveMonitor":
+                    project.Inputs.Add((Input)(element = new CALVAVO.Model.SafetyInput.AdjustableValveMonitor(type, parent, properties)));
                     break;
                 case "SafetyOutput":
                     project.SafetyOutputs.Add((SafetyOutput)(element = new SafetyOutput(parent, properties)));
@@ -210,15 +238,77 @@ namespace CALVAVO.Model.Services
                 case "ModuleReference":
                     return new ModuleReference(module(Int(node, "Slot")));
                 case "TextString":
-                    return new TextString(type, node.Value, (string)node.Attribute("Prefix"));
+                case "Note":
+                    return type == PropertyType.Note ? new Property.TextStrings.Note(node.Value) : new TextString(type, node.Value, (string)node.Attribute("Prefix"));
                 case "Integer":
                     return new Integer(type, Int(node, "Value"), Int(node, "Minimum"), Int(node, "Maximum"));
                 case "Boolean":
-                    return new Property.Boolean(type, (bool)node.Attribute("Value"));
+                case "HasAnalogInput":
+                case "HasIsd":
+                case "HasEthernet":
+                case "HasDisplay":
+                case "IsExpandable":
+                case "IsSingleSignalInitiation":
+                case "ProfinetEnabled":
+                case "EthercatEnabled":
+                case "Is24VoltageModel":
+                    Func<bool, Property.Boolean> kind;
+                    return _BooleanKinds.TryGetValue(type, out kind) ? kind((bool)node.Attribute("Value")) : new Property.Boolean(type, (bool)node.Attribute("Value"));
+                case "SafetyOutputDelay":
+                    return new SafetyOutputDelay(Time(node, "Lower"), Time(node, "Upper"), Parse<DelayType>(node, "Value"), Time(node, "Time"));
+                case "SignalConvention":
+                    return new SignalConvention(Parse<SignalConventionType>(node, "Value"));
+                case "FlashingRate":
+                    return new FlashingRate(Parse<FlashingRateType>(node, "Value"));
+                case "PowerUpMode":
+                    return new PowerUpMode(Parse<PowerUpType>(node, "Value"));
+                case "TimeLimit":
+                    var time = new TimeLimit(type, Time(node, "Value"), Time(node, "Minimum"), Time(node, "Maximum"), Time(node, "Increment"));
+                    time.Visible = (bool)node.Attribute("Visible");
+                    return time;
+                case "ProjectDate":
+                    return new ProjectDate(DateTime.Parse((string)node.Attribute("Value"), CultureInfo.InvariantCulture));
+                case "PressControlColorConfig":
+                    return new PressControlColorConfig(Int(node, "Value"));
+                case "ClosedLoopOutputs":
+                    return new ClosedLoopOutputs(node.Elements("Output").Select(o => (string)o.Attribute("AVMInput")), (bool)node.Attribute("HasSQSNodes"));
+                case "Input":
+                    return new Property.Selections.Input(type, (string)node.Attribute("Value"));
+                case "FunctionBlock":
+                    return new Property.Selections.FunctionBlock(type, (string)node.Attribute("Value"));
+                case "PressFunctionBlock":
+                    return new Property.Selections.PressFunctionBlock(type, (string)node.Attribute("Value"));
+                case "SafetyOutput":
+                    return new Property.Selections.SafetyOutput(type, (string)node.Attribute("Value"));
+                case "ManualResetInput":
+                    return new ManualResetInput(type, (string)node.Attribute("Value"));
+                case "MutingBlock":
+                    return new MutingBlock(type, (string)node.Attribute("Value"));
+                case "BypassBlock":
+                    return new BypassBlock(type, (string)node.Attribute("Value"));
+                case "Module":
+                    return new Property.Selections.Module(module(Int(node, "Slot")));
+                case "VirtualStatusOutputNumber":
+                    return new VirtualStatusOutputNumber(Int(node, "Value"));
+                case "VirtualResetBitIndex":
+                    return new VirtualResetBitIndex(Int(node, "Value"));
+                case "VirtualInputBitIndex":
+                    return new VirtualInputBitIndex(Int(node, "Value"));
                 case "InputNode":
-                    return InputNode.Create(type);
+                    // Files written before nodes told their maximum take one signal per node.
+                    InputNode inputNode = InputNode.Create(type);
+                    inputNode.MaximumConnections = (int?)node.Attribute("MaximumConnections") ?? 1;
+                    inputNode.MinimumConnections = (int?)node.Attribute("MinimumConnections") ?? inputNode.MaximumConnections;
+                    inputNode.EnabledSourcesCount = (int?)node.Attribute("EnabledSources") ?? inputNode.MaximumConnections;
+                    inputNode.IsMutable = (bool?)node.Attribute("IsMutable") ?? false;
+                    inputNode.Visibility = (string)node.Attribute("Visibility") == "Hidden" ? NodeVisibility.Hidden : NodeVisibility.Visible;
+                    return inputNode;
                 case "OutputNode":
-                    return OutputNode.Create(type);
+                    OutputNode outputNode = OutputNode.Create(type);
+                    outputNode.IsInvertible = (bool?)node.Attribute("IsInvertible") ?? false;
+                    outputNode.IsInverted = (bool?)node.Attribute("IsInverted") ?? false;
+                    outputNode.Visibility = (string)node.Attribute("Visibility") == "Hidden" ? NodeVisibility.Hidden : NodeVisibility.Visible;
+                    return outputNode;
                 default:
                     Type enumType;
                     if (!_ChoiceTypes.TryGetValue(type, out enumType))
@@ -228,6 +318,11 @@ namespace CALVAVO.Model.Services
                     var choices = ((string)node.Attribute("Choices")).Split(',').Select(c => Enum.Parse(enumType, c)).ToArray();
                     var typedChoices = Array.CreateInstance(enumType, choices.Length);
                     Array.Copy(choices, typedChoices, choices.Length);
+                    if (type == PropertyType.Circuit)
+                    {
+                        // A circuit is of its own kind; files written before it was told it as a choice list.
+                        return new Circuit((CircuitType[])typedChoices, Parse<CircuitType>(node, "Value"));
+                    }
                     return (Property.Base)Activator.CreateInstance(typeof(ChoiceList<>).MakeGenericType(enumType),
                         type, typedChoices, Enum.Parse(enumType, (string)node.Attribute("Value")));
             }

@@ -14,6 +14,7 @@ namespace CALVAVO.Model.Services
     using CALVAVO.Model.Interfaces;
     using CALVAVO.Model.Property;
     using CALVAVO.Model.Property.Enumerations;
+    using CALVAVO.Model.Property.ProjectObjects;
     using CALVAVO.Model.Terminals;
 
     #endregion
@@ -47,7 +48,8 @@ namespace CALVAVO.Model.Services
                     new XAttribute("From", elements.IndexOf(c.Output.Owner.Parent)),
                     new XAttribute("FromNode", c.Output.Type),
                     new XAttribute("To", elements.IndexOf(c.Input.Owner.Parent)),
-                    new XAttribute("ToNode", c.Input.Type)))),
+                    new XAttribute("ToNode", c.Input.Type),
+                    SourceSettings(c)))),
                 WriteChains("IsdChains", project.ISDInputsArr),
                 WriteChains("IsdChainsAuto", project.ISDInputsArr2),
                 new XElement("IsdDeviceNames", project.ISDDeviceNames.Select(n => new XElement("Name", n))));
@@ -101,6 +103,10 @@ namespace CALVAVO.Model.Services
             var module = property as ModuleReference;
             var text = property as TextString;
             var integer = property as Integer;
+            var inputNode = property as InputNode;
+            var outputNode = property as OutputNode;
+            var time = property as TimeLimit;
+            var loop = property as ClosedLoopOutputs;
             if (delay != null)
             {
                 node.Add(new XAttribute("Value", delay.Value), Milliseconds("Lower", delay.LowerLimit),
@@ -143,6 +149,26 @@ namespace CALVAVO.Model.Services
             {
                 node.Add(new XAttribute("Minimum", integer.Minimum), new XAttribute("Maximum", integer.Maximum), new XAttribute("Value", integer.Value));
             }
+            else if (inputNode != null)
+            {
+                node.Add(new XAttribute("MaximumConnections", inputNode.MaximumConnections), new XAttribute("MinimumConnections", inputNode.MinimumConnections),
+                    new XAttribute("EnabledSources", inputNode.EnabledSourcesCount), new XAttribute("IsMutable", inputNode.IsMutable),
+                    new XAttribute("Visibility", inputNode.Visibility));
+            }
+            else if (outputNode != null)
+            {
+                node.Add(new XAttribute("IsInvertible", outputNode.IsInvertible), new XAttribute("IsInverted", outputNode.IsInverted),
+                    new XAttribute("Visibility", outputNode.Visibility));
+            }
+            else if (time != null)
+            {
+                node.Add(Milliseconds("Value", time.Value), Milliseconds("Minimum", time.Minimum), Milliseconds("Maximum", time.Maximum),
+                    Milliseconds("Increment", time.Increment), new XAttribute("Visible", time.Visible));
+            }
+            else if (loop != null)
+            {
+                node.Add(new XAttribute("HasSQSNodes", loop.HasSQSNodes), loop.AVMInputNames.Select(n => new XElement("Output", new XAttribute("AVMInput", n))));
+            }
             else if (!(property is Node))
             {
                 // Booleans, the action code and choice lists hold one plain value.
@@ -155,6 +181,13 @@ namespace CALVAVO.Model.Services
                 }
             }
             return node;
+        }
+
+        /// <summary>How the input node reads the connection's signal: inverted, muted, its monitoring time.</summary>
+        private static XAttribute[] SourceSettings(Functional.Connection connection)
+        {
+            InputNode.Source source = connection.Input.Sources.First(s => s.Node == connection.Output);
+            return new[] { new XAttribute("Polarity", source.Polarity), new XAttribute("Muted", source.IsMuted), Milliseconds("MonitoringLimit", source.MonitoringLimit.Value) };
         }
 
         private static XAttribute Milliseconds(string name, TimeSpan time)

@@ -12,6 +12,8 @@ using CALVAVO.Model;
 using CALVAVO.Model.Services;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Functional;
+using CALVAVO.ViewModel.Info;
 using CALVAVO.ViewModel.Messages;
 using CALVAVO.ViewModel.Text;
 
@@ -67,10 +69,12 @@ namespace CALVAVO.ViewModel
             }
 
             MessengerInstance.Register<ShowDialogMessage>(this, OnShowDialog);
+            SelectedItems = new SelectedItemsVM(this);
 
             // The program starts with a new project of the SC26 controllers.
             Model = CreateNewProject(false);
             MessengerInstance.Register<EditTranslationMessage>(this, OnEditTranslation);
+            RegisterEditing();
         }
 
         #endregion Constructors
@@ -122,6 +126,9 @@ namespace CALVAVO.ViewModel
                 if (Set(() => Model, ref _model, value))
                 {
                     OnModelReplaced(oldModel);
+                    ReplaceFunctional();
+                    ReplaceDiagrams();
+                    ReplaceIndustrialEthernet();
                 }
             }
         }
@@ -171,7 +178,12 @@ namespace CALVAVO.ViewModel
             }
 
             MessengerInstance.Unregister(this);
+            MessengerInstance.Unregister(SelectedItems);
             _dialogStack.CollectionChanged -= DialogStack_CollectionChanged;
+            if (_deviceVM != null)
+            {
+                _deviceVM.Dispose();
+            }
         }
 
         /// <summary>
@@ -575,9 +587,11 @@ namespace CALVAVO.ViewModel
         {
             WatchModel(oldModel, false);
             WatchModel(_model, true);
+            SelectedItems.SelectedItems.Clear();
             ModelConfirmed = null;
             ModelIsSaved = true;
             IsSC10 = _model != null && _model.MasterId == 4;
+            ReplaceEquipment();
         }
 
         private void WatchModel(Project model, bool watch)
@@ -649,11 +663,13 @@ namespace CALVAVO.ViewModel
                 WatchItems(e.NewItems.Cast<object>(), true);
             }
             ModelIsSaved = false;
+            SendModelUpdated();
         }
 
         private void ModelItem_Changed(object sender, EventArgs e)
         {
             ModelIsSaved = false;
+            SendModelUpdated();
         }
 
         #endregion Files
@@ -725,21 +741,197 @@ namespace CALVAVO.ViewModel
         // The view models of the tabs, which HelpProvider compares with CurrentTabSelection's
         // DataContext. Null until the tabs come (each takes its own view model type then).
 
-        public ViewModelBase Equipment { get; private set; }
+        /// <summary>
+        /// The equipment tab of the project being edited; made anew with each project (the one
+        /// before stops following its project).
+        /// </summary>
+        public CALVAVO.ViewModel.Equipment.EquipmentVM Equipment { get; private set; }
 
-        public ViewModelBase Functional { get; private set; }
+        private void ReplaceEquipment()
+        {
+            if (Equipment != null)
+            {
+                Equipment.Cleanup();
+            }
+            Equipment = _model != null ? new CALVAVO.ViewModel.Equipment.EquipmentVM(_model) : null;
+            RaisePropertyChanged(() => Equipment);
+        }
 
-        public ViewModelBase WiringDiagram { get; private set; }
+        /// <summary>
+        /// The functional tab of the project being edited; made anew with each project (the one
+        /// before stops following its project).
+        /// </summary>
+        public FunctionalVM Functional { get; private set; }
 
-        public ViewModelBase LL { get; private set; }
+        public WiringDiagram.WiringDiagramVM WiringDiagram { get; private set; }
 
-        public ViewModelBase IE { get; private set; }
+        public LL.LLTableVM LL { get; private set; }
 
-        public ViewModelBase ConfigSummary { get; private set; }
+        /// <summary>
+        /// The Industrial Ethernet tab of the project being edited, shown while the project's
+        /// Ethernet is enabled; made anew with each project.
+        /// </summary>
+        public IndustrialEthernet.IndustrialEthernetVM IE { get; private set; }
 
-        public ViewModelBase OffCause { get; private set; }
+        /// <summary>
+        /// The ISD page (ConfigisdPage tab) of the project being edited, shown while the project
+        /// has ISD; made anew with each project.
+        /// </summary>
+        public IsdVM Isd { get; private set; }
+
+        private void ReplaceIndustrialEthernet()
+        {
+            foreach (ViewModelBase tab in new ViewModelBase[] { IE, Isd }.Where(t => t != null))
+            {
+                tab.Cleanup();
+            }
+            IE = _model != null ? new IndustrialEthernet.IndustrialEthernetVM(_model) : null;
+            Isd = _model != null ? new IsdVM(_model) : null;
+            RaisePropertyChanged(() => IE);
+            RaisePropertyChanged(() => Isd);
+        }
+
+        /// <summary>
+        /// Tells the tables that follow the project (ModelUpdatedMessage) that it changed.
+        /// </summary>
+        private void SendModelUpdated()
+        {
+            MessengerInstance.Send(new ModelUpdatedMessage());
+        }
+
+        public ConfigurationSummary.ConfigurationSummaryVM ConfigSummary { get; private set; }
+
+        public OffCauseVM OffCause { get; private set; }
+
+        private void ReplaceFunctional()
+        {
+            if (Functional != null)
+            {
+                Functional.Cleanup();
+            }
+            Functional = _model != null ? new FunctionalVM(_model, MessengerInstance) : null;
+            RaisePropertyChanged(() => Functional);
+        }
+
+        /// <summary>
+        /// The wiring diagram, ladder logic, configuration summary and off cause tabs, made anew
+        /// with each project (those before stop following their project).
+        /// </summary>
+        private void ReplaceDiagrams()
+        {
+            foreach (ViewModelBase tab in new ViewModelBase[] { WiringDiagram, LL, ConfigSummary, OffCause }.Where(t => t != null))
+            {
+                tab.Cleanup();
+            }
+            bool any = _model != null;
+            WiringDiagram = any ? new WiringDiagram.WiringDiagramVM(_model) : null;
+            LL = any ? new LL.LLTableVM(_model) : null;
+            ConfigSummary = any ? new ConfigurationSummary.ConfigurationSummaryVM(_model, false) : null;
+            OffCause = any ? new OffCauseVM(_model) : null;
+            RaisePropertyChanged(() => WiringDiagram);
+            RaisePropertyChanged(() => LL);
+            RaisePropertyChanged(() => ConfigSummary);
+            RaisePropertyChanged(() => OffCause);
+        }
 
         #endregion Tabs
+
+        #region Printing
+
+        private StandardCommand _printCommand;
+
+        /// <summary>
+        /// Shows the choice of what to print (PrintSelectionVM), whose view prints it.
+        /// </summary>
+        public StandardCommand PrintCommand
+        {
+            get
+            {
+                if (_printCommand == null)
+                {
+                    _printCommand = new StandardCommand(() => ShowDialog(new PrintSelectionVM(this))) { Label = new KeyTextVM(TextKey.MENU_PRINT) };
+                }
+
+                return _printCommand;
+            }
+        }
+
+        #endregion Printing
+
+        #region Selection
+
+        /// <summary>
+        /// What is selected, and the info panel that shows it (InfoView). A new project clears it.
+        /// </summary>
+        public SelectedItemsVM SelectedItems { get; private set; }
+
+        #endregion Selection
+
+        #region Editing
+
+        private void RegisterEditing()
+        {
+            MessengerInstance.Register<EditObjectMessage>(this, OnEditObject);
+            MessengerInstance.Register<InvertedLogicCreatedMessage>(this, m => ShowAlert(TextKey.ALERT_INVERTED_LOGIC, TextKey.ALERT_INVERTED_LOGIC_HEADER));
+            MessengerInstance.Register<SQSSingleChannelChangeMessage>(this, m => ShowAlert(TextKey.SQS_SINGLECHANNEL_WARNING, TextKey.SQS_SINGLECHANNEL_WARNING_HEADER));
+            MessengerInstance.Register<PressControlSQSSelectionChanged>(this, m =>
+            {
+                if (!m.IsSQSSelected)
+                {
+                    ShowAlert(TextKey.ALERT_PRESS_CONTROL_SQS_NOT_AVAILABLE, TextKey.ALERT_PRESS_CONTROL_SQS_NOT_AVAILABLE);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Opens the properties dialog on the object: an element of the project, the project (its
+        /// properties) or its network settings. The dialog edits a copy of the properties; Save
+        /// gives the copy to the project, and tells of a changed element name (NameChangeMessage).
+        /// </summary>
+        private void OnEditObject(EditObjectMessage message)
+        {
+            Project project = Model;
+            var element = message.Item as CALVAVO.Model.Element.Base;
+            Dialogs.EditProperties.EditPropertiesVM dialog;
+            if (element != null)
+            {
+                string oldName = element.FullName;
+                dialog = new Dialogs.EditProperties.EditPropertiesVM(project, element.Properties.CreateCopy(), edited =>
+                {
+                    project.UpdateElementProperties(element, edited);
+                    if (element.FullName != oldName)
+                    {
+                        MessengerInstance.Send(new NameChangeMessage(oldName, element.FullName));
+                    }
+                }, element);
+            }
+            else if (message.Item == project)
+            {
+                dialog = new Dialogs.EditProperties.EditPropertiesVM(project, project.ProjectProperties.CreateCopy(), edited =>
+                {
+                    project.UpdateProjectProperties(edited);
+                    WatchItems(new object[] { edited }, true);
+                    ModelItem_Changed(project, EventArgs.Empty);
+                }, ElementType.ProjectSettings);
+            }
+            else if (message.Item == project.EthernetProperties)
+            {
+                dialog = new Dialogs.EditProperties.EditPropertiesVM(project, project.EthernetProperties.CreateCopy(), project.UpdateEthernetProperties, ElementType.Ethernet);
+            }
+            else
+            {
+                _log.Warn("Nothing to edit in " + message.Item);
+                return;
+            }
+            ShowDialog(dialog);
+        }
+
+        private void ShowAlert(TextKey message, TextKey header)
+        {
+            ShowDialog(new AlertVM(new KeyTextVM(message)) { HeaderText = new KeyTextVM(header) });
+        }
+
+        #endregion Editing
 
         #region Languages
 
@@ -755,6 +947,217 @@ namespace CALVAVO.ViewModel
         }
 
         #endregion Languages
+
+        #region Device
+
+        private CALVAVO.ViewModel.Communication.DeviceManagerVM _deviceVM;
+        private CALVAVO.ViewModel.Discovery.AvailableControllersVM _availableControllers;
+        private bool _allowSystemReset;
+        private bool _allowToolBarEthernetOnlyOptions;
+        private StandardCommand _systemResetCommand;
+        private StandardCommand _availableControllersCommand;
+        private StandardCommand _disconnectCommand;
+        private StandardCommand _networkSettingsCommand;
+
+        /// <summary>
+        /// The controllers: the one connected over USB or the network and the jobs on it. Made on
+        /// first use (the toolbar's), which starts looking for USB controllers.
+        /// </summary>
+        public CALVAVO.ViewModel.Communication.DeviceManagerVM DeviceVM
+        {
+            get
+            {
+                if (_deviceVM == null)
+                {
+                    _deviceVM = new CALVAVO.ViewModel.Communication.DeviceManagerVM();
+                }
+
+                return _deviceVM;
+            }
+        }
+
+        /// <summary>The network settings while they are shown; null otherwise.</summary>
+        public NetworkSettingsVM networkVM { get; private set; }
+
+        /// <summary>
+        /// Whether a system reset is offered: after a send over the network, whose settings take
+        /// effect at the restart. Any change of the USB controllers turns it off.
+        /// </summary>
+        public bool AllowSystemReset
+        {
+            get { return _allowSystemReset; }
+            set
+            {
+                Set(() => AllowSystemReset, ref _allowSystemReset, value);
+                SystemResetCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+        /// <summary>Whether the toolbar's network-only options (disconnect) are on: a controller is connected over the network.</summary>
+        public bool AllowToolBarEthernetOnlyOptions
+        {
+            get { return _allowToolBarEthernetOnlyOptions; }
+            set
+            {
+                Set(() => AllowToolBarEthernetOnlyOptions, ref _allowToolBarEthernetOnlyOptions, value);
+                DisconnectCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+        /// <summary>
+        /// Restarts the connected controller. A network link ends with it, so the program
+        /// disconnects; the controller can be connected again once it has restarted.
+        /// </summary>
+        public StandardCommand SystemResetCommand
+        {
+            get
+            {
+                if (_systemResetCommand == null)
+                {
+                    _systemResetCommand = new StandardCommand(OnSystemReset, () => AllowSystemReset && _deviceVM != null && _deviceVM.Device != null)
+                    {
+                        Label = new KeyTextVM(TextKey.SERVICETYPE_SYSTEM_RESET)
+                    };
+                }
+
+                return _systemResetCommand;
+            }
+        }
+
+        /// <summary>Shows the controllers that can be connected over the network.</summary>
+        public StandardCommand AvailableControllersCommand
+        {
+            get
+            {
+                if (_availableControllersCommand == null)
+                {
+                    _availableControllersCommand = new StandardCommand(InvokeAvailableControllersView) { Label = new KeyTextVM(TextKey.CONNECT_CONTROLLER_ON_NETWORK) };
+                }
+
+                return _availableControllersCommand;
+            }
+        }
+
+        public StandardCommand DisconnectCommand
+        {
+            get
+            {
+                if (_disconnectCommand == null)
+                {
+                    _disconnectCommand = new StandardCommand(DisconnectCurrentEthernetConnection, () => AllowToolBarEthernetOnlyOptions) { Label = new KeyTextVM(TextKey.DISCONNECT) };
+                }
+
+                return _disconnectCommand;
+            }
+        }
+
+        /// <summary>Shows the project's network settings.</summary>
+        public StandardCommand NetworkSettingsCommand
+        {
+            get
+            {
+                if (_networkSettingsCommand == null)
+                {
+                    _networkSettingsCommand = new StandardCommand(() =>
+                    {
+                        var settings = new NetworkSettingsVM(Model);
+                        settings.RequestClose += (s, e) => networkVM = null;
+                        networkVM = settings;
+                        settings.Show();
+                    }) { Label = new KeyTextVM(TextKey.LABEL_NETWORK_SETTINGS) };
+                }
+
+                return _networkSettingsCommand;
+            }
+        }
+
+        /// <summary>Shows the controllers that can be connected over the network (the list is kept).</summary>
+        public void InvokeAvailableControllersView()
+        {
+            if (_availableControllers == null)
+            {
+                _availableControllers = new CALVAVO.ViewModel.Discovery.AvailableControllersVM();
+            }
+            if (!DialogStack.Contains(_availableControllers))
+            {
+                _availableControllers.Show();
+            }
+        }
+
+        /// <summary>Drops the controller connected over the network, if any.</summary>
+        public void DisconnectCurrentEthernetConnection()
+        {
+            DeviceVM.DisconnectDeviceInstance();
+            AllowToolBarEthernetOnlyOptions = false;
+            AllowSystemReset = false;
+        }
+
+        /// <summary>
+        /// Puts the connected controller's network settings, controller name, passwords and flex
+        /// block 1 into the configuration, as a read of the controller gives them (before it is
+        /// saved to a file). What cannot be read is left as it is.
+        /// </summary>
+        public void UpdateBinaryProjectNetworkAndPasswordPayload(BinaryProject binaryProject)
+        {
+            var device = DeviceVM.Device;
+            var network = device.NetworkSettingsReadProperties();
+            var name = device.ReadControllerName();
+            if (network.Success)
+            {
+                if (name.Success)
+                {
+                    network.ReturnValue.EthernetSettings.ControllerName = name.ReturnValue;
+                }
+                binaryProject.EthernetProperties = network.ReturnValue;
+                binaryProject.controllerName = network.ReturnValue.EthernetSettings.ControllerName;
+            }
+            var passwords = device.PasswordsRead();
+            if (passwords.Success)
+            {
+                binaryProject.SetPassword(passwords.ReturnValue);
+            }
+            var flexBlock = device.FlexBlocksRead();
+            if (flexBlock.Success)
+            {
+                var block = new CALVAVO.Device.FlexBlock1();
+                block.SetBlock1Buffer(flexBlock.ReturnValue.FlexBlock, (uint)Math.Min(flexBlock.ReturnValue.FlexBlock.Length, CALVAVO.Device.FlexBlock1.FLEX_BLOCK_1_SIZE));
+                block.ParseBuffer();
+                block.SetBlockInfo(flexBlock.ReturnValue.FBlockInfo);
+                binaryProject.flexBlock1 = block;
+            }
+        }
+
+        /// <summary>Live mode went on or off. Live mode is issue 14's; nothing else follows it yet.</summary>
+        public void ToggleLiveMode()
+        {
+            RaisePropertyChanged(() => DeviceVM);
+        }
+
+        /// <summary>Shows the tab that live mode shows the states on: the functional tab.</summary>
+        public void CurrentTabSetToLive()
+        {
+            CurrentTabIndex = (int)PageEnum.FunctionalPage;
+        }
+
+        private void OnSystemReset()
+        {
+            var device = DeviceVM.Device;
+            bool network = DeviceVM.IsEthernetConnection();
+            var result = device.SystemReset();
+            if (!result.Success)
+            {
+                ShowDialog(new CommFailureVM(result));
+                return;
+            }
+            AllowSystemReset = false;
+            if (network)
+            {
+                DisconnectCurrentEthernetConnection();
+                ShowDialog(new AlertVM(new KeyTextVM(TextKey.CONNECT_AVAILABLE_AFTER_RESTART)));
+            }
+        }
+
+        #endregion Device
 
         #region Help and samples
 

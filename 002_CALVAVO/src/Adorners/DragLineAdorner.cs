@@ -202,10 +202,10 @@ namespace CALVAVO.Adorners
                 // block.
                 _line.X1 = _adornedElement.ActualWidth / 2;
                 _line.Y1 = _adornedElement.ActualHeight / 2;
-                // The end point subtracts the offset, so with offset (30, -10) and centre (60, 20)
-                // the line runs to (30, 30).
-                _line.X2 = _line.X1 - currentDragOffsetVector.X;
-                _line.Y2 = _line.Y1 - currentDragOffsetVector.Y;
+                // The line ends where the mouse is: with offset (30, -10) and centre (60, 20) it
+                // runs to (90, 10).
+                _line.X2 = _line.X1 + currentDragOffsetVector.X;
+                _line.Y2 = _line.Y1 + currentDragOffsetVector.Y;
                 _line.Visibility = Visibility.Visible;
             }
             else

@@ -7,6 +7,10 @@ using System.Windows.Shapes;
 
 namespace CALVAVO.Adorners
 {
+    /// <summary>
+    /// Draws a white-filled ellipse with a 2-pixel dark grey outline over the adorned element,
+    /// switched on and off by the IsActive attached property.
+    /// </summary>
     public class EllipseAdorner : Adorner
     {
         private Ellipse _child;

@@ -38,6 +38,13 @@ namespace CALVAVO.Converters
                 case ModuleType.RS26_2e:
                 case ModuleType.RS26_2de:
                 case ModuleType.RS26_isdd:
+                case ModuleType.SC26_2:
+                case ModuleType.SC26_2d:
+                case ModuleType.SC26_2e:
+                case ModuleType.SC26_2de:
+                case ModuleType.SC26_2ISDd:
+                case ModuleType.SC10_2ro:
+                case ModuleType.SC10_2roe:
                     vm = new FormatTextVM(
                         new StringTextVM("{1}"),
                         m,
@@ -45,6 +52,7 @@ namespace CALVAVO.Converters
                     break;
 
                 case ModuleType.XC26_8di:
+                case ModuleType.XS8ni:
                     // With m as {0}, the count ({2}) comes before the channel kind ({1}). For
                     // example, "8" and the Digital Inputs text give "8 Digital Inputs".
                     vm = new FormatTextVM(
@@ -103,6 +111,7 @@ namespace CALVAVO.Converters
                     break;
 
                 case ModuleType.XSEcat:
+                case ModuleType.SCeCAT:
                     vm = new FormatTextVM(
                         new StringTextVM("{1}"),
                         m,

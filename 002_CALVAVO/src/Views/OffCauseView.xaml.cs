@@ -6,10 +6,7 @@ using CALVAVO.Controls;
 using CALVAVO.ViewModel;
 using CALVAVO.Common;
 using System.Windows.Controls.Primitives;
-using CALVAVO.Views.Equipment;
-using Model.Types;
 using GalaSoft.MvvmLight.Messaging;
-using CALVAVO.Views.Navigation;
 
 namespace CALVAVO.Views
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
-using CALVAVO.Data;
 using CALVAVO.ViewModel;
 using System.Windows.Interactivity;
 

@@ -9,7 +9,10 @@ namespace CALVAVO.Model.Element
     /// <summary>A logic or function block on the functional pages.</summary>
     public class Block : Base
     {
-        public Block(CategoryType category, ElementType type, Owner initialProperties) : base(category, type, 2, initialProperties)
+        /// <summary>How many grid rows a block takes on a functional page.</summary>
+        public const int GRID_ROW_HEIGHT = 2;
+
+        public Block(CategoryType category, ElementType type, Owner initialProperties) : base(category, type, GRID_ROW_HEIGHT, initialProperties)
         {
         }
     }

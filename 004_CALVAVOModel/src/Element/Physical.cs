@@ -12,7 +12,7 @@ namespace CALVAVO.Model.Element
     /// Base class for elements placed on a module; its full name is built from the module's slot
     /// number and the element's name.
     /// </summary>
-    public abstract class Physical : Base, IUser
+    public abstract class Physical : Base, IUser, IPhysicalElement
     {
         #region Fields
 
@@ -34,9 +34,10 @@ namespace CALVAVO.Model.Element
 
         #region Properties
 
+        /// <summary>The terminals the element is wired to: those of its circuit when it has one.</summary>
         public User TerminalUser
         {
-            get { return _TerminalUser; }
+            get { return _Properties.Circuit != null ? _Properties.Circuit.TerminalUser : _TerminalUser; }
         }
 
         public Module ParentModule

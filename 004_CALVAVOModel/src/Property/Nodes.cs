@@ -20,7 +20,7 @@ namespace CALVAVO.Model.Property
     /// A point where a functional connection ends; the connections themselves are held by the
     /// project, and Owner.Parent is the element the node belongs to.
     /// </summary>
-    public abstract class Node : Base
+    public abstract partial class Node : Base
     {
         protected Node(PropertyType type) : base(type)
         {
@@ -37,9 +37,10 @@ namespace CALVAVO.Model.Property
     }
 
     /// <summary>Where signals come into an element.</summary>
-    public class InputNode : Node
+    public partial class InputNode : Node
     {
         private readonly List<Source> _Sources = new List<Source>();
+        private int _MaximumConnections = 1;
 
         public InputNode(PropertyType type = PropertyType.InputNodePrimary) : base(type)
         {
@@ -49,7 +50,7 @@ namespace CALVAVO.Model.Property
         /// One signal coming into an input node: the output node at the other end of a
         /// functional connection.
         /// </summary>
-        public class Source
+        public partial class Source
         {
             public Source(OutputNode node)
             {
@@ -70,15 +71,45 @@ namespace CALVAVO.Model.Property
             get { return _Sources.AsReadOnly(); }
         }
 
+        /// <summary>How many signals are connected to this node.</summary>
+        public int ConnectedSourcesCount
+        {
+            get { return _Sources.Count; }
+        }
+
+        /// <summary>
+        /// How many signals the node takes; one unless set (a logic block's input takes several).
+        /// </summary>
+        public int MaximumConnections
+        {
+            get { return _MaximumConnections; }
+            set
+            {
+                if (_MaximumConnections != value)
+                {
+                    _MaximumConnections = value;
+                    FirePropertyChanged("MaximumConnections");
+                }
+            }
+        }
+
         /// <summary>A new input node of the kind the type names (see NodeKinds).</summary>
         public static InputNode Create(PropertyType type)
         {
             return NodeKinds.CreateInputNode(type);
         }
 
+        public override bool DoesValueMatch(Base other)
+        {
+            return base.DoesValueMatch(other) && ((InputNode)other)._MaximumConnections == _MaximumConnections;
+        }
+
         public override Base CreateCopy()
         {
-            return Create(Type);
+            InputNode copy = Create(Type);
+            copy._MaximumConnections = _MaximumConnections;
+            CopySettingsTo(copy);
+            return copy;
         }
 
         internal void AddSource(OutputNode node)
@@ -93,7 +124,7 @@ namespace CALVAVO.Model.Property
     }
 
     /// <summary>Where an element's signal goes out.</summary>
-    public class OutputNode : Node
+    public partial class OutputNode : Node
     {
         private readonly List<InputNode> _Destinations = new List<InputNode>();
 
@@ -105,7 +136,7 @@ namespace CALVAVO.Model.Property
         /// The input nodes this node is connected to, in the order they were connected; the
         /// project keeps this in step with its functional connections.
         /// </summary>
-        public IEnumerable<InputNode> Destinations
+        public IList<InputNode> Destinations
         {
             get { return _Destinations.AsReadOnly(); }
         }
@@ -118,7 +149,9 @@ namespace CALVAVO.Model.Property
 
         public override Base CreateCopy()
         {
-            return Create(Type);
+            OutputNode copy = Create(Type);
+            CopySettingsTo(copy);
+            return copy;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace CALVAVO.Model.Property
     /// The set of properties of one element, module, project or network setup; it holds at most one
     /// property of each PropertyType, and a typed accessor gives null where the property is absent.
     /// </summary>
-    public class Owner : IEnumerable<Base>
+    public partial class Owner : IEnumerable<Base>
     {
         #region Fields
 
@@ -51,7 +51,7 @@ namespace CALVAVO.Model.Property
 
         public ChoiceList<ModuleType> ModuleType { get { return Find<ChoiceList<ModuleType>>(PropertyType.ModuleType); } }
 
-        public ChoiceList<CircuitType> Circuit { get { return Find<ChoiceList<CircuitType>>(PropertyType.Circuit); } }
+        public Circuit Circuit { get { return Find<Circuit>(PropertyType.Circuit); } }
 
         public Delay Delay { get { return Find<Delay>(PropertyType.DELAY); } }
 
@@ -68,6 +68,9 @@ namespace CALVAVO.Model.Property
         public Integer VirtualStatusOutputNumber { get { return Find<Integer>(PropertyType.VirtualStatusOutputNumber); } }
 
         public Integer VirtualResetBitIndex { get { return Find<Integer>(PropertyType.VirtualResetBitIndex); } }
+
+        /// <summary>The bit a virtual non-safety input takes in the data sent to the controller.</summary>
+        public Integer VirtualInputBitIndex { get { return Find<Integer>(PropertyType.VirtualInputBitIndex); } }
 
         public Location MasterLocation { get { return Find<Location>(PropertyType.MasterLocation); } }
 
@@ -97,6 +100,12 @@ namespace CALVAVO.Model.Property
 
         /// <summary>Whether expansion modules can be added to the controller; null when not held.</summary>
         public Boolean IsExpandable { get { return Find<Boolean>(PropertyType.IsExpandable); } }
+
+        /// <summary>Where a virtual status output stands in the Profinet map; null when not held.</summary>
+        public Selections.ProfinetLocation.ProfinetLocationSelection ProfinetLocation { get { return Find<Selections.ProfinetLocation.ProfinetLocationSelection>(PropertyType.ProfinetLocation); } }
+
+        /// <summary>The element whose state a virtual status output sends; null when not held.</summary>
+        public Selections.InputSelector InputSelector { get { return Find<Selections.InputSelector>(PropertyType.InputSelector); } }
 
         #endregion Properties
 

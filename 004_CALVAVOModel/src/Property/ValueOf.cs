@@ -61,9 +61,10 @@ namespace CALVAVO.Model.Property
         {
         }
 
+        /// <summary>A kind of Boolean (see Booleans) is made again by its own constructor from the value.</summary>
         public override Base CreateCopy()
         {
-            return new Boolean(Type, Value);
+            return GetType() == typeof(Boolean) ? new Boolean(Type, Value) : (Base)System.Activator.CreateInstance(GetType(), new object[] { Value });
         }
     }
 

@@ -17,21 +17,19 @@ using CALVAVO.Common;
 using CALVAVO.Device;
 using CALVAVO.GaldeNo;
 using CALVAVO.XM;
-using CALVAVO.XM.ScConfigH;
+using static CALVAVO.XM.ScConfigH;
+using Property = CALVAVO.Model.Property;
 using CALVAVO.Language;
 using log4net;
 using GalaSoft.MvvmLight.Messaging;
-using CALVAVO.ViewModel.Info;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.Messages;
 using CALVAVO.ViewModel.Discovery;
-using CALVAVO.ViewModel.MultiModule;
 using CALVAVO.ViewModel.Text;
 using CALVAVO.ViewModel.WiringDiagram;
 using Newtonsoft.Json;
 using System.Windows;
-using CALVAVO.ViewModel.Color;
 
 namespace CALVAVO.ViewModel.Communication
 {
@@ -2154,12 +2152,11 @@ namespace CALVAVO.ViewModel.Communication
 						TextVM x1 = new KeyTextVM(TextKey.EnterLiveModeResetWarning);
 						TextVM btn_doNotReadContinue = new KeyTextVM(TextKey.EnterLiveModeResetNoReadbutton);
 						TextVM btn_readContinue = new KeyTextVM(TextKey.EnterLiveModeResetReadbutton);
-						TextVM btn_cancel = new KeyTextVM(TextKey.EnterLiveModeResetCancelbutton);
 
-						// A null result means cancel. The button stored as btn_doNotReadContinue
-						// leads to the wiring-import path, and the other choice leads to a full
-						// OnRead.
-						TextVM result = root.DialogProvider.AskGenericQuestion(new TextVM[] { x1, btn_doNotReadContinue }, btn_readContinue, btn_cancel);
+						// A null result means cancel (the question's own Cancel button). The button
+						// stored as btn_doNotReadContinue leads to the wiring-import path, and the
+						// other choice leads to a full OnRead.
+						TextVM result = root.DialogProvider.AskGenericQuestion(new TextVM[] { btn_doNotReadContinue, btn_readContinue }, x1, null);
 						if (result == null)
 						{
 							return;
@@ -2325,11 +2322,6 @@ namespace CALVAVO.ViewModel.Communication
 
 			XS26Device d = this.RootVM.DeviceVM.Device;
 			d.StateChangedMessageArgs = e;
-
-			if ((e.TargetElement is SolidStateSafetyOutput))
-			{
-				var sso = (SolidStateSafetyOutput)e.TargetElement;
-			}
 
 			DeviceStateChangedMessage message = new DeviceStateChangedMessage(true, e.TargetState, e.TargetElement, null, _functionalMonitor, e.BitStateControl, e.BitStateLive, e.BitStateFault, e.BitStateAlternate1, e.BitStateAlternate2, e.BitStateAlternate3);
 			MessengerInstance.Send(message);
@@ -2657,14 +2649,15 @@ namespace CALVAVO.ViewModel.Communication
 			else
 				retVal = NetworkConnectionResult.CONNECT_TIMEOUT;
 
-			// If the current Device has both CVE and LVE disabled, the caller gets null and
+			// If the new network device has both CVE and LVE disabled, the caller gets null and
 			// CONNECT_BLOCKED_CVE_LVE_DISABLED. The disconnect is queued with BeginInvoke so it
 			// runs after this method returns.
-			if (_device != null && !_device.NetworkProperties.EthernetSettings.CveEnabled && !_device.NetworkProperties.EthernetSettings.LveEnabled)
+			if (_tcpConnectedDevice != null && !_tcpConnectedDevice.NetworkProperties.EthernetSettings.CveEnabled && !_tcpConnectedDevice.NetworkProperties.EthernetSettings.LveEnabled)
 			{
                 // Disconnect after we return.
 				BeginInvoke(new Action(DisconnectDeviceInstance));
 				retVal = NetworkConnectionResult.CONNECT_BLOCKED_CVE_LVE_DISABLED;
+				NetworkConnectionInProgress = false;
 				return null;
 			}
 

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using CALVAVO.Device;
 using CALVAVO.GaldeNo;
 using CALVAVO.Language;
 using CALVAVO.Model;
 using CALVAVO.Model.Property;
 using CALVAVO.Model.Services;
+using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.XM;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 
@@ -353,6 +356,62 @@ namespace CALVAVO.ViewModel.Communication
 		}
 
 		/// <summary>
+		/// Sends the project's configuration, with its network settings and name when asked, and
+		/// has it confirmed. The binary is made first, so a project that does not convert throws
+		/// ParseProjectException or BinaryRuleCheckException here, before the job starts. In one
+		/// configuration-mode session the job writes it, reads it back, shows the confirm dialog
+		/// (made by getConfirmDialog from what was read back) and waits for it to close; when the
+		/// user confirmed, it confirms that binary's CRC. Then it reads the configuration back,
+		/// which is the job's result (unconfirmed when the user did not confirm).
+		/// </summary>
+		public CommProgress<BinaryProject> SendConfig(Project project, bool sendNetwork, Func<BinaryProject, ConfirmVM> getConfirmDialog, string pin)
+		{
+			BinaryProject binaryProject = BinaryProject.CreateFromProject(project);
+			uint ruleCheck = binaryProject.RunBinaryRuleCheck();
+			if (ruleCheck != (uint)ScConfigH.RULE_RETCODES_t.SC_RULEOK)
+			{
+				throw new BinaryProject.BinaryRuleCheckException(ruleCheck);
+			}
+			Owner network = project.EthernetProperties.CreateCopy();
+
+			return CommProgress<BinaryProject>.Start(p =>
+			{
+				ConfigurationSession(p, pin, () =>
+				{
+					Run(p, new RequestService(ServiceType.CONFIGURATION_TO_CONTROLLER, Payloads.Configuration(binaryProject, false)), 15);
+					if (sendNetwork)
+					{
+						Run(p, new RequestService(ServiceType.NETWORK_SETTINGS_WRITE, Payloads.NetworkSettings(network)), 25);
+						if (CveLveSupported)
+						{
+							Run(p, new RequestService(ServiceType.WRITE_CONTROLLER_NAME, new GaldeNoWriter().Ascii(network.EthernetSettings.ControllerName).ToArray()), 30);
+						}
+					}
+					var written = new ConfigurationFromControllerService();
+					Run(p, written, 35);
+					BinaryProject sent = BinaryProject.CreateFromService(written.Configuration);
+
+					p.Step(ServiceType.USER_CONFIRM, 45);
+					ConfirmVM confirm = getConfirmDialog(sent);
+					using (var closed = new ManualResetEventSlim())
+					{
+						confirm.RequestClose += (s, e) => closed.Set();
+						ShowDialog(confirm);
+						closed.Wait();
+					}
+					if (confirm.DidConfirm)
+					{
+						Run(p, new RequestService(ServiceType.CONFIGURATION_CONFIRM, new GaldeNoWriter().UInt32(sent.ConfigurationCRC).ToArray()), 50);
+					}
+				}, ServiceType.CONFIGURATION_MODE_EXIT, 55);
+
+				BinaryProject readBack = ReadBinaryProject(p, 60);
+				RefreshModelInfo(p, 95);
+				return readBack;
+			});
+		}
+
+		/// <summary>
 		/// Resets the controller to its factory default: sends the factory configuration marked as
 		/// such (the controller resets its passwords, network settings, name and flex block with
 		/// it), then reads the configuration back, which is the job's result.
@@ -394,6 +453,35 @@ namespace CALVAVO.ViewModel.Communication
 				NetworkProperties = properties;
 				return null;
 			});
+		}
+
+		#endregion
+
+		#region Live mode
+
+		/// <summary>What the live connection asks the controller for besides the states.</summary>
+		public LiveMonitorService LiveMonitorService
+		{
+			get { return _liveMonitorService; }
+		}
+
+		/// <summary>The last element state live mode reported.</summary>
+		public StateChangedElementEventArgs StateChangedMessageArgs { get; set; }
+
+		/// <summary>
+		/// Starts live mode for the monitor; onFailure is called when the live connection fails.
+		/// Live monitoring is not written yet (issue 14): it fails at once.
+		/// </summary>
+		public void LiveModeStart(FunctionalMonitor monitor, Action<ServiceCompletionInfo> onFailure)
+		{
+			_log.Error("Live mode is not available yet");
+			onFailure(new ServiceCompletionInfo(ServiceType.LIVE_MODE, ServiceCompletionType.EXCEPTION, ResultCode.UnknownService,
+				new NotSupportedException("Live mode is not written yet (issue 14)")));
+		}
+
+		/// <summary>Ends live mode; nothing runs yet to end (issue 14).</summary>
+		public void LiveModeEnd()
+		{
 		}
 
 		#endregion
@@ -564,6 +652,7 @@ namespace CALVAVO.ViewModel.Communication
 		private readonly GaldeNoClient _client;
 		private ReadModelInformationService _modelInfo;
 		private Owner _networkProperties;
+		private readonly LiveMonitorService _liveMonitorService = new LiveMonitorService();
 
 		#endregion
 	}

@@ -7,7 +7,7 @@ using CALVAVO.Model;
 using CALVAVO.Model.Property;
 using CALVAVO.ViewModel.Text;
 
-namespace CALVAVO.ViewModel.Dialogs
+namespace CALVAVO.ViewModel
 {
     /// <summary>
     /// One key/value row of a table of information, such as a KVPGridDialogVM or the info panel's

@@ -15,6 +15,7 @@ using CALVAVO.ViewModel.Communication;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Messages;
 using CALVAVO.ViewModel.Text;
+using Boolean = System.Boolean;
 
 namespace CALVAVO.ViewModel.Dialogs
 {
@@ -24,6 +25,16 @@ namespace CALVAVO.ViewModel.Dialogs
         public bool canCConfig;
         public AUTH_USER AuthUser;
         public string User1Pin;
+    }
+
+    /// <summary>
+    /// What DeviceManagerVM's worker applies after a send: the configuration read back, and
+    /// whether the PIN is still to be set.
+    /// </summary>
+    public class SetModelWorkerThreadArgument
+    {
+        public BinaryProject Project { get; set; }
+        public bool NeedSetPassword { get; set; }
     }
 
     public class SendConfigurationVM :DialogBase
@@ -77,13 +88,13 @@ namespace CALVAVO.ViewModel.Dialogs
 
         public string ConfigurationCRC
         {
-            get { return _project.ConfigurationName; }
+            get { return _project.BuildErrors.Count == 0 ? "0x" + BinaryProject.CreateFromProject(_project).ConfigurationCRC.ToString("X8") : string.Empty; }
             set { }
         }
 
         public String ConfiguredBy
         {
-            get { return _project.ConfigurationName; }
+            get { return _project.Author; }
             set { }
         }
 
@@ -113,13 +124,14 @@ namespace CALVAVO.ViewModel.Dialogs
 
         public String DeviceName
         {
-            get { return _project.ConfigurationName; }
+            get { return _project.EthernetProperties.EthernetSettings.ControllerName; }
             set { }
         }
 
+        // The controller's MAC address is read by no service.
         public String MacID
         {
-            get { return _project.ConfigurationName; }
+            get { return string.Empty; }
             set { }
         }
 

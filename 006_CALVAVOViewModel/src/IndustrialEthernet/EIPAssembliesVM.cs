@@ -690,7 +690,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             writer.WriteStartElement("Ports");
             writer.WriteStartElement("Port");
             writer.WriteAttributeString("Id", "2");
-            writer.WriteAttributeString("Address", Project.EthernetProperties.EthernetSettings.IPAddress.ToString());
+            writer.WriteAttributeString("Address", Project.EthernetProperties.EthernetSettings.IPAddress.Text);
             writer.WriteAttributeString("Type", "Ethernet");
             writer.WriteAttributeString("Upstream", "true");
             writer.WriteEndElement();

@@ -11,8 +11,6 @@ using System.Runtime.ExceptionServices;
 using CALVAVO.Language;
 using CALVAVO.Model;
 using CALVAVO.Model.Element;
-using CALVAVO.Model.Element.Verbs;
-using CALVAVO.Model.Property.Exceptions;
 using CALVAVO.Model.Property.Selections.ProfinetLocation;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Dialogs;

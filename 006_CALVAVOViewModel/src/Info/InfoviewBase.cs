@@ -7,12 +7,14 @@ using System.Collections.Generic;
 using CALVAVO.Model.Functional;
 using CALVAVO.Model.Element;
 using CALVAVO.Model.Property;
-using CALVAVO.ViewModel.Functional;
+using CALVAVO.ViewModel.Command;
+using CALVAVO.ViewModel.Messages;
+using CALVAVO.ViewModel.Text;
 using System.Linq;
 
 namespace CALVAVO.ViewModel.Info
 {
-    public abstract class InfoviewBase<TModel> : ViewModelBase, IInfoView
+    public abstract partial class InfoviewBase<TModel> : ViewModelBase, IInfoView
     {
         protected readonly TModel _model;
         protected readonly Project _project;
@@ -25,111 +27,98 @@ namespace CALVAVO.ViewModel.Info
 
         public abstract ICommand DeleteCommand { get; }
 
+        private string _name;
+        private TextVM _type;
+        private IEnumerable<KVPInfo> _properties;
+        private EditModeCommand _editCommand;
+
         /// <summary>
-        /// Moves the element to newPage, preferring a cell already reserved for a reference to its
-        /// primary output, and keeps references consistent on both pages.
+        /// The name of what is shown, heading the panel.
         /// </summary>
-        protected static void UpdateFunctionalPage(Project project, CALVAVO.Model.Element.Base element, CALVAVO.Model.Functional.Page newPage)
+        public string Name
         {
-            GridPlacement oldGridPlacement = element.Properties.MasterLocation.Value;
-            Model.Functional.Page oldPage = element.Properties.MasterLocation.Value.Page;
-
-            GridPlacement newPlacement = null;
-            bool hasIncomingConnections = false;
-            // True when some connection whose input sits on the old page is driven by this
-            // element, so a reference must stay behind at the old spot.
-            bool hasOutgoingConnections = newPage.Project.FunctionalConnections
-                .Where(fc => fc.Input.Owner.MasterLocation.Value.Page == oldPage)
-                .Where(fc => fc.Output.Owner.Parent == element).Any();
-
-            int reservedRow;
-            int reservedCol;
-            // A reserved reference cell means the new page already consumes this output; the
-            // element takes that cell and the reference there is dropped.
-            if (newPage.HasReferenceEntry(element.Properties.OutputNodePrimary, out reservedRow, out reservedCol))
-            {
-                hasIncomingConnections = true;
-
-                newPlacement = new GridPlacement(newPage, reservedRow, reservedCol);
-            }
-            else
-            {
-                // Search order is the old column first, then column 0 only for one-row elements,
-                // then the inner columns 1 to COLUMNS-2. With 10 columns and old column 4 that is
-                // 4, (0), 1..8, so 4 is tried twice.
-                List<int> columnSearchOrder = new List<int>();
-                columnSearchOrder.Add(oldGridPlacement.Column);
-                if (element.GridRowHeight == 1)
-                {
-                    columnSearchOrder.Add(0);
-                }
-                columnSearchOrder.AddRange(Enumerable.Range(1, Constants.FUNCTIONAL_DIAGRAM_COLUMNS - 2));
-
-                // row is passed by ref and not reset between columns, so each column's search
-                // starts where the previous one left it.
-                int row = 0;
-                foreach (int col in columnSearchOrder)
-                {
-                    if (newPage.GetNextAvailableRow(col, element.GridRowHeight, ref row))
-                    {
-                        newPlacement = new GridPlacement(newPage, row, col);
-                        break;
-                    }
-                }
-            }
-
-            // Changes go onto a copy and are applied in one call at the end, so the element is
-            // never seen half-moved.
-            Model.Property.Owner newProperties = element.Properties.CreateCopy();
-
-            // With no free cell the location stays as it was, yet the reference changes below
-            // still apply.
-            if (newPlacement != null)
-            {
-                newProperties.MasterLocation.Value = newPlacement;
-            }
-
-            if (hasIncomingConnections)
-            {
-                GridPlacement referenceToRemove = newProperties.ReferenceLocations.Value.FirstOrDefault(rgp => rgp.Page == newPlacement.Page);
-                newProperties.ReferenceLocations.Value.Remove(referenceToRemove);
-            }
-            if (hasOutgoingConnections)
-            {
-                newProperties.ReferenceLocations.Value.Add(oldGridPlacement);
-            }
-
-            project.UpdateElementProperties(element, newProperties);
+            get { return _name; }
+            protected set { Set(() => Name, ref _name, value); }
         }
 
         /// <summary>
-        /// An element with any connected input may only stay on its current page.
+        /// What kind of item is shown.
         /// </summary>
-        protected static IEnumerable<CALVAVO.Model.Functional.Page> ValidPagesForElement(Project project, CALVAVO.Model.Element.Base element)
+        public TextVM Type
         {
-            if (element.Properties.InputNodes.Any(inNode => inNode.ConnectedSourcesCount > 0))
+            get { return _type; }
+            protected set { Set(() => Type, ref _type, value); }
+        }
+
+        /// <summary>
+        /// The rows of the panel: the properties whose value reads as one line (KVPInfo.QuickView).
+        /// </summary>
+        public IEnumerable<KVPInfo> Properties
+        {
+            get { return _properties; }
+            protected set { Set(() => Properties, ref _properties, value); }
+        }
+
+        /// <summary>
+        /// Sends EditObjectMessage for EditItem, whose receiver opens the edit dialog; it cannot
+        /// execute where EditItem is null.
+        /// </summary>
+        public EditModeCommand EditCommand
+        {
+            get
             {
-                return new[] { element.Properties.MasterLocation.Value.Page };
+                if (_editCommand == null)
+                {
+                    _editCommand = new EditModeCommand(
+                        MessengerInstance,
+                        () => MessengerInstance.Send(new EditObjectMessage(EditItem)),
+                        () => EditItem != null);
+                    _editCommand.Label = TextVM.FromTextKey(Language.TextKey.btnEdit);
+                }
+                return _editCommand;
             }
+        }
 
-            int row = 0;
-            // A page qualifies if column 0 has one free row; the shared row carries over between
-            // pages as the query runs.
-            Func<Model.Functional.Page, bool> searchFunction = page =>
-            {
-                return page.GetNextAvailableRow(0, 1, ref row);
-            };
+        /// <summary>
+        /// What EditCommand edits: the model shown, unless a panel names another or none (null).
+        /// </summary>
+        protected virtual object EditItem
+        {
+            get { return _model; }
+        }
 
-            var gridToTest = project.FunctionalPages.Where(searchFunction);
-            var elementReferences = project.FunctionalPages.Where(page => page.HasElementEntry(element) || page.HasReferenceEntry(element.Properties.OutputNodePrimary));
-            // Pages that already hold the element or a reference to its output are kept even when
-            // full; the result follows project page order.
-            var availablePages = gridToTest.Union(elementReferences)
-                      .Distinct()
-                      .OrderBy(page => project.FunctionalPages.IndexOf(page))
-                      .ToArray();//ToArray is necessary to avoid "Collection was modified" errors with the ComboBox
+        /// <summary>
+        /// The Delete command of a panel: it runs delete, then unselects the model shown. A null
+        /// delete gives a command that cannot execute.
+        /// </summary>
+        protected StandardCommand CreateDeleteCommand(Action delete)
+        {
+            var command = new StandardCommand(
+                () =>
+                {
+                    delete();
+                    MessengerInstance.Send(new UnselectItemMessage(_model));
+                },
+                () => delete != null);
+            command.Label = TextVM.FromTextKey(Language.TextKey.Delete_Btn);
+            return command;
+        }
 
-            return availablePages;
+        /// <summary>
+        /// Shows the element's name, type and properties, and again each time it is updated (a
+        /// weak subscription, which does not keep the panel alive).
+        /// </summary>
+        protected void ShowElement(CALVAVO.Model.Element.Base element)
+        {
+            CALVAVO.Model.Element.Base.UpdatedEventInfo.WeakSubscribe(element, this, (t, s, e) => t.ShowElementNow(element));
+            ShowElementNow(element);
+        }
+
+        private void ShowElementNow(CALVAVO.Model.Element.Base element)
+        {
+            Name = element.FullName;
+            Type = TextVM.FromElementType(element.Type);
+            Properties = KVPInfo.FromProperties(element.Properties, KVPInfo.KVPLocation.QuickView).ToArray();
         }
     }
 }

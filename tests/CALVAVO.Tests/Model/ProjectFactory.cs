@@ -23,7 +23,7 @@ namespace CALVAVO.Tests.Model
             var input = new Input(ElementType.EStop, module, new Owner(
                 new TextString(PropertyType.Name, name, "I"),
                 new ModuleReference(module),
-                new ChoiceList<CircuitType>(PropertyType.Circuit, new[] { CircuitType.TwoNc, CircuitType.OneC }, CircuitType.TwoNc),
+                new Circuit(new[] { CircuitType.TwoNc, CircuitType.OneC }, CircuitType.TwoNc),
                 new OutputNode(),
                 new Location(new PageLocation(project.FunctionalPages[0], 4, 1))));
             foreach (int number in terminals)

@@ -117,8 +117,9 @@ namespace CALVAVO.Tests.ViewModel
                 root.ModelFile = new FileInfo("a.xsc");
                 root.Model = null;
                 root.Model = CALVAVO.Tests.Model.ProjectFactory.NewProject(CALVAVO.Device.ModuleType.SC26_2);
-                // RootVM starts with a new project, so clearing it raises Model too.
-                Assert.Equal(new[] { "ModelFile", "Model", "Model" }, raised);
+                // RootVM starts with a new project, so clearing it raises Model too (the tabs made
+                // with each project raise their own names).
+                Assert.Equal(new[] { "ModelFile", "Model", "Model" }, raised.Where(n => n == "ModelFile" || n == "Model"));
             }
             finally
             {

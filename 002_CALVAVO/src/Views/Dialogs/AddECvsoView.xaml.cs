@@ -3,8 +3,6 @@ using System.Windows.Controls;
 
 using CALVAVO.Common;
 using CALVAVO.Language;
-using CALVAVO.Model.Data;
-using CALVAVO.Model.Data.XSDataTypes;
 using CALVAVO.ViewModel.Functional;
 
 namespace CALVAVO.Views.Dialogs

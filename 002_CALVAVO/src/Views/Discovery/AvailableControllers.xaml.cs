@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using CALVAVO.Language;
 using CALVAVO.Common;
-using CALVAVO.Model.Data;
 using CALVAVO.ViewModel.Discovery;
 
 namespace CALVAVO.Views.Discovery

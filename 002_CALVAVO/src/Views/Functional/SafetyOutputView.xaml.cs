@@ -3,6 +3,9 @@ using System.Windows.Controls;
 
 namespace CALVAVO.Views.Functional
 {
+    /// <summary>
+    /// Interaction logic for SafetyOutputView.xaml
+    /// </summary>
     public partial class SafetyOutputView : UserControl
     {
         /// <summary>

@@ -10,14 +10,15 @@ using System.Linq;
 using Microsoft.Win32;
 
 
-using CALVAVO.utilities;
 using CALVAVO.Common;
 using CALVAVO.Language;
-using CALVAVO.Model.Data.XSDataTypes;
 using CALVAVO.ViewModel;
 
 namespace CALVAVO.Views.Functional
 {
+    /// <summary>
+    /// Interaction logic for TerrainView.xaml
+    /// </summary>
     public partial class TerrainView : UserControl
     {
         public TerrainView()

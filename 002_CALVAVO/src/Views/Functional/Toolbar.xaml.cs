@@ -3,11 +3,13 @@ using System.Windows;
 
 using Microsoft.Win32;
 
-using CALVAVO.utilities;
 using FileDialog = System.Windows.Forms.FileDialog;
 
 namespace CALVAVO.Views.Functional
 {
+    /// <summary>
+    /// Interaction logic for Toolbar.xaml
+    /// </summary>
     public partial class Toolbar : UserControl
     {
         /// <summary>

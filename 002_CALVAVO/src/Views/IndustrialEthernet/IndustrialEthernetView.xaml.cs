@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using CALVAVO.Common;
-using CALVAVO.Common.Services;
 
 namespace CALVAVO.Views.IndustrialEthernet
 {
@@ -11,6 +10,9 @@ namespace CALVAVO.Views.IndustrialEthernet
     /// </summary>
     public partial class IndustrialEthernetView : UserControl
     {
+        /// <summary>
+        /// Industrial Ethernet view; its behaviour comes from XAML and data context.
+        /// </summary>
         public IndustrialEthernetView()
         {
             // Creates IECombo, explicitPanel and IEContent; they are null before this call.

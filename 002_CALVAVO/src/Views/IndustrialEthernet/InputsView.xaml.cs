@@ -3,10 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using log4net;
 using CALVAVO.Common;
-using CALVAVO.Common.Controls;
-using CALVAVO.UIElements.Controls.ViewModels;
-using CALVAVO.UIElements.Dialogs.ViewModels;
-using CALVAVO.ViewModel.Pages.ViewModels;
 
 namespace CALVAVO.Views.IndustrialEthernet
 {

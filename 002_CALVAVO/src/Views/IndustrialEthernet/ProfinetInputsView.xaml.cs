@@ -2,10 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using CALVAVO.Common;
-using CALVAVO.Common.Controls;
-using CALVAVO.UIElements.Controls.ViewModels;
-using CALVAVO.UIElements.Dialogs.ViewModels;
-using CALVAVO.ViewModel.Pages.ViewModels;
 
 namespace CALVAVO.Views.IndustrialEthernet
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Windows.Controls;
 
 using System.Windows.Markup;
 

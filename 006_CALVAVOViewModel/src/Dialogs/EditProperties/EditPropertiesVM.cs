@@ -16,13 +16,15 @@ using CALVAVO.Model.Property;
 using CALVAVO.Model.Property.Booleans;
 using CALVAVO.Model.Property.Enumerations;
 using CALVAVO.Model.Property.ProjectObjects;
-using CALVAVO.Model.Property.Selections;
 using CALVAVO.Model.Property.TextStrings;
 using CALVAVO.Model.SafetyInput;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Messages;
-using CALVAVO.ViewModel.Persistent;
 using CALVAVO.ViewModel.Text;
+using Element = CALVAVO.Model.Element;
+using Property = CALVAVO.Model.Property;
+using Selections = CALVAVO.Model.Property.Selections;
+using Terminals = CALVAVO.Model.Terminals;
 
 namespace CALVAVO.ViewModel.Dialogs.EditProperties
 {
@@ -127,6 +129,8 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             {
                 h.PropertyChangedWeakSubscribe(this, (t, s, e) => t.handler_PropertyChanged(s, e));
             }
+            // The problems the editors found on opening are shown from the start.
+            ValidationIssues = _allHandlers.SelectMany(h => h.ValidationIssues).ToList();
 
             this._invalidHandlers = CALVAVO.Common.Collections.Extensions.CreateFilteredCopy(_allHandlers, vm => !vm.IsValid);
             _invalidHandlers.CollectionChangedBulk += invalidHandlers_CollectionChangedBulk;

@@ -28,7 +28,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 		/// <summary>
 		/// Gets the label of the node source.
 		/// </summary>
-		public TextVM Label
+		public override TextVM Label
 		{
 			get { return _label; }
 		}

@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using CALVAVO.Common.WeakEvents;
-using CALVAVO.Model.Property.Selections;
+using CALVAVO.Model.Property;
 
 namespace CALVAVO.ViewModel.Dialogs.EditProperties
 {
 	/// <summary>
 	/// Vieew Model of Editing Virtual Status Output Properties
 	/// </summary>
-	public class EditPropertyVirtualOutputVM : EditPropertyVM<VirtualStatusOutputNumber>
+	public class EditPropertyVirtualOutputVM : EditPropertyVM<Integer>
 	{
 		private int _selected;
 		private List<string> _outputs = new List<string>();
@@ -17,7 +17,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 		/// Initializes a new EditPropertyVirtualOutputVM for specified Property
 		/// and a parent VM to synchronize this instance with other instances.
 		/// </summary>
-		public EditPropertyVirtualOutputVM(EditPropertiesVM parent, VirtualStatusOutputNumber property)
+		public EditPropertyVirtualOutputVM(EditPropertiesVM parent, Integer property)
 			: base(parent, property)
 		{
 			_selected = _property.Value;
@@ -88,9 +88,9 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 		private void ResetOutputs()
 		{
 			List<string> options = new List<string>();
-			// Only numbers the project reports as available for this owner are offered, built once
-			// at construction.
-			foreach (Model.Query.Result<int> o in _parent.Project.QueryAvailableVirtualStatusNumbers(Property.Owner.Parent))
+			// Only numbers the project reports as available for the output edited are offered, built
+			// once at construction.
+			foreach (Model.Query.Result<int> o in _parent.Project.QueryAvailableVirtualStatusNumbers(_parent.ExistingElement))
 				if (o.IsAvailable)
 					options.Add("VSO" + (o.Value + 1).ToString());
 

@@ -3,19 +3,19 @@ using System.ComponentModel;
 using System.Linq;
 using CALVAVO.Common.WeakEvents;
 using CALVAVO.Model.Element;
-using CALVAVO.Model.Property.Selections;
+using CALVAVO.Model.Property;
 
 namespace CALVAVO.ViewModel.Dialogs.EditProperties
 {
 	/// <summary>
 	/// ViewModel of editing properties VirtualResetBitIndex property.
 	/// </summary>
-	public class EditPropertyVirtualResetBitIndexVM : EditPropertyVM<VirtualResetBitIndex>
+	public class EditPropertyVirtualResetBitIndexVM : EditPropertyVM<Integer>
 	{
 		/// <summary>
 		/// Initializes a new EditPropertyVirtualResetBitIndexVM for specified Property and a parent JointlyVM to synchronize this instance with other instances.
 		/// </summary>
-		public EditPropertyVirtualResetBitIndexVM(EditPropertiesVM parent, VirtualResetBitIndex property)
+		public EditPropertyVirtualResetBitIndexVM(EditPropertiesVM parent, Integer property)
 			: base(parent, property)
 		{
 			// A weak subscription lets this view model be collected while the property lives on.

@@ -1,0 +1,35 @@
+namespace CALVAVO.Model
+{
+    /// <summary>
+    /// Fixed sizes of a configuration.
+    /// </summary>
+    public static class Constants
+    {
+        /// <summary>
+        /// Columns of a functional page: inputs stand in the first, safety outputs in the last and
+        /// blocks in those between.
+        /// </summary>
+        public const int FUNCTIONAL_DIAGRAM_COLUMNS = 6;
+
+        /// <summary>Rows of a functional page; an element takes as many as its GridRowHeight.</summary>
+        public const int FUNCTIONAL_DIAGRAM_ROWS = 20;
+
+        /// <summary>
+        /// The most signals one input node takes: a safety output's input and the input of the
+        /// OR, NAND and NOR blocks.
+        /// </summary>
+        public const int MAXIMUM_INPUT_NODE_CONNECTIONS = 8;
+
+        /// <summary>Modules a project holds, the controller in slot 0 included.</summary>
+        public const int MAXIMUM_MODULES = 9;
+
+        /// <summary>Virtual status outputs a controller sends, numbered from 0.</summary>
+        public const int MAXIMUM_VIRTUAL_STATUS_OUTPUTS = 256;
+
+        /// <summary>Function blocks a controller runs.</summary>
+        public const int MAXIMUM_FUNCTION_BLOCKS = 64;
+
+        /// <summary>Status outputs of an SC10 controller.</summary>
+        public const int MAXIMUM_SC10_STATUS_OUTPUTS = 4;
+    }
+}

@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CALVAVO.Device;
+using CALVAVO.Language;
+using CALVAVO.Model;
+using CALVAVO.Model.Element;
+using CALVAVO.Model.Property.Selections.ProfinetLocation;
+using CALVAVO.Tests.Model;
+using CALVAVO.ViewModel;
+using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Equipment;
+using CALVAVO.ViewModel.Text;
+using Xunit;
+using ModuleDescriptor = CALVAVO.Model.ModuleDescriptor;
+
+namespace CALVAVO.Tests.ViewModel
+{
+    /// <summary>
+    /// The equipment tab through RootVM.Equipment: modules added up to the project's limit, inputs
+    /// on the free terminals of a module, virtual status outputs and the count of those left.
+    /// </summary>
+    [Collection("RootVM")]
+    public class EquipmentTests
+    {
+        [Fact]
+        public void ModulesAreAddedUntilTheProjectIsFull()
+        {
+            var root = new RootVM(new Fakes(), new Fakes());
+            try
+            {
+                Project project = root.Model;
+                EquipmentVM equipment = root.Equipment;
+                ModuleDescriptor xs8si = ModuleDescriptor.Lookup(ModuleType.XS8si);
+
+                equipment.AddModuleCommand.Execute(null);
+                var dialog = (AddModuleVM)root.DialogStack.Single();
+                Assert.DoesNotContain(dialog.Modules, r => r.Value.IsController);
+                dialog.AddCommand.Execute(xs8si);
+                Assert.Empty(root.DialogStack);
+
+                // The rest are dropped on the drop point.
+                while (equipment.DropModuleCommand.CanExecute(xs8si))
+                {
+                    equipment.DropModuleCommand.Execute(xs8si);
+                }
+
+                Assert.True(project.IsFull);
+                Assert.Equal(Enumerable.Range(0, Constants.MAXIMUM_MODULES), equipment.Modules.Select(m => m.Module.SlotNumber));
+                Assert.False(equipment.AddModuleCommand.CanExecute(null));
+                Assert.All(new AddModuleVM(project).Modules, r => Assert.False(r.IsAvailable));
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void InputsTakeFreeTerminalsAndDeletingOneFreesThem()
+        {
+            var root = new RootVM(new Fakes(), new Fakes());
+            try
+            {
+                Project project = root.Model;
+                Module module = project.AddNewEquipmentModule(ModuleDescriptor.Lookup(ModuleType.XS8si));
+                AddInputVM addInput = root.Equipment.Modules[1].AddInput;
+                PhysicalElementDescriptor mat = addInput.SafetyInputs.Single(r => r.Value.ElementType == ElementType.SafetyMat).Value;
+
+                Input first = project.AddNewEquipmentElement(mat, project.CreateDefaultElementProperties(module, mat));
+                Input second = project.AddNewEquipmentElement(mat, project.CreateDefaultElementProperties(module, mat));
+                Assert.Equal(new[] { 1, 2, 3, 4 }, first.TerminalUser.Terminals.Select(t => t.Number));
+                Assert.Equal(new[] { 5, 6, 7, 8 }, second.TerminalUser.Terminals.Select(t => t.Number));
+                Assert.Equal("SM2", second.Properties.Name.Value);
+                Assert.Equal(new[] { first, second }, root.Equipment.Modules[1].Inputs.Select(i => i.Element));
+
+                // All eight terminals are taken: nothing more can be added to the module.
+                Assert.All(root.Equipment.Modules[1].AddInput.SafetyInputs.Concat(root.Equipment.Modules[1].AddInput.NonSafetyInputs),
+                    r => Assert.True(r.LacksTerminals && !r.IsAvailable));
+                Assert.False(root.Equipment.Modules[1].AddInput.AddCommand.CanExecute(mat));
+                Assert.Throws<System.InvalidOperationException>(() => project.AddNewEquipmentElement(mat, project.CreateDefaultElementProperties(module, mat)));
+
+                ProjectFactory.Connect(project, first, project.SafetyOutputs[0]);
+                project.DeleteEquipmentElement(first);
+                Assert.Empty(project.FunctionalConnections);
+                Assert.Equal(new[] { 1, 2, 3, 4 }, project.AddNewEquipmentElement(mat, project.CreateDefaultElementProperties(module, mat)).TerminalUser.Terminals.Select(t => t.Number));
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void VirtualStatusOutputsCountDownFromTheirLimit()
+        {
+            var root = new RootVM(new Fakes(), new Fakes());
+            try
+            {
+                Project project = root.Model;
+                EquipmentVM equipment = root.Equipment;
+                Assert.Equal("Add virtual status output (256 remaining)", equipment.AddVSOCommand.Label.Translate(Translations.EnglishCulture));
+
+                equipment.AddVSOCommand.Execute(null);
+                var dialog = (AddVSOVM)root.DialogStack.Single();
+                Assert.False(dialog.AddCommand.CanExecute(null));
+                dialog.Selected = project.SafetyOutputs[0];
+                dialog.AddCommand.Execute(null);
+                Assert.Empty(root.DialogStack);
+
+                var location = new ProfinetLocationValue(2, 5);
+                var second = new AddVSOVM(project, project.SafetyOutputs[1], location);
+                second.AddCommand.Execute(null);
+
+                Assert.Equal(new[] { "VSO1", "VSO2" }, project.VirtualStatusOutputs.Select(v => v.Properties.Name.Value));
+                Assert.Equal(new[] { 0, 1 }, project.VirtualStatusOutputs.Select(v => v.Properties.VirtualStatusOutputNumber.Value));
+                Assert.Equal(project.SafetyOutputs, project.VirtualStatusOutputs.Select(v => v.Properties.InputSelector.Value));
+                Assert.Equal(location, project.VirtualStatusOutputs[1].Properties.ProfinetLocation.Value);
+                Assert.Equal(4, project.FeatureID);
+                Assert.Equal("Add virtual status output (254 remaining)", equipment.AddVSOCommand.Label.Translate(Translations.EnglishCulture));
+
+                project.DeleteVirtualStatusOutput(project.VirtualStatusOutputs[0]);
+                Assert.Equal(255, project.TotalRemainingVirtualStatusOutputs);
+                // The number of the output deleted is free again.
+                Assert.Equal(0, project.CreateDefaultVirtualStatusOutputProperties(null, null).VirtualStatusOutputNumber.Value);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        private sealed class Fakes : ISettingsProvider, IDialogProvider
+        {
+            public void RecordFile(FileInfo savedFile) { }
+            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
+            public void Persist() { }
+            public DirectoryInfo LastDirectory { get; set; }
+            public string Language { get; set; }
+            public bool ShowAboutOnStartup { get; set; }
+            public bool ShowResponseTimeDifferenceAlert { get; set; }
+            public bool EuroIcons { get; set; }
+            public string LastEthernetProtocol { get; set; }
+            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
+            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
+            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
+            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
+            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
+            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
+            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
+            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
+            public void ShowLanguageEditor(LanguageEditorVM editor) { }
+            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
+        }
+    }
+}
