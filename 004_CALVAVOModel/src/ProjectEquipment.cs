@@ -142,11 +142,9 @@ namespace CALVAVO.Model
         /// </summary>
         public Owner CreateDefaultVirtualStatusOutputProperties(Element.Base selected, ProfinetLocationValue location)
         {
-            var numbers = new HashSet<int>(_VirtualStatusOutputs.Select(v => v.Properties.VirtualStatusOutputNumber.Value));
-            int number = Enumerable.Range(0, Constants.MAXIMUM_VIRTUAL_STATUS_OUTPUTS).FirstOrDefault(n => !numbers.Contains(n));
             return new Owner(
                 new TextString(PropertyType.Name, NextFreeName("VSO"), "VSO"),
-                new Integer(PropertyType.VirtualStatusOutputNumber, number, 0, Constants.MAXIMUM_VIRTUAL_STATUS_OUTPUTS - 1),
+                new VirtualStatusOutputNumber(QueryAvailableVirtualStatusNumbers(null).First(r => r.IsAvailable).Value),
                 new InputSelector(selected),
                 new ProfinetLocationSelection(location));
         }

@@ -112,6 +112,11 @@ namespace CALVAVO.Model.Services
             {
                 elements.Add(ReadElement(project, node, ReadOwner(node, page, module), module));
             }
+            foreach (XElement node in Required(root, "Elements").Elements("Element").Elements("Property").Where(p => (string)p.Attribute("Kind") == "InputSelector"))
+            {
+                elements[node.Parent.ElementsBeforeSelf("Element").Count()].Properties.InputSelector.Value =
+                    elements.FirstOrDefault(e => e.FullName == (string)node.Attribute("Value"));
+            }
 
             foreach (XElement node in Required(root, "Connections").Elements("Connection"))
             {
@@ -288,6 +293,13 @@ namespace CALVAVO.Model.Services
                     return new BypassBlock(type, (string)node.Attribute("Value"));
                 case "Module":
                     return new Property.Selections.Module(module(Int(node, "Slot")));
+                case "InputSelector":
+                    // The element is found once all are read (ReadFromStream).
+                    return new Property.Selections.InputSelector(null);
+                case "ProfinetLocationSelection":
+                    int[] place = ((string)node.Attribute("Value")).Split(':').Where(n => n.Length > 0).Select(int.Parse).ToArray();
+                    return new Property.Selections.ProfinetLocation.ProfinetLocationSelection(
+                        place.Length == 2 ? new Property.Selections.ProfinetLocation.ProfinetLocationValue(place[0] - 1, place[1]) : null);
                 case "VirtualStatusOutputNumber":
                     return new VirtualStatusOutputNumber(Int(node, "Value"));
                 case "VirtualResetBitIndex":

@@ -107,6 +107,7 @@ namespace CALVAVO.Model.Services
             var outputNode = property as OutputNode;
             var time = property as TimeLimit;
             var loop = property as ClosedLoopOutputs;
+            var selector = property as Property.Selections.InputSelector;
             if (delay != null)
             {
                 node.Add(new XAttribute("Value", delay.Value), Milliseconds("Lower", delay.LowerLimit),
@@ -164,6 +165,11 @@ namespace CALVAVO.Model.Services
             {
                 node.Add(Milliseconds("Value", time.Value), Milliseconds("Minimum", time.Minimum), Milliseconds("Maximum", time.Maximum),
                     Milliseconds("Increment", time.Increment), new XAttribute("Visible", time.Visible));
+            }
+            else if (selector != null)
+            {
+                // The element sent is named by its full name; the reader finds it once all are read.
+                node.Add(new XAttribute("Value", selector.Value != null ? selector.Value.FullName : string.Empty));
             }
             else if (loop != null)
             {

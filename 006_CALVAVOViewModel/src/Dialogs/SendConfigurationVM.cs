@@ -673,7 +673,6 @@ namespace CALVAVO.ViewModel.Dialogs
                                 = originalEthernetProperties.EthernetSettings.LveEnabled = true;
                         }
 
-                        var currDisp = System.Windows.Application.Current.Dispatcher;
                         // Task.Run then BeginInvoke queues the model rebuild onto the UI thread
                         // after this handler returns.
                         Task.Run(() =>

@@ -6,6 +6,7 @@ namespace CALVAVO.ViewModel.Equipment
     using CALVAVO.Model;
     using CALVAVO.Model.Query;
     using CALVAVO.ViewModel.Command;
+    using CALVAVO.ViewModel.Dialogs.EditProperties;
 
     #endregion
 
@@ -64,10 +65,12 @@ namespace CALVAVO.ViewModel.Equipment
         #region Methods
 
         /// <summary>Opens the edit dialog for a new input of the kind; its save adds the input.</summary>
-        public void Add(PhysicalElementDescriptor descriptor)
+        public EditPropertiesVM Add(PhysicalElementDescriptor descriptor)
         {
-            // TEMP until EditPropertiesVM is in the build
-            _project.AddNewEquipmentElement(descriptor, _project.CreateDefaultElementProperties(_module, descriptor));
+            var editor = new EditPropertiesVM(_project, _project.CreateDefaultElementProperties(_module, descriptor),
+                properties => _project.AddNewEquipmentElement(descriptor, properties), descriptor.ElementType);
+            editor.Show();
+            return editor;
         }
 
         #endregion Methods

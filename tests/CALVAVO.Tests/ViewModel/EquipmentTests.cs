@@ -6,9 +6,11 @@ using CALVAVO.Language;
 using CALVAVO.Model;
 using CALVAVO.Model.Element;
 using CALVAVO.Model.Property.Selections.ProfinetLocation;
+using CALVAVO.Model.Services;
 using CALVAVO.Tests.Model;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Dialogs.EditProperties;
 using CALVAVO.ViewModel.Equipment;
 using CALVAVO.ViewModel.Text;
 using Xunit;
@@ -49,6 +51,38 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal(Enumerable.Range(0, Constants.MAXIMUM_MODULES), equipment.Modules.Select(m => m.Module.SlotNumber));
                 Assert.False(equipment.AddModuleCommand.CanExecute(null));
                 Assert.All(new AddModuleVM(project).Modules, r => Assert.False(r.IsAvailable));
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AnInputChosenOnAModuleIsAddedWhenItsEditDialogSaves()
+        {
+            var root = new RootVM(new Fakes(), new Fakes());
+            try
+            {
+                Project project = root.Model;
+                ModuleVM controller = root.Equipment.Modules[0];
+                PhysicalElementDescriptor eStop = controller.AddInput.SafetyInputs.Single(r => r.Value.ElementType == ElementType.EmergencyStop).Value;
+
+                controller.AddInput.AddCommand.Execute(eStop);
+                var editor = (EditPropertiesVM)root.DialogStack.Single();
+                Assert.Empty(project.Inputs);
+                editor.SaveCommand.Execute(null);
+
+                Input input = project.Inputs.Single();
+                Assert.Equal("M0:ES1", input.FullName);
+                Assert.Equal(new[] { 1, 2 }, input.TerminalUser.Terminals.Select(t => t.Number));
+                Assert.Empty(root.DialogStack);
+                EquipmentElementVM shown = root.Equipment.Modules[0].Inputs.Single();
+                Assert.Same(input, shown.Element);
+
+                // Selecting it marks it selected on its module.
+                shown.SelectCommand.Execute(null);
+                Assert.True(root.Equipment.Modules[0].Inputs.Single().IsSelectedItem);
             }
             finally
             {
@@ -112,16 +146,22 @@ namespace CALVAVO.Tests.ViewModel
                 var second = new AddVSOVM(project, project.SafetyOutputs[1], location);
                 second.AddCommand.Execute(null);
 
-                Assert.Equal(new[] { "VSO1", "VSO2" }, project.VirtualStatusOutputs.Select(v => v.Properties.Name.Value));
-                Assert.Equal(new[] { 0, 1 }, project.VirtualStatusOutputs.Select(v => v.Properties.VirtualStatusOutputNumber.Value));
-                Assert.Equal(project.SafetyOutputs, project.VirtualStatusOutputs.Select(v => v.Properties.InputSelector.Value));
-                Assert.Equal(location, project.VirtualStatusOutputs[1].Properties.ProfinetLocation.Value);
+                // Saved to an .xsc, they read back the same.
+                var stream = new MemoryStream();
+                new XmlProject(project).CopyToStream(stream);
+                stream.Position = 0;
+                Project read = new XmlProject(stream).ToProject();
+                System.Func<VirtualStatusOutput, string> describe = v => string.Join(" ", v.Properties.Name.Value, v.Properties.VirtualStatusOutputNumber.Value,
+                    v.Properties.InputSelector.Value.FullName, v.Properties.ProfinetLocation.Value);
+                var expected = new[] { "VSO1 0 M0:SO1 ", "VSO2 1 M0:SO2 3:5" };
+                Assert.Equal(expected, project.VirtualStatusOutputs.Select(describe));
+                Assert.Equal(expected, read.VirtualStatusOutputs.Select(describe));
                 Assert.Equal(4, project.FeatureID);
                 Assert.Equal("Add virtual status output (254 remaining)", equipment.AddVSOCommand.Label.Translate(Translations.EnglishCulture));
 
+                // The number of an output deleted is free again.
                 project.DeleteVirtualStatusOutput(project.VirtualStatusOutputs[0]);
                 Assert.Equal(255, project.TotalRemainingVirtualStatusOutputs);
-                // The number of the output deleted is free again.
                 Assert.Equal(0, project.CreateDefaultVirtualStatusOutputProperties(null, null).VirtualStatusOutputNumber.Value);
             }
             finally
