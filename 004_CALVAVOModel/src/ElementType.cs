@@ -63,7 +63,6 @@ namespace CALVAVO.Model
         LRT,
         LightCurtain,
         LightCurtainOrMutingSensor,
-        LogicNot,
         MagnetRelease,
         ModeSelection,
         MuteSensor,

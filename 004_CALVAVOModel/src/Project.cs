@@ -287,7 +287,7 @@ namespace CALVAVO.Model
             FeatureIDRecalculate();
         }
 
-        /// <summary>The ISD chains live mode must watch: a bit per chain that has devices (issue 14's live mode).</summary>
+        /// <summary>The ISD chains live mode must watch: a bit per chain that has devices.</summary>
         public uint IsdChannelRequired()
         {
             uint channels = 0;

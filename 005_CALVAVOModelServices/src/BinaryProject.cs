@@ -148,7 +148,7 @@ namespace CALVAVO.Model.Services
             User3.AllowChangeNetworkSettings = (userPrivileges & CALVAVO.XM.ScConfigH.PrivilegeFlags.PRIVILEGE_NETWORK) != 0;
             User3.AllowViewConfiguration = (userPrivileges & CALVAVO.XM.ScConfigH.PrivilegeFlags.PRIVILEGE_READ) != 0;
 
-            controllerName = Encoding.ASCII.GetString(deviceConfig.Device_Name);
+            controllerName = Encoding.ASCII.GetString(deviceConfig.Device_Name).TrimEnd('\0');
         }
 
         private readonly MemoryStream _binaryStream;

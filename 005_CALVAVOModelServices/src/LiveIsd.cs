@@ -1,11 +1,13 @@
 // The ISD part of live mode: what the live connection reports about the ISD chains, with the
-// members IsdPageVM reads. Nothing fills them yet (issue 14, see LiveMonitor.cs).
+// members IsdPageVM reads (in the state frames, see LiveMonitorService).
 namespace CALVAVO.Model.Services
 {
     #region Using Directives
 
     using System;
     using System.Collections.Generic;
+    using System.Linq;
+    using CALVAVO.GaldeNo;
 
     #endregion
 
@@ -35,6 +37,48 @@ namespace CALVAVO.Model.Services
         public IsdChannelInfo CreateCopy()
         {
             return (IsdChannelInfo)MemberwiseClone();
+        }
+
+        /// <summary>The device count as a byte, then the status words in their order here.</summary>
+        public void Write(GaldeNoWriter writer)
+        {
+            writer.Byte((byte)Count);
+            IsdUInts.Write(this, writer);
+        }
+
+        public static IsdChannelInfo Read(GaldeNoReader reader)
+        {
+            int count = reader.Byte();
+            IsdChannelInfo info = IsdUInts.Read<IsdChannelInfo>(reader);
+            info.Count = count;
+            return info;
+        }
+    }
+
+    /// <summary>Writes and reads the uint properties of the ISD data, in the order they are declared.</summary>
+    internal static class IsdUInts
+    {
+        private static IEnumerable<System.Reflection.PropertyInfo> Properties(Type type)
+        {
+            return type.GetProperties().Where(p => p.PropertyType == typeof(uint)).OrderBy(p => p.MetadataToken);
+        }
+
+        public static void Write(object data, GaldeNoWriter writer)
+        {
+            foreach (var property in Properties(data.GetType()))
+            {
+                writer.UInt32((uint)property.GetValue(data));
+            }
+        }
+
+        public static T Read<T>(GaldeNoReader reader) where T : new()
+        {
+            var data = new T();
+            foreach (var property in Properties(typeof(T)))
+            {
+                property.SetValue(data, reader.UInt32());
+            }
+            return data;
         }
     }
 

@@ -24,6 +24,7 @@ namespace CALVAVO.ViewModel
             _project = project;
             MessengerInstance.Register<ModelUpdatedMessage>(this, m => Refresh());
             MessengerInstance.Register<ConnectionsChangedMessage>(this, m => Refresh());
+            MessengerInstance.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
             Refresh();
         }
 
@@ -40,6 +41,33 @@ namespace CALVAVO.ViewModel
                 List<OffCauseItemVM> inputs = Inputs(o).Select(i => new OffCauseItemVM(i, OffCauseType.INPUT_STOP, null)).ToList();
                 return new OffCauseItemVM(o, inputs.Count == 0 ? OffCauseType.SAFETY_OUTPUT_OUTPUT_NOT_CONFIGURED : OffCauseType.SAFETY_OUTPUT_OFF, inputs);
             }).ToList();
+        }
+
+        /// <summary>
+        /// Live mode: an element's state sets the cause of its items (an output with nothing
+        /// driving it stays not configured); a message that is not live brings back the causes
+        /// out of live mode.
+        /// </summary>
+        private void OnDeviceStateChanged(DeviceStateChangedMessage m)
+        {
+            if (!m.IsLive)
+            {
+                Refresh();
+                return;
+            }
+            foreach (OffCauseItemVM output in SafetyOutputs)
+            {
+                if (output.Element == m.Element && output.Inputs.Count > 0)
+                {
+                    output.Cause = m.BitStateFault ? OffCauseType.SAFETY_OUTPUT_FAULT
+                        : m.BitStateLive ? (m.BitStateControl ? OffCauseType.SAFETY_OUTPUT_ON : OffCauseType.SAFETY_OUTPUT_OFF_DELAY_PENDING)
+                        : (m.BitStateControl ? OffCauseType.SAFETY_OUTPUT_ON_DELAY_PENDING : OffCauseType.SAFETY_OUTPUT_OFF);
+                }
+                foreach (OffCauseItemVM input in output.Inputs.Where(i => i.Element == m.Element))
+                {
+                    input.Cause = m.BitStateFault ? OffCauseType.INPUT_FAULT : m.BitStateLive ? OffCauseType.INPUT_RUN : OffCauseType.INPUT_STOP;
+                }
+            }
         }
 
         /// <summary>

@@ -872,7 +872,7 @@ namespace CALVAVO.ViewModel
         private void RegisterEditing()
         {
             MessengerInstance.Register<EditObjectMessage>(this, OnEditObject);
-            MessengerInstance.Register<InvertedLogicCreatedMessage>(this, m => ShowAlert(TextKey.ALERT_INVERTED_LOGIC, TextKey.ALERT_INVERTED_LOGIC_HEADER));
+            MessengerInstance.Register<InvertedLogicCreatedMessage>(this, m => ShowDialog(new AlertInvertedLogicVM()));
             MessengerInstance.Register<SQSSingleChannelChangeMessage>(this, m => ShowAlert(TextKey.SQS_SINGLECHANNEL_WARNING, TextKey.SQS_SINGLECHANNEL_WARNING_HEADER));
             MessengerInstance.Register<PressControlSQSSelectionChanged>(this, m =>
             {
@@ -1127,16 +1127,27 @@ namespace CALVAVO.ViewModel
             }
         }
 
-        /// <summary>Live mode went on or off. Live mode is issue 14's; nothing else follows it yet.</summary>
+        private int? _tabBeforeLive;
+
+        /// <summary>Live mode went on or off; once it is off, the tab shown before it shows again.</summary>
         public void ToggleLiveMode()
         {
+            if (_tabBeforeLive.HasValue && !DeviceVM.IsLiveMode)
+            {
+                CurrentTabIndex = _tabBeforeLive.Value;
+                _tabBeforeLive = null;
+            }
             RaisePropertyChanged(() => DeviceVM);
         }
 
-        /// <summary>Shows the tab that live mode shows the states on: the functional tab.</summary>
+        /// <summary>
+        /// Shows the live mode tab (the off causes, whose help is the live mode topic); the tab
+        /// shown before comes back when live mode ends.
+        /// </summary>
         public void CurrentTabSetToLive()
         {
-            CurrentTabIndex = (int)PageEnum.FunctionalPage;
+            _tabBeforeLive = CurrentTabIndex;
+            CurrentTabIndex = (int)PageEnum.OffCausePage;
         }
 
         private void OnSystemReset()
@@ -1183,10 +1194,13 @@ namespace CALVAVO.ViewModel
         }
 
         /// <summary>
-        /// True while the project is simulated; a sample cannot be opened then. Nothing turns it on
-        /// yet.
+        /// True while the device manager simulates the project (a SimulationMonitor); a sample
+        /// cannot be opened then. Nothing starts a simulation.
         /// </summary>
-        public bool IsSimulationMode { get; private set; }
+        public bool IsSimulationMode
+        {
+            get { return _deviceVM != null && _deviceVM.IsSimulationMode; }
+        }
 
         /// <summary>
         /// Where the sample project shown came from, below the samples (folder\name).

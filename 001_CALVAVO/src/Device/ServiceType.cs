@@ -5,8 +5,9 @@ namespace CALVAVO.Device
     /// the job it reports on. The names follow the SERVICETYPE_ texts, plus the two steps the send
     /// flows watch for: CommandMonitorModeResume (monitor mode resumed after the network settings
     /// were sent) and DISPLAY_THE_ANIMATION (the controller shows the new configuration).
-    /// SERVICE_UNKNOWN (0) is a job not yet named. The values are the declaration order and go on
-    /// the wire (GaldeNo.GaldeNoFrame), so new members go at the end.
+    /// SERVICE_UNKNOWN (0) is a job not yet named. The XM_ members are the XM card programmer's.
+    /// The values are the declaration order and go on the wire (GaldeNo.GaldeNoFrame), so new
+    /// members go at the end.
     /// </summary>
     public enum ServiceType
     {
@@ -46,6 +47,10 @@ namespace CALVAVO.Device
         WRITE_FLEX_BLOCK,
         CommandMonitorModeResume,
         DISPLAY_THE_ANIMATION,
-        CONFIGURATION_LOG_READ
+        CONFIGURATION_LOG_READ,
+        XM_STATUS_READ,
+        XM_MEMORY_READ,
+        XM_MEMORY_WRITE,
+        XM_LOCK_WRITE
     }
 }

@@ -87,16 +87,44 @@ namespace CALVAVO.GaldeNo
     }
 
     ///<summary>
+    /// Gets the frames the controller sends of itself: live mode's state frames (answers of
+    /// service LIVE_MODE that carry the sequence of the request that started it, see
+    /// CALVAVO.Model.Services.LiveMonitorService). Set while live mode runs; null drops them.
+    ///</summary>
+    public Action<GaldeNoFrame> Streamed { get; set; }
+
+    ///<summary>
     /// Sends the request and returns the controller's answer, whatever its Result. Opens the link
-    /// first if needed. Throws GaldeNoException when no usable answer comes.
+    /// first if needed. Streamed frames that come before the answer go to Streamed. Throws
+    /// GaldeNoException when no usable answer comes.
     ///</summary>
     public GaldeNoFrame Request(ServiceType serviceType, byte[] payload) {
+      return Exchange(serviceType, payload, true);
+    }
+
+    ///<summary>
+    /// Waits for the next streamed frame and hands it to Streamed; returns at once while Streamed
+    /// is null. Throws GaldeNoException as Request does (ConnectionAborted on a closed link).
+    ///</summary>
+    public void Receive() {
+      Exchange(ServiceType.LIVE_MODE, null, false);
+    }
+
+    private static bool IsStreamed(GaldeNoFrame frame, GaldeNoFrame request) {
+      return frame.Kind == FrameKind.Answer && frame.ServiceType == ServiceType.LIVE_MODE && (request == null || frame.Sequence != request.Sequence);
+    }
+
+    ///<summary>A request and its answer, or (request false) one streamed frame</summary>
+    private GaldeNoFrame Exchange(ServiceType serviceType, byte[] payload, bool isRequest) {
       GaldeNoException failure = null;
       GaldeNoFrame answer = null;
 
       lock (_Sync) {
-        if (_Aborted) {
+        if (_Aborted || (!isRequest && _Stream == null)) {
           throw (new GaldeNoException(ResultCode.ConnectionAborted, "The link to " + Name + " was ended", null));
+        }
+        if (!isRequest && Streamed == null) {
+          return null;
         }
         try {
           if (_Stream == null) {
@@ -105,12 +133,25 @@ namespace CALVAVO.GaldeNo
           _Stream.ReadTimeout = Timeout;
           _Stream.WriteTimeout = Timeout;
 
-          _Sequence++;
-          GaldeNoFrame request = GaldeNoFrame.CreateRequest(serviceType, _Sequence, payload);
-          GaldeNoFrame.Write(_Stream, request);
+          GaldeNoFrame request = null;
+          if (isRequest) {
+            _Sequence++;
+            request = GaldeNoFrame.CreateRequest(serviceType, _Sequence, payload);
+            GaldeNoFrame.Write(_Stream, request);
+          }
           answer = GaldeNoFrame.Read(_Stream);
+          while (IsStreamed(answer, request)) {
+            Action<GaldeNoFrame> streamed = Streamed;
+            if (streamed != null) {
+              streamed(answer);
+            }
+            if (request == null) {
+              return answer;
+            }
+            answer = GaldeNoFrame.Read(_Stream);
+          }
 
-          if (answer.Kind != FrameKind.Answer || answer.Sequence != request.Sequence || answer.ServiceType != serviceType) {
+          if (request == null || answer.Kind != FrameKind.Answer || answer.Sequence != request.Sequence || answer.ServiceType != serviceType) {
             failure = new GaldeNoException(ResultCode.FrameError, "The answer does not belong to the request", null);
           }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using CALVAVO.Device;
 using CALVAVO.Language;
+using CALVAVO.Model;
 using CALVAVO.ViewModel.Text;
 
 namespace CALVAVO.Converters
@@ -9,7 +10,7 @@ namespace CALVAVO.Converters
     /// <summary>
     /// Shows a value as text in the binding's culture: a TextVM is translated, a TextKey is
     /// translated through its KeyTextVM, and the values that have a TextVM factory (ModuleType,
-    /// CultureInfo) go through it. Any other value shows its ToString, null shows nothing.
+    /// ElementType, CultureInfo) go through it. Any other value shows its ToString, null shows nothing.
     /// </summary>
     public class Convert2String : ConverterBase<Convert2String>
     {
@@ -50,6 +51,10 @@ namespace CALVAVO.Converters
             if (value is ModuleType)
             {
                 return TextVM.FromModuleType((ModuleType)value);
+            }
+            if (value is ElementType)
+            {
+                return TextVM.FromElementType((ElementType)value);
             }
             if (value is CultureInfo)
             {

@@ -105,9 +105,15 @@ namespace CALVAVO.ViewModel.Communication
         /// <summary>Marks the start of a step and reports it with the step's text.</summary>
         internal void Step(ServiceType serviceType, int percent)
         {
+            Step(serviceType, percent, TextVM.FromServiceType(serviceType));
+        }
+
+        /// <summary>Marks the start of a step and reports it with the text given.</summary>
+        internal void Step(ServiceType serviceType, int percent, TextVM text)
+        {
             CurrentServiceType = serviceType;
             Percent = percent;
-            var arg = new ProgressReportArg(percent, TextVM.FromServiceType(serviceType).Translate(Translations.GetCultureInfo()));
+            var arg = new ProgressReportArg(percent, text.Translate(Translations.GetCultureInfo()));
             EventHandler<ProgressReportArg> handler = ProgressChanged;
             if (handler != null)
             {

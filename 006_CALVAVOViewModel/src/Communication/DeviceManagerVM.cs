@@ -299,7 +299,7 @@ namespace CALVAVO.ViewModel.Communication
 			if(needToSavePassword)
 			{
 				DialogBase addPassword;
-				if (Device.GaldeNoClient.Type == ClientType.TCPClient)
+				if (Device != null && Device.GaldeNoClient.Type == ClientType.TCPClient)
 				{
 					addPassword = new NetworkPasswordManagerVM(binProj);
 				}
@@ -1831,7 +1831,7 @@ namespace CALVAVO.ViewModel.Communication
 										return;
 									}
 									
-									if (!isInConfigurationMode)
+									if (isInConfigurationMode)
 									{
 										ShowDialog(new AlertVM(new KeyTextVM(TextKey.LiveConfigControlMode)));
 										_functionalMonitor = null;
@@ -1884,12 +1884,14 @@ namespace CALVAVO.ViewModel.Communication
 										{
 											ExceptionDialogVM parseDialog = new ExceptionDialogVM(parseException, new KeyTextVM(TextKey.BinaryException), true, false, true);
 											ShowDialog(parseDialog);
+											_functionalMonitor = null;
 											return;
 										}
 										catch (BinaryProject.BinaryRuleCheckException vrException)
 										{
 											ExceptionDialogVM vrDialog = new ExceptionDialogVM(vrException, new KeyTextVM(TextKey.ValidationColorMessage), true, false, true);
 											ShowDialog(vrDialog);
+											_functionalMonitor = null;
 											return;
 										}
 
@@ -2377,6 +2379,8 @@ namespace CALVAVO.ViewModel.Communication
 				{
 					_packageDiagnosticsCommand = new StandardCommand(OnPackageDiagnostics, CanPackageDiagnostics);
 					_packageDiagnosticsCommand.Label = TextVM.FromTextKey(TextKey.PackageDiagnosticsMenu);
+
+					PropertyChanged += (s, e) => _packageDiagnosticsCommand.RaiseCanExecuteChanged();
 				}
 
 				return _packageDiagnosticsCommand;
@@ -2403,6 +2407,44 @@ namespace CALVAVO.ViewModel.Communication
 				}
 				return _supportDialogCommand;
 			}
+		}
+
+		private StandardCommand _faultLogCommand;
+		private StandardCommand _configLogCommand;
+
+		/// <summary>Reads the controller's fault log and shows it.</summary>
+		public StandardCommand FaultLogCommand
+		{
+			get
+			{
+				if (_faultLogCommand == null)
+				{
+					_faultLogCommand = new StandardCommand(() => ShowLog(Device.FaultLogRead(), r => new FaultLogVM(r)), CanPackageDiagnostics);
+					_faultLogCommand.Label = TextVM.FromTextKey(TextKey.BUTTON_FAULT_LOG);
+					PropertyChanged += (s, e) => _faultLogCommand.RaiseCanExecuteChanged();
+				}
+				return _faultLogCommand;
+			}
+		}
+
+		/// <summary>Reads the controller's configuration log and shows it.</summary>
+		public StandardCommand ConfigLogCommand
+		{
+			get
+			{
+				if (_configLogCommand == null)
+				{
+					_configLogCommand = new StandardCommand(() => ShowLog(Device.ConfigurationLogRead(), r => new ConfigLogVM(r)), CanPackageDiagnostics);
+					_configLogCommand.Label = TextVM.FromTextKey(TextKey.BUTTON_CONFIG_LOG);
+					PropertyChanged += (s, e) => _configLogCommand.RaiseCanExecuteChanged();
+				}
+				return _configLogCommand;
+			}
+		}
+
+		private void ShowLog<T>(ServiceResult<T> result, Func<T, DialogBase> dialog)
+		{
+			ShowDialog(result.Success ? dialog(result.ReturnValue) : new CommFailureVM(result));
 		}
 		private void OnPackageDiagnostics()
 		{

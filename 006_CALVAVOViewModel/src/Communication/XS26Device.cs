@@ -469,19 +469,23 @@ namespace CALVAVO.ViewModel.Communication
 		public StateChangedElementEventArgs StateChangedMessageArgs { get; set; }
 
 		/// <summary>
-		/// Starts live mode for the monitor; onFailure is called when the live connection fails.
-		/// Live monitoring is not written yet (issue 14): it fails at once.
+		/// Starts live mode for the monitor (LiveMonitorService.Start, which lays out the live
+		/// frames); onFailure is called when the start fails or, on the live thread, when the live link
+		/// fails.
 		/// </summary>
 		public void LiveModeStart(FunctionalMonitor monitor, Action<ServiceCompletionInfo> onFailure)
 		{
-			_log.Error("Live mode is not available yet");
-			onFailure(new ServiceCompletionInfo(ServiceType.LIVE_MODE, ServiceCompletionType.EXCEPTION, ResultCode.UnknownService,
-				new NotSupportedException("Live mode is not written yet (issue 14)")));
+			_liveMonitorService.Start(_client, monitor, (result, e) =>
+			{
+				_log.ErrorFormat("Live mode on {0}: {1}", _client.Name, result);
+				onFailure(new ServiceCompletionInfo(ServiceType.LIVE_MODE, e == null ? ServiceCompletionType.DEVICE_FAILURE : ServiceCompletionType.COMMUNICATION_FAILURE, result, e));
+			});
 		}
 
-		/// <summary>Ends live mode; nothing runs yet to end (issue 14).</summary>
+		/// <summary>Ends live mode; the monitor gets no further state.</summary>
 		public void LiveModeEnd()
 		{
+			_liveMonitorService.Stop(_client);
 		}
 
 		#endregion

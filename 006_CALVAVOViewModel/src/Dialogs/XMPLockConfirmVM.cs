@@ -6,8 +6,7 @@ using CALVAVO.ViewModel.Text;
 namespace CALVAVO.ViewModel.Dialogs
 {
     /// <summary>
-    /// Before the XM card is locked: Continue runs the lock. (Its view and wording come with the
-    /// card, issue 14.)
+    /// Before the XM card is locked: Continue runs the lock (XMPLockConfirmView).
     /// </summary>
     public class XMPLockConfirmVM : DialogBase
     {

@@ -9,7 +9,7 @@ namespace CALVAVO.ViewModel.Functional
     using CALVAVO.Model.Functional;
     using CALVAVO.Model.Property;
     using CALVAVO.ViewModel.Command;
-    using CALVAVO.ViewModel.Messages;
+    using CALVAVO.ViewModel.Dialogs.EditProperties;
     using CALVAVO.ViewModel.Text;
 
     #endregion
@@ -18,8 +18,8 @@ namespace CALVAVO.ViewModel.Functional
     /// Adds a logic or function block to a page: one command per kind of block (AddCommands,
     /// labelled with the kind). The block is placed at the first free place from the cell given
     /// (column x, row y) down that column, else down the block columns from the top; a kind can be
-    /// added only while the project takes it and the page has such a place. The new block is then
-    /// opened for editing (EditObjectMessage).
+    /// added only while the project takes it and the page has such a place. The edit dialog of the
+    /// new block opens; saving it adds the block.
     /// </summary>
     public class AddFunctionalElementVM : ViewModelBase
     {
@@ -63,8 +63,11 @@ namespace CALVAVO.ViewModel.Functional
 
         #region Methods
 
-        /// <summary>Adds a block of the kind; null when the project takes no more or the page has no place for it.</summary>
-        public Model.Element.Block Add(BlockElementDescriptor descriptor)
+        /// <summary>
+        /// Opens the edit dialog for a new block of the kind, whose save adds the block; null when
+        /// the project takes no more or the page has no place for it.
+        /// </summary>
+        public EditPropertiesVM Add(BlockElementDescriptor descriptor)
         {
             if (!CanAdd(descriptor))
             {
@@ -72,9 +75,9 @@ namespace CALVAVO.ViewModel.Functional
             }
             Owner properties = _project.CreateDefaultBlockProperties(descriptor);
             properties.MasterLocation.Value = FindPlace();
-            Model.Element.Block block = _project.AddNewFunctionalBlock(descriptor, properties);
-            MessengerInstance.Send(new EditObjectMessage(block));
-            return block;
+            var editor = new EditPropertiesVM(_project, properties, p => _project.AddNewFunctionalBlock(descriptor, p), descriptor.ElementType);
+            editor.Show();
+            return editor;
         }
 
         private bool CanAdd(BlockElementDescriptor descriptor)

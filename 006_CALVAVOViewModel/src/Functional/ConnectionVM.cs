@@ -27,6 +27,7 @@ namespace CALVAVO.ViewModel.Functional
         #region Fields
 
         private StandardCommand _selectCommand;
+        private bool? _liveOn;
 
         #endregion Fields
 
@@ -37,6 +38,17 @@ namespace CALVAVO.ViewModel.Functional
             Parent = parent;
             Connection = connection;
             MessengerInstance = parent.Messenger;
+            MessengerInstance.Register<DeviceStateChangedMessage>(this, m =>
+            {
+                if (!m.IsLive)
+                {
+                    LiveOn = null;
+                }
+                else if (m.Connections != null && m.Connections.Contains(connection))
+                {
+                    LiveOn = m.State == Model.Services.OperatingStateType.ON;
+                }
+            });
         }
 
         #endregion Constructors
@@ -67,6 +79,13 @@ namespace CALVAVO.ViewModel.Functional
 
         /// <summary>Changes whenever the page gives the route areas' channels out again.</summary>
         public Guid ChannelAssignmentKey { get; private set; }
+
+        /// <summary>In live mode, whether the line carries an on signal; null out of live mode.</summary>
+        public bool? LiveOn
+        {
+            get { return _liveOn; }
+            private set { Set(() => LiveOn, ref _liveOn, value); }
+        }
 
         /// <summary>The corners of the line, from the output node to the input point.</summary>
         public LineList Path { get; private set; }

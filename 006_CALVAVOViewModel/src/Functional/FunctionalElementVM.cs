@@ -31,6 +31,8 @@ namespace CALVAVO.ViewModel.Functional
         private StandardCommand _editCommand;
         private StandardCommand<Point> _moveCommand;
         private Rect _layout;
+        private bool? _liveOn;
+        private bool _liveFault;
 
         #endregion Fields
 
@@ -41,6 +43,7 @@ namespace CALVAVO.ViewModel.Functional
             Parent = parent;
             Element = element;
             MessengerInstance = parent.Messenger;
+            MessengerInstance.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
         }
 
         #endregion Constructors
@@ -80,6 +83,20 @@ namespace CALVAVO.ViewModel.Functional
         public double Height
         {
             get { return _layout.Height; }
+        }
+
+        /// <summary>In live mode, whether the controller reports the element on; null out of live mode.</summary>
+        public bool? LiveOn
+        {
+            get { return _liveOn; }
+            private set { Set(() => LiveOn, ref _liveOn, value); }
+        }
+
+        /// <summary>In live mode, whether the controller reports the element faulted.</summary>
+        public bool LiveFault
+        {
+            get { return _liveFault; }
+            private set { Set(() => LiveFault, ref _liveFault, value); }
         }
 
         /// <summary>The input points on the left edge, placed relative to the item.</summary>
@@ -171,6 +188,21 @@ namespace CALVAVO.ViewModel.Functional
             }
 
             RaisePropertyChanged(string.Empty);
+        }
+
+        /// <summary>Takes the element's live state; a message that is not live clears it.</summary>
+        private void OnDeviceStateChanged(DeviceStateChangedMessage message)
+        {
+            if (!message.IsLive)
+            {
+                LiveOn = null;
+                LiveFault = false;
+            }
+            else if (message.Element == Element)
+            {
+                LiveOn = message.BitStateLive;
+                LiveFault = message.BitStateFault;
+            }
         }
 
         private Rect Relative(Rect layout)

@@ -20,7 +20,7 @@ namespace CALVAVO.ControllerStandIn
     /// notes, passwords of users 1 to 3, network settings, controller name, flex block 1), with its
     /// fault log and configuration log. Every request is answered under one lock.
     /// </summary>
-    internal class Controller
+    internal partial class Controller
     {
         #region Constants
 
@@ -333,6 +333,8 @@ namespace CALVAVO.ControllerStandIn
                 case ServiceType.READ_CONTROLLER_STATUS:
                     End(request);
                     return ReadSystemStatus(answer);
+                case ServiceType.LIVE_MODE:
+                    return Live(session, request, out note);
                 case ServiceType.SYSTEM_RESET:
                     End(request);
                     AddFault(session, FAULT_SYSTEM_RESET);
@@ -804,13 +806,12 @@ namespace CALVAVO.ControllerStandIn
         {
             try
             {
-                var xml = new byte[1000000];
-                int length = XS26InteropLibrary.BinaryToXML(_configuration, (uint)_configuration.Length, _notes, (uint)_notes.Length, ref xml, (uint)xml.Length);
-                if (length <= 0)
+                byte[] xml = ConfigurationXml();
+                if (xml == null)
                 {
                     return string.Empty;
                 }
-                XDocument document = XDocument.Parse(Encoding.GetEncoding("iso-8859-1").GetString(xml, 0, length));
+                XDocument document = XDocument.Parse(Encoding.GetEncoding("iso-8859-1").GetString(xml));
                 XElement name = document.Descendants("Property").FirstOrDefault(p => (string)p.Attribute("Type") == "ConfigurationName");
                 string value = name == null ? string.Empty : name.Value;
                 return value.Length > 32 ? value.Substring(0, 32) : value;
@@ -819,6 +820,19 @@ namespace CALVAVO.ControllerStandIn
             {
                 return string.Empty;
             }
+        }
+
+        /// <summary>The project XML inside the binary, as the converter library gives it back; null when it gives none.</summary>
+        private byte[] ConfigurationXml()
+        {
+            var xml = new byte[1000000];
+            int length = XS26InteropLibrary.BinaryToXML(_configuration, (uint)_configuration.Length, _notes, (uint)_notes.Length, ref xml, (uint)xml.Length);
+            if (length <= 0)
+            {
+                return null;
+            }
+            Array.Resize(ref xml, length);
+            return xml;
         }
 
         private string DescribeConfiguration()

@@ -17,6 +17,8 @@ namespace CALVAVO.ControllerStandIn
     /// </summary>
     internal static class Links
     {
+        private const int LIVE_PERIOD_MS = 100;
+
         #region Public Members
 
         /// <summary>
@@ -141,7 +143,10 @@ namespace CALVAVO.ControllerStandIn
             }
         }
 
-        /// <summary>Answers one request; after the answer to SYSTEM_RESET the controller restarts.</summary>
+        /// <summary>
+        /// Answers one request; after the answer to SYSTEM_RESET the controller restarts, after the
+        /// answer to live mode's START the link streams state frames.
+        /// </summary>
         private static void Exchange(Controller controller, Session session, Stream stream, GaldeNoFrame request)
         {
             if (request.Kind != FrameKind.Request)
@@ -149,10 +154,53 @@ namespace CALVAVO.ControllerStandIn
                 Program.Log(session.Name, "ignored a frame that is not a request");
                 return;
             }
-            GaldeNoFrame.Write(stream, controller.Answer(session, request));
+            GaldeNoFrame answer = controller.Answer(session, request);
+            bool start;
+            lock (session)
+            {
+                GaldeNoFrame.Write(stream, answer);
+                start = session.Live && session.LiveStart == null;
+                if (start)
+                {
+                    session.LiveStart = request;
+                }
+            }
+            if (start)
+            {
+                new Thread(() => Stream(controller, session, stream, request)) { IsBackground = true }.Start();
+            }
             if (session.RestartRequested)
             {
                 controller.Restart();
+            }
+        }
+
+        /// <summary>
+        /// Live mode: a state frame (an answer to START with its sequence) every LIVE_PERIOD_MS
+        /// until END, a new START or the link's end. Frames and answers go out under the session's
+        /// lock, so none follows END's answer.
+        /// </summary>
+        private static void Stream(Controller controller, Session session, Stream stream, GaldeNoFrame start)
+        {
+            try
+            {
+                while (true)
+                {
+                    GaldeNoFrame frame = start.CreateAnswer(ResultCode.Success, controller.LiveState(session));
+                    lock (session)
+                    {
+                        if (session.LiveStart != start)
+                        {
+                            return;
+                        }
+                        GaldeNoFrame.Write(stream, frame);
+                    }
+                    Thread.Sleep(LIVE_PERIOD_MS);
+                }
+            }
+            catch (Exception e)
+            {
+                Program.Log(session.Name, "live mode ended: " + e.GetType().Name + ": " + e.Message);
             }
         }
 

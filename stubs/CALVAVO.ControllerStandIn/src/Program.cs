@@ -2,7 +2,8 @@
 // Ethernet and display), a device this machine lacks. See README.md, "Stand-ins".
 // A console program, run with mono, that plays one controller for the program's communication
 // classes: it answers the GaldeNo framing (CALVAVO.GaldeNo.GaldeNoFrame) on TCP, on TLS and on a
-// pseudo-terminal that stands for its USB serial port, and keeps what it is sent.
+// pseudo-terminal that stands for its USB serial port, and keeps what it is sent. With --xm it
+// also plays the XM card programmer (CardProgrammer.cs).
 using System;
 using System.IO;
 using System.Net;
@@ -20,11 +21,16 @@ namespace CALVAVO.ControllerStandIn
         private const string USAGE =
             "Usage: mono CALVAVO.ControllerStandIn.exe [--model <ModuleType>] [--address <IP>]\n" +
             "           [--tcp-port <port>] [--tls-port <port>] [--serial <link path>]\n" +
+            "           [--xm <card file> --xm-serial <link path>]\n" +
             "  --model     the controller played, a CALVAVO.Device.ModuleType name (default SC26_2de;\n" +
             "              SC26_2, SC26_2d, SC26_2e, SC26_2de; only those with Ethernet listen on TCP/TLS)\n" +
             "  --address   the address listened on (default 127.0.0.1)\n" +
             "  --tcp-port  plain TCP port (default 63752); --tls-port TLS port (default 63753); 0 picks a free one\n" +
             "  --serial    link a pseudo-terminal there as the USB serial port, e.g. /dev/ttyACM90\n" +
+            "  --xm        also play the XM card programmer with this card file (in while the file exists),\n" +
+            "              its port linked at --xm-serial, e.g. /dev/ttyXM90\n" +
+            "On its console (standard input), \"terminal <n> on|off\" switches input terminal n (the\n" +
+            "modules' terminals counted from 1) for live mode.\n" +
             "It runs until it is killed (Ctrl+C removes the serial link first).";
 
         private static readonly object _logLock = new object();
@@ -67,6 +73,8 @@ namespace CALVAVO.ControllerStandIn
             int tcpPort = 63752;
             int tlsPort = 63753;
             string serialPath = null;
+            string cardPath = null;
+            string cardSerialPath = null;
 
             for (int index = 0; index < args.Length; index++)
             {
@@ -111,9 +119,20 @@ namespace CALVAVO.ControllerStandIn
                     case "--serial":
                         serialPath = value;
                         break;
+                    case "--xm":
+                        cardPath = value;
+                        break;
+                    case "--xm-serial":
+                        cardSerialPath = value;
+                        break;
                     default:
                         return Fail("Unknown option " + option);
                 }
+            }
+
+            if ((cardPath == null) != (cardSerialPath == null))
+            {
+                return Fail("--xm and --xm-serial go together");
             }
 
             Controller controller;
@@ -148,6 +167,14 @@ namespace CALVAVO.ControllerStandIn
                     Links.ServeSerial(controller, terminal, serialPath);
                     Log("controller", "serial port " + serialPath + " -> " + terminal.SlavePath);
                 }
+
+                if (cardPath != null)
+                {
+                    var cardTerminal = new PseudoTerminal(cardSerialPath);
+                    Console.CancelKeyPress += (sender, e) => cardTerminal.RemoveLink();
+                    new CardProgrammer(cardPath).Serve(cardTerminal);
+                    Log("xm", "card programmer " + cardSerialPath + " -> " + cardTerminal.SlavePath + ", card " + Path.GetFullPath(cardPath));
+                }
             }
             catch (Exception e)
             {
@@ -156,6 +183,21 @@ namespace CALVAVO.ControllerStandIn
             }
 
             Log("controller", "ready");
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                int number;
+                if (words.Length == 3 && words[0] == "terminal" && int.TryParse(words[1], out number) && number > 0 && (words[2] == "on" || words[2] == "off"))
+                {
+                    controller.SetTerminal(number, words[2] == "on");
+                    Log("console", "terminal " + number + " " + words[2]);
+                }
+                else if (words.Length > 0)
+                {
+                    Log("console", "unknown command; terminal <n> on|off");
+                }
+            }
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }

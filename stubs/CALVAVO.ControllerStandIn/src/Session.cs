@@ -1,5 +1,6 @@
 // Stand-in for the safety controller, a device this machine lacks. See README.md, "Stand-ins".
 using System;
+using CALVAVO.GaldeNo;
 
 namespace CALVAVO.ControllerStandIn
 {
@@ -12,8 +13,8 @@ namespace CALVAVO.ControllerStandIn
     }
 
     /// <summary>
-    /// What the controller keeps per link: the user logged in over the network and the user in
-    /// configuration mode (0 for none, else 1 to 3). Both end with the link.
+    /// What the controller keeps per link: the user logged in over the network, the user in
+    /// configuration mode (0 for none, else 1 to 3) and live mode. All end with the link.
     /// </summary>
     internal class Session
     {
@@ -45,12 +46,30 @@ namespace CALVAVO.ControllerStandIn
         /// <summary>Set by SYSTEM_RESET: the controller restarts once its answer is sent.</summary>
         public bool RestartRequested { get; set; }
 
-        /// <summary>Forgets the login and configuration mode, as a lost link or a restart does.</summary>
+        /// <summary>
+        /// Live mode: the START request whose sequence the state frames carry, from when its answer
+        /// is sent (Links); null when live mode is off.
+        /// </summary>
+        public GaldeNoFrame LiveStart { get; set; }
+
+        /// <summary>Set by START, cleared by END: live mode asked for.</summary>
+        public bool Live { get; set; }
+
+        /// <summary>Live mode's ISD choice: the chains reported (a bit each), and the chain and device reported in detail.</summary>
+        public uint IsdChains { get; set; }
+
+        public uint IsdChain { get; set; }
+
+        public uint IsdDevice { get; set; }
+
+        /// <summary>Forgets the login, configuration mode and live mode, as a lost link or a restart does.</summary>
         public void Reset()
         {
             LoginUser = 0;
             ConfigurationUser = 0;
             RestartRequested = false;
+            Live = false;
+            LiveStart = null;
         }
     }
 }

@@ -85,12 +85,36 @@ namespace CALVAVO.XM
         }
 
         /// <summary>
-        /// The network configuration an XM card carries. The program only passes it on whole
-        /// (DeviceManagerVM to XMPDevice.ApplyXMPNetworkSettings); its fields come with the code
-        /// that reads them.
+        /// The network configuration an XM card carries, 32 bytes: addresses, Ethernet on, link
+        /// speed (0 auto, 10, 100) and duplex (1 full), the Modbus and EtherNet/IP formats, the
+        /// actuation code, the network timeout, QuickSet IP, CVE and LVE (bytes are 0 or 1).
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct SC_Network_Configuration_t
         {
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+            public byte[] IP_Address;
+
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+            public byte[] Subnet_Mask;
+
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+            public byte[] Gateway_Address;
+
+            public byte Ethernet_Enabled;
+            public byte Link_Speed;
+            public byte Link_Duplex;
+            public byte Modbus_Swap_Bytes;
+            public byte Modbus_Format_32Bit;
+            public byte EIP_Swap_Bytes;
+            public byte EIP_Format_32Bit;
+            public byte EIP_String_Length;
+            public Int32 Actuation_Code;
+            public byte Network_Timeout_Enabled;
+            public Int32 Network_Timeout_ms;
+            public byte QuickSet_IP;
+            public byte CVE_Enabled;
+            public byte LVE_Enabled;
         }
 
         #endregion

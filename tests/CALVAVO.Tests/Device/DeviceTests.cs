@@ -19,6 +19,7 @@ using CALVAVO.ViewModel.Communication;
 using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.Text;
 using GalaSoft.MvvmLight.Messaging;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace CALVAVO.Tests.Device
@@ -27,11 +28,13 @@ namespace CALVAVO.Tests.Device
     /// Starts the controller stand-in (stubs/CALVAVO.ControllerStandIn) once with mono on loopback,
     /// on free TCP and TLS ports, its serial pseudo-terminal linked at a /dev/ttyACM name where the
     /// USB listener looks (needs root, as CI has); kills it at the end. Test runs on one machine
-    /// take turns (a lock file), since every run's listener would find every run's link.
+    /// take turns (a lock file), since every run's listener would find every run's link. It also
+    /// plays the XM card programmer at a /dev/ttyXM name, its card the file CardFile (blank).
     /// </summary>
     public sealed class StandInFixture : IDisposable
     {
         public const string UsbPort = "/dev/ttyACM87";
+        public const string XMPort = "/dev/ttyXM87";
 
         private readonly Process _process;
         private readonly int _lock;
@@ -43,12 +46,15 @@ namespace CALVAVO.Tests.Device
             flock(_lock, 2 /* LOCK_EX */);
             Directory.CreateDirectory(_folder);
             string serial = Path.Combine(_folder, "tty");
+            CardFile = Path.Combine(_folder, "card.bin");
+            File.WriteAllBytes(CardFile, new byte[0]);
             string exe = FindStandIn(AppDomain.CurrentDomain.BaseDirectory);
             _process = new Process
             {
-                StartInfo = new ProcessStartInfo("mono", "\"" + exe + "\" --tcp-port 0 --tls-port 0 --serial \"" + serial + "\"")
+                StartInfo = new ProcessStartInfo("mono", "\"" + exe + "\" --tcp-port 0 --tls-port 0 --serial \"" + serial + "\" --xm \"" + CardFile + "\" --xm-serial \"" + serial + "xm\"")
                 {
                     UseShellExecute = false,
+                    RedirectStandardInput = true,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true
                 }
@@ -72,15 +78,27 @@ namespace CALVAVO.Tests.Device
 
             unlink(UsbPort);
             Assert.Equal(0, symlink(serial, UsbPort));
+            unlink(XMPort);
+            Assert.Equal(0, symlink(serial + "xm", XMPort));
         }
+
+        public string CardFile { get; private set; }
 
         public int TcpPort { get; private set; }
 
         public int TlsPort { get; private set; }
 
+        /// <summary>A line on the stand-in's console, e.g. "terminal 1 on".</summary>
+        public void Console(string line)
+        {
+            _process.StandardInput.WriteLine(line);
+            _process.StandardInput.Flush();
+        }
+
         public void Dispose()
         {
             unlink(UsbPort);
+            unlink(XMPort);
             try
             {
                 _process.Kill();
@@ -125,18 +143,19 @@ namespace CALVAVO.Tests.Device
     /// dialog as a user would; the network links through XS26Device.
     /// </summary>
     [Collection("RootVM")]
-    public class DeviceTests : IClassFixture<StandInFixture>, IDisposable
+    public partial class DeviceTests : IClassFixture<StandInFixture>, IDisposable
     {
         private static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
 
         private readonly StandInFixture _standIn;
         private readonly RootVM _root;
+        private readonly TestDialogs _dialogs = new TestDialogs();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "calvavo-" + Guid.NewGuid().ToString("N"));
 
         public DeviceTests(StandInFixture standIn)
         {
             _standIn = standIn;
-            _root = new RootVM(new TestSettings(), new TestDialogs());
+            _root = new RootVM(new TestSettings(), _dialogs);
             Directory.CreateDirectory(_folder);
         }
 
@@ -327,9 +346,56 @@ namespace CALVAVO.Tests.Device
             Assert.Equal(FlexBlock1.FLEX_BLOCK_1_SIZE, (int)binaryProject.flexBlock1.BlockInfo.Size);
         }
 
+        [Fact]
+        public void PackageDiagnosticsWritesItsFourParts()
+        {
+            DeviceManagerVM manager = UsbManager();
+            _dialogs.SaveFile = new FileInfo(Path.Combine(_folder, "diagnostics.zip"));
+
+            manager.PackageDiagnosticsCommand.Execute(null);
+            ZipFile zip = null;
+            WaitFor(() => (zip = OpenZip(_dialogs.SaveFile)) != null);
+            using (zip)
+            {
+                Assert.Equal(new[] { "ModuleInformation.txt", "FaultLog.txt", "ConfigLog.txt", "Config.xcc" }, zip.Cast<ZipEntry>().Select(e => e.Name));
+                Assert.Contains("\"FirmwarePartNumber\": 1", new StreamReader(zip.GetInputStream(zip.GetEntry("ModuleInformation.txt"))).ReadToEnd());
+                var xcc = new FileInfo(Path.Combine(_folder, "Config.xcc"));
+                using (FileStream file = xcc.Create())
+                {
+                    zip.GetInputStream(zip.GetEntry("Config.xcc")).CopyTo(file);
+                }
+                Assert.True(BinaryProject.TryReadFromFile(xcc, out _));
+            }
+        }
+
+        /// <summary>A wrong PIN is a fault the stand-in logs; the fault log dialog shows it.</summary>
+        [Fact]
+        public void FaultLogShowsARefusedPin()
+        {
+            DeviceManagerVM manager = UsbManager();
+            Assert.False(manager.Device.FlexBlockWrite(new byte[FlexBlock1.FLEX_BLOCK_1_SIZE], "4711").Success);
+
+            manager.FaultLogCommand.Execute(null);
+            var record = WaitForDialog<FaultLogVM>().Records.First();
+            Assert.Equal(FaultLogRecord.GeneralErrorCodeType.SYSTEM, record.Record.GeneralErrorCode);
+            Assert.Equal("System", record.ErrorType.Translate(Translations.EnglishCulture));
+        }
+
         #region Helpers
 
-        private static Project SampleProject()
+        private static ZipFile OpenZip(FileInfo file)
+        {
+            try
+            {
+                return new ZipFile(file.FullName);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        internal static Project SampleProject()
         {
             Project project = ProjectFactory.NewProject(ModuleType.SC26_2de);
             project.ProjectName = "Device test";
@@ -388,7 +454,7 @@ namespace CALVAVO.Tests.Device
             }
         }
 
-        private static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
@@ -398,7 +464,7 @@ namespace CALVAVO.Tests.Device
             }
         }
 
-        private sealed class TestSettings : ISettingsProvider
+        internal sealed class TestSettings : ISettingsProvider
         {
             public void RecordFile(FileInfo savedFile) { }
             public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
@@ -411,10 +477,11 @@ namespace CALVAVO.Tests.Device
             public string LastEthernetProtocol { get; set; }
         }
 
-        private sealed class TestDialogs : IDialogProvider
+        internal sealed class TestDialogs : IDialogProvider
         {
             public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
+            public FileInfo SaveFile;
+            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return SaveFile; }
             public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
             public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
             public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.DONT_SAVE; }

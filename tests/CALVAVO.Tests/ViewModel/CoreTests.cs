@@ -86,6 +86,10 @@ namespace CALVAVO.Tests.ViewModel
                 error.Close();
                 Assert.Empty(root.DialogStack);
 
+                // Inverted logic created: the alert of its own.
+                Messenger.Default.Send(new InvertedLogicCreatedMessage());
+                Assert.IsType<AlertInvertedLogicVM>(root.DialogStack.Single()).Close();
+
                 // A dialog added directly (as App does) also leaves when it closes.
                 var grid = new KVPGridDialogVM(new CALVAVO.Common.Collections.BulkObservableCollection<KVPInfo>(), new CALVAVO.Common.Collections.BulkObservableCollection<System.Windows.Input.ICommand>());
                 root.DialogStack.Add(grid);
@@ -139,35 +143,6 @@ namespace CALVAVO.Tests.ViewModel
             KVPInfo author = rows.Single(r => r.Property == project.ProjectProperties.Author);
             Assert.Equal("Ada", author.Value.Translate(null));
             Assert.False(string.IsNullOrEmpty(author.Key.Translate(CALVAVO.Language.Translations.EnglishCulture)));
-        }
-
-        private sealed class TestSettings : ISettingsProvider
-        {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-        }
-
-        private sealed class TestDialogs : IDialogProvider
-        {
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

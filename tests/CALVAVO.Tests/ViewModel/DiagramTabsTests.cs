@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CALVAVO.Device;
 using CALVAVO.Language;
@@ -126,7 +125,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void ThePrintSelectionGivesThePagesOfThePartsChosen()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 var selection = new PrintSelectionVM(root);
@@ -161,31 +160,6 @@ namespace CALVAVO.Tests.ViewModel
             return rung.Cells.Select(c => c is LLElementVM
                 ? ((LLElementVM)c).Type + " " + ((LLElementVM)c).Row + "," + ((LLElementVM)c).Column
                 : ((LLCellVM)c).CellType + " " + ((LLCellVM)c).Row + "," + ((LLCellVM)c).Column);
-        }
-
-        private sealed class Fakes : ISettingsProvider, IDialogProvider
-        {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

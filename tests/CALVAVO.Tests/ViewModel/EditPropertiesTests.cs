@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CALVAVO.Language;
 using CALVAVO.Model;
@@ -13,7 +12,6 @@ using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.Dialogs.EditProperties;
 using CALVAVO.ViewModel.Messages;
-using CALVAVO.ViewModel.Text;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
@@ -30,7 +28,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void AnInputEditedAndSavedChangesTheModelAndCancelLeavesIt()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             var renames = new List<NameChangeMessage>();
             Messenger.Default.Register<NameChangeMessage>(renames, renames.Add);
             try
@@ -74,7 +72,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void ANameInUseIsRefusedWithItsProblemText()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 AddStop(root.Model, "ES1");
@@ -94,7 +92,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void ASafetyOutputSplitsIntoAPairAndJoinsAgain()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -125,7 +123,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void DeleteRemovesTheElementAndItsConnections()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -149,7 +147,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void SaveWaitsUntilTerminalsAndTimesFollowTheirRules()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -187,7 +185,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void AnIsdChainOtherIsdInputHaveKeepsSaveBack()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -213,7 +211,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void ASingleChannelStopFeedingAnSqsInputIsNotSaved()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -266,31 +264,6 @@ namespace CALVAVO.Tests.ViewModel
                 new Integer(PropertyType.ISDChannel, chain, 0, Project.ISD_CHAINS - 1), new OutputNodePrimary()));
             project.Inputs.Add(input);
             return input;
-        }
-
-        private sealed class Fakes : ISettingsProvider, IDialogProvider
-        {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CALVAVO.Device;
@@ -12,7 +11,6 @@ using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.Dialogs.EditProperties;
 using CALVAVO.ViewModel.Equipment;
-using CALVAVO.ViewModel.Text;
 using Xunit;
 using ModuleDescriptor = CALVAVO.Model.ModuleDescriptor;
 
@@ -28,7 +26,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void ModulesAreAddedUntilTheProjectIsFull()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -61,7 +59,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void AnInputChosenOnAModuleIsAddedWhenItsEditDialogSaves()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -93,7 +91,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void InputsTakeFreeTerminalsAndDeletingOneFreesThem()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -128,7 +126,7 @@ namespace CALVAVO.Tests.ViewModel
         [Fact]
         public void VirtualStatusOutputsCountDownFromTheirLimit()
         {
-            var root = new RootVM(new Fakes(), new Fakes());
+            var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
@@ -168,31 +166,6 @@ namespace CALVAVO.Tests.ViewModel
             {
                 root.Dispose();
             }
-        }
-
-        private sealed class Fakes : ISettingsProvider, IDialogProvider
-        {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

@@ -108,6 +108,7 @@ namespace CALVAVO.Tests.ViewModel
                 root.Model.ProjectName = "Line 4";
                 Assert.False(root.ModelIsSaved);
                 root.SaveFileAsCommand.Execute(null);
+                Assert.Null(dialogs.SaveFilter);
 
                 Assert.True(File.Exists(dialogs.SaveFile.FullName));
                 Assert.Equal("Line 4", ProjectNameIn(dialogs.SaveFile));
@@ -166,6 +167,7 @@ namespace CALVAVO.Tests.ViewModel
                 // The .xcc holds the confirmed configuration, not the project: saving asks for an .xsc.
                 root.SaveFileCommand.Execute(null);
                 Assert.Equal(1, dialogs.SaveFileQuestions);
+                Assert.Null(dialogs.SaveFilter);
                 Assert.Equal("Press line", ProjectNameIn(dialogs.SaveFile));
                 Assert.Equal(dialogs.SaveFile.FullName, root.ModelFile.FullName);
 
@@ -321,63 +323,6 @@ namespace CALVAVO.Tests.ViewModel
             Assert.True(next.ShowAboutOnStartup);
             Assert.True(next.ShowResponseTimeDifferenceAlert);
             Assert.False(next.EuroIcons);
-        }
-
-        /// <summary>Keeps the recent files and settings in memory, as RecentFileProvider does until Persist.</summary>
-        private sealed class TestSettings : ISettingsProvider
-        {
-            private readonly List<FileInfo> _files = new List<FileInfo>();
-
-            public void RecordFile(FileInfo savedFile)
-            {
-                _files.RemoveAll(f => f.FullName == savedFile.FullName);
-                _files.Insert(0, savedFile);
-            }
-
-            public IEnumerable<FileInfo> RecentFiles() { return _files.Where(f => File.Exists(f.FullName)).ToList(); }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-        }
-
-        /// <summary>A user who chooses the files given and answers the save question with SaveAnswer.</summary>
-        private sealed class TestDialogs : IDialogProvider
-        {
-            public FileInfo OpenFile { get; set; }
-            public FileInfo SaveFile { get; set; }
-            public SaveCancelResult SaveAnswer { get; set; }
-            public int SaveQuestions { get; private set; }
-            public int SaveFileQuestions { get; private set; }
-
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null)
-            {
-                SaveFileQuestions++;
-                Assert.Null(filter);
-                return SaveFile;
-            }
-
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return OpenFile; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-
-            public SaveCancelResult AskSaveDontCancel()
-            {
-                SaveQuestions++;
-                return SaveAnswer;
-            }
-
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

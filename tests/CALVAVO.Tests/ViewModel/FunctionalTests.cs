@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -13,11 +12,9 @@ using CALVAVO.Tests.Model;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Dialogs;
+using CALVAVO.ViewModel.Dialogs.EditProperties;
 using CALVAVO.ViewModel.Functional;
 using CALVAVO.ViewModel.Functional.Block;
-using CALVAVO.ViewModel.Messages;
-using CALVAVO.ViewModel.Text;
-using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 using Point = CALVAVO.Common.Geometry.Point;
 
@@ -36,8 +33,6 @@ namespace CALVAVO.Tests.ViewModel
         public void PageMenuAddsAPageAndTheBlockMenuPlacesBlocksOnIt()
         {
             var root = new RootVM(new TestSettings(), new TestDialogs());
-            var edited = new List<object>();
-            Messenger.Default.Register<EditObjectMessage>(this, m => edited.Add(m.Item));
             try
             {
                 Project project = root.Model;
@@ -50,8 +45,13 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal("Page 2", page.Title.Translate(English));
 
                 StandardCommand addOr = functional.AddFunctionalElement.AddCommands.Single(c => c.Label.Translate(English) == "OR");
+                // The block is added when its edit dialog saves; a cancelled dialog adds nothing.
                 addOr.Execute(null);
-                addOr.Execute(null);
+                root.DialogStack.Single().CancelCloseCommand.Execute(null);
+                Assert.Empty(project.FunctionBlocks);
+                Assert.Empty(root.DialogStack);
+                SaveNew(root, addOr);
+                SaveNew(root, addOr);
 
                 Assert.Equal(new[] { "OR1", "OR2" }, project.FunctionBlocks.Select(b => b.Properties.Name.Value));
                 // From the top of the first block column down, each block taking two rows.
@@ -59,12 +59,9 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal(new PageLocation(page.Page, 2, 1), project.FunctionBlocks[1].Properties.MasterLocation.Value);
                 Assert.Equal(project.FunctionBlocks, page.FunctionalLocationsVisible.Cast<FunctionBlockVM>().Select(b => b.FunctionBlock));
                 Assert.Empty(functional.Pages[0].FunctionalLocationsVisible.OfType<FunctionBlockVM>());
-                // Each new block is opened for editing.
-                Assert.Equal(project.FunctionBlocks.Cast<object>(), edited);
             }
             finally
             {
-                Messenger.Default.Unregister(this);
                 root.Dispose();
             }
         }
@@ -84,7 +81,7 @@ namespace CALVAVO.Tests.ViewModel
                 functional.PreviousPageCommand.Execute(null);
                 Page second = project.FunctionalPages[1];
                 Assert.Same(second, functional.CurrentPage.Page);
-                functional.AddFunctionalElement.AddCommands.First().Execute(null);
+                SaveNew(root, functional.AddFunctionalElement.AddCommands.First());
                 Assert.False(functional.DeletePageCommand.CanExecute(null));
                 Assert.False(project.DeleteFunctionalPage(second));
 
@@ -132,14 +129,16 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal(new[] { connection.Output, null }, so1VM.InputPoints.Select(p => p.Source));
 
                 // A NOT block takes one signal: a second one is refused with the rule's text.
-                root.Functional.AddFunctionalElement.AddCommands.Single(c => c.Label.Translate(English) == "NOT").Execute(null);
+                SaveNew(root, root.Functional.AddFunctionalElement.AddCommands.Single(c => c.Label.Translate(English) == "NOT"));
                 FunctionBlockVM not = page.FunctionalLocationsVisible.OfType<FunctionBlockVM>().Single();
                 InputVM es2VM = page.FunctionalLocationsVisible.OfType<InputVM>().Single(i => i.Element == es2);
                 es1VM.OutputPoints.Single().ConnectCommand.Execute(not.InputPoints.Single());
                 es2VM.OutputPoints.Single().ConnectCommand.Execute(not.InputPoints.Single());
 
                 Assert.Equal(2, project.FunctionalConnections.Count);
-                AlertVM alert = root.DialogStack.OfType<AlertVM>().Single();
+                // Saving the NOT block told of its inverted logic first.
+                Assert.IsType<AlertInvertedLogicVM>(root.DialogStack.OfType<AlertVM>().First());
+                AlertVM alert = root.DialogStack.OfType<AlertVM>().Last();
                 Assert.Equal("Connection error: Node full input", alert.MessageText.Translate(English));
             }
             finally
@@ -206,7 +205,8 @@ namespace CALVAVO.Tests.ViewModel
             {
                 Project project = root.Model;
                 Input input = ProjectFactory.AddInput(project, project.Modules[0], "ES1", 1, 2);
-                Block or = root.Functional.AddFunctionalElement.Add(project.QueryAddableFunctionalElements().First().Value);
+                root.Functional.AddFunctionalElement.Add(project.QueryAddableFunctionalElements().First().Value).SaveCommand.Execute(null);
+                Block or = project.FunctionBlocks.Single();
                 project.Connect(input.Properties.OutputNodePrimary, or.Properties.InputNodePrimary);
                 project.Connect(or.Properties.OutputNodePrimary, project.SafetyOutputs[0].Properties.InputNodePrimary);
                 ProjectFactory.Connect(project, input, project.SafetyOutputs[1]);
@@ -238,7 +238,8 @@ namespace CALVAVO.Tests.ViewModel
                 Input input = ProjectFactory.AddInput(project, project.Modules[0], "ES1", 1, 2);
                 input.Properties.MasterLocation.Value = new PageLocation(project.FunctionalPages[0], 0, 0);
                 root.Functional.AddPageCommand.Execute(null);
-                Block or = root.Functional.AddFunctionalElement.Add(project.QueryAddableFunctionalElements().First().Value);
+                root.Functional.AddFunctionalElement.Add(project.QueryAddableFunctionalElements().First().Value).SaveCommand.Execute(null);
+                Block or = project.FunctionBlocks.Single();
                 project.Connect(input.Properties.OutputNodePrimary, or.Properties.InputNodePrimary);
 
                 FunctionalPageVM second = root.Functional.Pages[1];
@@ -291,7 +292,8 @@ namespace CALVAVO.Tests.ViewModel
                 Project project = root.Model;
                 Input input = ProjectFactory.AddInput(project, project.Modules[0], "ES1", 1, 2);
                 root.Functional.AddPageCommand.Execute(null);
-                Block or = root.Functional.AddFunctionalElement.Add(project.QueryAddableFunctionalElements().First().Value);
+                root.Functional.AddFunctionalElement.Add(project.QueryAddableFunctionalElements().First().Value).SaveCommand.Execute(null);
+                Block or = project.FunctionBlocks.Single();
                 project.Connect(input.Properties.OutputNodePrimary, or.Properties.InputNodePrimary);
                 project.Connect(or.Properties.OutputNodePrimary, project.SafetyOutputs[0].Properties.InputNodePrimary);
 
@@ -314,33 +316,11 @@ namespace CALVAVO.Tests.ViewModel
             }
         }
 
-        private sealed class TestSettings : ISettingsProvider
+        /// <summary>Runs a block menu command and saves the edit dialog it opens.</summary>
+        private static void SaveNew(RootVM root, StandardCommand add)
         {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-        }
-
-        private sealed class TestDialogs : IDialogProvider
-        {
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
+            add.Execute(null);
+            root.DialogStack.OfType<EditPropertiesVM>().Single().SaveCommand.Execute(null);
         }
     }
 }

@@ -13,7 +13,6 @@ using CALVAVO.Tests.Model;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.IndustrialEthernet;
-using CALVAVO.ViewModel.Text;
 using Xunit;
 
 namespace CALVAVO.Tests.ViewModel
@@ -39,7 +38,7 @@ namespace CALVAVO.Tests.ViewModel
             AddOutput("Door", 0, ElementType.IndependentInput, null);
             AddOutput("Remote", 17, ElementType.Type25, start);
             AddOutput("Late", 70, ElementType.Type25, null);
-            _root = new RootVM(new Settings(), new Dialogs { File = new FileInfo(_file) }) { Model = _project };
+            _root = new RootVM(new TestSettings(), new TestDialogs { SaveFile = new FileInfo(_file) }) { Model = _project };
         }
 
         public void Dispose()
@@ -174,37 +173,6 @@ namespace CALVAVO.Tests.ViewModel
             _project.VirtualStatusOutputs.Add(new VirtualStatusOutput(type, new Owner(
                 new TextString(PropertyType.Name, name), new Integer(PropertyType.VirtualStatusOutputNumber, number, 0, 255),
                 new InputSelector(source), new ProfinetLocationSelection(null))));
-        }
-
-        private sealed class Settings : ISettingsProvider
-        {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-        }
-
-        /// <summary>A user who picks File whenever a file is asked for.</summary>
-        private sealed class Dialogs : IDialogProvider
-        {
-            public FileInfo File { get; set; }
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return File; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return File; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.DONT_SAVE; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

@@ -1,11 +1,8 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CALVAVO.Model;
 using CALVAVO.ViewModel;
-using CALVAVO.ViewModel.Dialogs;
 using CALVAVO.ViewModel.Samples;
-using CALVAVO.ViewModel.Text;
 using Xunit;
 
 namespace CALVAVO.Tests.ViewModel
@@ -61,44 +58,13 @@ namespace CALVAVO.Tests.ViewModel
 
                 SampleProject.SampleApplications().Single().OpenCommand.Execute(null);
 
-                Assert.Equal(1, dialogs.Asked);
+                Assert.Equal(1, dialogs.SaveQuestions);
                 Assert.Same(project, root.Model);
             }
             finally
             {
                 root.Dispose();
             }
-        }
-
-        private sealed class TestSettings : ISettingsProvider
-        {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-        }
-
-        private sealed class TestDialogs : IDialogProvider
-        {
-            public int Asked { get; private set; }
-
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { Asked++; return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
         }
     }
 }

@@ -5,6 +5,9 @@ namespace CALVAVO.Views.Dialogs
 {
     public partial class AlertInvertedLogicView : UserControl
     {
+        /// <summary>
+        /// Inverted logic alert view; its behaviour comes from XAML and data context.
+        /// </summary>
         public AlertInvertedLogicView()
         {
             InitializeComponent();

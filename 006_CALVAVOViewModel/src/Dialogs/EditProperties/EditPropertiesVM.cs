@@ -1810,7 +1810,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                 HandleSQSPropertyChange();
             }
             if (_elementType == ElementType.XM_FC || _elementType == ElementType.XM_FO 
-                || _elementType == ElementType.LogicNot)
+                || _elementType == ElementType.NOT)
             {
                 MessengerInstance.Send(new InvertedLogicCreatedMessage());
             }

@@ -11,8 +11,9 @@ namespace CALVAVO.Common.WPF.Drag
     /// IsDragging and DragOffset is how far the mouse has moved from where it was pressed; the
     /// drag adorners follow both. On release the element's DropCommand runs with the DropTarget of
     /// the element dropped on, when there is one and the command is set; otherwise its MoveCommand
-    /// runs with the offset (a CALVAVO.Common.Geometry.Point). A drag source inside another one
-    /// drags alone.
+    /// runs with the offset (a CALVAVO.Common.Geometry.Point). A DropTarget that is a command runs
+    /// instead, with the dragged element's DataContext, when it takes that (the equipment tab's drop
+    /// points). A drag source inside another one drags alone.
     /// </summary>
     public static class DragDropProperties
     {
@@ -171,7 +172,16 @@ namespace CALVAVO.Common.WPF.Drag
 
             ICommand dropCommand = GetDropCommand(element);
             ICommand moveCommand = GetMoveCommand(element);
-            if (dropCommand != null && target != null)
+            var targetCommand = target as ICommand;
+            if (targetCommand != null)
+            {
+                object data = ((FrameworkElement)element).DataContext;
+                if (Takes(targetCommand, data))
+                {
+                    targetCommand.Execute(data);
+                }
+            }
+            else if (dropCommand != null && target != null)
             {
                 if (dropCommand.CanExecute(target))
                 {
@@ -185,6 +195,19 @@ namespace CALVAVO.Common.WPF.Drag
                 {
                     moveCommand.Execute(parameter);
                 }
+            }
+        }
+
+        /// <summary>Whether the command takes the data; data of another type is refused.</summary>
+        private static bool Takes(ICommand command, object data)
+        {
+            try
+            {
+                return command.CanExecute(data);
+            }
+            catch (System.InvalidCastException)
+            {
+                return false;
             }
         }
 
