@@ -1606,7 +1606,6 @@ namespace CALVAVO.Language
         DeviceNotCompatibleError,
         Edit_Info_Btn,
         EnableStartupTest,
-        EnterLiveModeResetCancelbutton,
         EnterLiveModeResetNoReadbutton,
         EnterLiveModeResetReadbutton,
         EnterLiveModeResetWarning,

@@ -679,7 +679,7 @@ namespace CALVAVO.ViewModel
         private bool _isDiagnosticsModeOn;
 
         /// <summary>
-        /// Nothing in the program raises it yet; App closes the main window when it is raised.
+        /// Nothing in the program raises it; App closes the main window when it is raised.
         /// </summary>
         public event EventHandler ShutDownApplication;
 
@@ -739,7 +739,7 @@ namespace CALVAVO.ViewModel
         }
 
         // The view models of the tabs, which HelpProvider compares with CurrentTabSelection's
-        // DataContext. Null until the tabs come (each takes its own view model type then).
+        // DataContext; null while there is no project.
 
         /// <summary>
         /// The equipment tab of the project being edited; made anew with each project (the one

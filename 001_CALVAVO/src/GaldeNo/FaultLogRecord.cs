@@ -25,8 +25,8 @@ namespace CALVAVO.GaldeNo
         }
 
         /// <summary>
-        /// The detailed fault code as the controller sends it. No code has a name of its own yet, so
-        /// a code shows as its number.
+        /// The detailed fault code as the controller sends it. No code has a name of its own, so a
+        /// code shows as its number.
         /// </summary>
         public enum AdvancedErrorCodeType : ushort
         {

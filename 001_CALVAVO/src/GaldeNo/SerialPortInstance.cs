@@ -17,7 +17,7 @@ namespace CALVAVO.GaldeNo
     private UnixTerminalStream _Terminal;
 
     ///<summary>Linux's speed code for 115200 baud (B115200)</summary>
-    private const uint LINUX_B115200 = 0x1002;
+    public const uint LINUX_B115200 = 0x1002;
 
     public SerialPortInstance(string portName) {
       _PortName = portName;

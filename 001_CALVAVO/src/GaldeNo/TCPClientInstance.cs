@@ -11,18 +11,17 @@ namespace CALVAVO.GaldeNo
   ///<summary>
   /// A network link to a controller at an address and port, plain TCP or TLS (SslStream) as its
   /// TCPStreamType says. A Prefer kind whose TLS link cannot be opened (refused, or the handshake
-  /// or certificate check fails) opens plain TCP on PlainPort instead.
+  /// or certificate check fails) opens plain TCP on PLAIN_PORT instead.
   ///</summary>
   public class TCPClientInstance : GaldeNoClient
   {
     ///<summary>The controller's plain TCP port</summary>
-    public const int DEFAULT_PLAIN_PORT = 63752;
+    private const int PLAIN_PORT = 63752;
 
     private readonly IPAddress _Address;
     private readonly int _Port;
     private readonly TCPStreamType _StreamType;
     private TcpClient _TcpClient;
-    private bool _IsTls;
 
     public TCPClientInstance(IPAddress address, int port, TCPStreamType streamType) {
       if (address == null) {
@@ -31,7 +30,6 @@ namespace CALVAVO.GaldeNo
       _Address = address;
       _Port = port;
       _StreamType = streamType;
-      PlainPort = DEFAULT_PLAIN_PORT;
     }
 
     public override ClientType Type {
@@ -43,34 +41,6 @@ namespace CALVAVO.GaldeNo
     public override string Name {
       get {
         return _Address + ":" + _Port;
-      }
-    }
-
-    public IPAddress Address {
-      get {
-        return _Address;
-      }
-    }
-
-    public int Port {
-      get {
-        return _Port;
-      }
-    }
-
-    public TCPStreamType StreamType {
-      get {
-        return _StreamType;
-      }
-    }
-
-    ///<summary>The plain TCP port a Prefer kind falls back to</summary>
-    public int PlainPort { get; set; }
-
-    ///<summary>True when the open link runs over TLS</summary>
-    public bool IsTls {
-      get {
-        return _IsTls;
       }
     }
 
@@ -86,7 +56,7 @@ namespace CALVAVO.GaldeNo
             return OpenTls(_StreamType == TCPStreamType.PreferTLS_Secured);
           }
           catch (Exception e) when (e is IOException || e is SocketException || e is AuthenticationException) {
-            return OpenPlain(PlainPort);
+            return OpenPlain(PLAIN_PORT);
           }
         default:
           return OpenPlain(_Port);
@@ -98,7 +68,6 @@ namespace CALVAVO.GaldeNo
         _TcpClient.Close();
         _TcpClient = null;
       }
-      _IsTls = false;
     }
 
     private TcpClient Connect(int port) {
@@ -123,7 +92,6 @@ namespace CALVAVO.GaldeNo
 
     private Stream OpenPlain(int port) {
       _TcpClient = Connect(port);
-      _IsTls = false;
       return _TcpClient.GetStream();
     }
 
@@ -139,7 +107,6 @@ namespace CALVAVO.GaldeNo
         var ssl = new SslStream(client.GetStream(), false, validation);
         ssl.AuthenticateAsClient(_Address.ToString(), null, SslProtocols.Tls12, false);
         _TcpClient = client;
-        _IsTls = true;
         return ssl;
       }
       catch (Exception) {

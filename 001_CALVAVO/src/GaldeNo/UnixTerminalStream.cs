@@ -12,7 +12,7 @@ namespace CALVAVO.GaldeNo
   /// over). Reads wait at most ReadTimeout and then throw TimeoutException, as SerialPort's
   /// stream does.
   ///</summary>
-  internal sealed class UnixTerminalStream : Stream
+  public sealed class UnixTerminalStream : Stream
   {
     private const int O_RDWR = 0x2;
     private const int O_NOCTTY = 0x100;

@@ -1,40 +1,13 @@
-using System.Windows;
-using CALVAVO.ViewModel;
-
 namespace CALVAVO.Windows
 {
     /// <summary>
     /// Tells that a count has changed and asks whether to save: Save, Don't save or Cancel.
     /// </summary>
-    public partial class CountChange : Window
+    public partial class CountChange : SaveCancelWindow
     {
-        /// <summary>
-        /// Closing the dialog without a button click counts as CANCEL.
-        /// </summary>
         public CountChange()
         {
             InitializeComponent();
-            ReturnResult = SaveCancelResult.CANCEL;
-        }
-
-        public SaveCancelResult ReturnResult { get; set; }
-
-        private void ButtonSave_Click(object sender, RoutedEventArgs e)
-        {
-            ReturnResult = SaveCancelResult.SAVE;
-            Close();
-        }
-
-        private void ButtonDontSave_Click(object sender, RoutedEventArgs e)
-        {
-            ReturnResult = SaveCancelResult.DONT_SAVE;
-            Close();
-        }
-
-        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
-        {
-            ReturnResult = SaveCancelResult.CANCEL;
-            Close();
         }
     }
 }

@@ -7,7 +7,7 @@ namespace CALVAVO.ViewModel.Command
     /// A command that acts on the configuration being edited: editing an object, reading or
     /// writing the controller's configuration. It also keeps the messenger of the view model that
     /// made it, the channel on which the program's editing state (for example live mode, in which
-    /// the configuration is only watched) is announced; for now it behaves as a StandardCommand.
+    /// the configuration is only watched) is announced; otherwise it behaves as a StandardCommand.
     /// </summary>
     public class EditModeCommand : StandardCommand
     {

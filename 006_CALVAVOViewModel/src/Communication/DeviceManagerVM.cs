@@ -2661,8 +2661,8 @@ namespace CALVAVO.ViewModel.Communication
 		/// <summary>
 		/// Adds the new TCP device to the same filtered collection that USB devices feed, so the
 		/// bulk-change handler picks it as the active Device when it is the only one. Progress goes
-		/// 10, 20 and then 100 on success. A null result from XS26Device.Create is reported as
-		/// CONNECT_TIMEOUT.
+		/// 10, 20, XS26Device.Create's own steps and then 100 on success. A null result from
+		/// XS26Device.Create is reported as CONNECT_TIMEOUT.
 		/// </summary>
 		public XS26Device CreateNetworkDeviceInstance(ControllerInformation controllerInformation, TCPStreamType tcpStreamTypeValue, IProgress<ProgressReportArg> progress, out NetworkConnectionResult retVal)
 		{

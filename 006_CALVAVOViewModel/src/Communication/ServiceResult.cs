@@ -75,12 +75,6 @@ namespace CALVAVO.ViewModel.Communication
 
         public ServiceCompletionInfo CompletionInfo { get; private set; }
 
-        /// <summary>The step the call ended on.</summary>
-        public ServiceType ServiceType
-        {
-            get { return CompletionInfo.ServiceType; }
-        }
-
         public ResultCode ResultCode
         {
             get { return CompletionInfo.ResultCode; }

@@ -1,6 +1,3 @@
-using System.Windows.Input;
-using CALVAVO.Language;
-using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Text;
 
 namespace CALVAVO.ViewModel.Dialogs
@@ -8,11 +5,10 @@ namespace CALVAVO.ViewModel.Dialogs
     /// <summary>
     /// A message with an OK button.
     /// </summary>
-    public class AlertVM : DialogBase
+    public class AlertVM : OkDialogBase
     {
         private TextVM _headerText;
         private bool _showWarningIcon;
-        private StandardCommand _okCommand;
 
         public AlertVM(TextVM messageText)
         {
@@ -34,27 +30,6 @@ namespace CALVAVO.ViewModel.Dialogs
         {
             get { return _showWarningIcon; }
             set { Set(() => ShowWarningIcon, ref _showWarningIcon, value); }
-        }
-
-        /// <summary>
-        /// Closes the alert.
-        /// </summary>
-        public StandardCommand OkCommand
-        {
-            get
-            {
-                if (_okCommand == null)
-                {
-                    _okCommand = new StandardCommand(Close) { Label = TextVM.FromTextKey(TextKey.OkayButton) };
-                }
-
-                return _okCommand;
-            }
-        }
-
-        public override ICommand CancelCloseCommand
-        {
-            get { return OkCommand; }
         }
     }
 }

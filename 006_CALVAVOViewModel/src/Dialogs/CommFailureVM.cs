@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Windows.Input;
 using CALVAVO.Language;
-using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Communication;
 using CALVAVO.ViewModel.Text;
 
@@ -11,10 +9,8 @@ namespace CALVAVO.ViewModel.Dialogs
     /// Tells that a call or job on the controller failed: the step it failed on, how, and the
     /// controller's or the link's result.
     /// </summary>
-    public class CommFailureVM : DialogBase
+    public class CommFailureVM : OkDialogBase
     {
-        private StandardCommand _okCommand;
-
         public CommFailureVM(ServiceCompletionInfo completionInfo)
         {
             CompletionInfo = completionInfo;
@@ -42,23 +38,5 @@ namespace CALVAVO.ViewModel.Dialogs
         public ServiceCompletionInfo CompletionInfo { get; private set; }
 
         public IEnumerable<KVPInfo> Items { get; private set; }
-
-        public StandardCommand OkCommand
-        {
-            get
-            {
-                if (_okCommand == null)
-                {
-                    _okCommand = new StandardCommand(Close) { Label = TextVM.FromTextKey(TextKey.OkayButton) };
-                }
-
-                return _okCommand;
-            }
-        }
-
-        public override ICommand CancelCloseCommand
-        {
-            get { return OkCommand; }
-        }
     }
 }

@@ -1,7 +1,4 @@
 using System;
-using System.Windows.Input;
-using CALVAVO.Language;
-using CALVAVO.ViewModel.Command;
 using CALVAVO.ViewModel.Text;
 
 namespace CALVAVO.ViewModel.Dialogs
@@ -12,10 +9,8 @@ namespace CALVAVO.ViewModel.Dialogs
     /// turned into a binary, shows its message (an error code) without details; an unhandled
     /// exception shows its details (type, message, stack trace) for support.
     /// </summary>
-    public class ExceptionDialogVM : DialogBase
+    public class ExceptionDialogVM : OkDialogBase
     {
-        private StandardCommand _okCommand;
-
         public ExceptionDialogVM(Exception exception, TextVM messageText, bool showExceptionMessage, bool showDetails, bool showErrorIcon = true)
         {
             if (exception == null)
@@ -58,27 +53,6 @@ namespace CALVAVO.ViewModel.Dialogs
         public string Details
         {
             get { return ShowDetails ? Exception.ToString() : string.Empty; }
-        }
-
-        /// <summary>
-        /// Closes the dialog.
-        /// </summary>
-        public StandardCommand OkCommand
-        {
-            get
-            {
-                if (_okCommand == null)
-                {
-                    _okCommand = new StandardCommand(Close) { Label = TextVM.FromTextKey(TextKey.OkayButton) };
-                }
-
-                return _okCommand;
-            }
-        }
-
-        public override ICommand CancelCloseCommand
-        {
-            get { return OkCommand; }
         }
     }
 }

@@ -7,8 +7,8 @@ namespace CALVAVO.ViewModel.Functional
     #endregion
 
     /// <summary>
-    /// Shows a terrain: its cells in rows of Columns, each CellSize square, coloured by what lies
-    /// on them. The cells are read again whenever the terrain changes.
+    /// Shows a terrain: its cells in rows of Columns, each a square of the terrain's CellSize,
+    /// coloured by what lies on them. The cells are read again whenever the terrain changes.
     /// </summary>
     public class TerrainVM : ViewModelBase
     {
@@ -23,11 +23,6 @@ namespace CALVAVO.ViewModel.Functional
         public int Columns
         {
             get { return _terrain.Columns; }
-        }
-
-        public int CellSize
-        {
-            get { return _terrain.CellSize; }
         }
 
         public double Width

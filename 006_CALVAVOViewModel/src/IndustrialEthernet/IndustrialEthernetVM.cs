@@ -60,11 +60,6 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
         #region Tables
 
-        public Project Project
-        {
-            get { return _project; }
-        }
-
         public EIPAssembliesVM EIPAssemblies { get; private set; }
 
         public ModbusVM Modbus { get; private set; }

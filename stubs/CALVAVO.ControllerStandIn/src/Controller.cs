@@ -58,7 +58,7 @@ namespace CALVAVO.ControllerStandIn
         private const ushort SC10_MASTER_ID = 4;
 
         // Advanced error codes of the fault-log entries the stand-in writes (general code SYSTEM;
-        // FaultLogRecord.AdvancedErrorCodeType names no code yet).
+        // FaultLogRecord.AdvancedErrorCodeType names no code).
         private const ushort FAULT_PASSWORD_INCORRECT = 1;
         private const ushort FAULT_SYSTEM_RESET = 2;
 

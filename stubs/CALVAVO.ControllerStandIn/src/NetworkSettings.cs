@@ -15,9 +15,6 @@ namespace CALVAVO.ControllerStandIn
     {
         #region Public Members
 
-        /// <summary>Bytes of the settings on the wire.</summary>
-        public const int SIZE = 32;
-
         public byte[] IPAddress { get; private set; }
 
         public byte[] SubnetMask { get; private set; }

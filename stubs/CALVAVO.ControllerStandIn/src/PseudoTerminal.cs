@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
+using CALVAVO.GaldeNo;
 
 namespace CALVAVO.ControllerStandIn
 {
@@ -18,7 +19,6 @@ namespace CALVAVO.ControllerStandIn
 
         private const int O_RDWR = 2;
         private const int O_NOCTTY = 0x100;
-        private const int TCSANOW = 0;
         private const int TCIFLUSH = 0;
         private const int EINTR = 4;
         private const int EIO = 5;
@@ -36,26 +36,10 @@ namespace CALVAVO.ControllerStandIn
         private static extern IntPtr ptsname(int fd);
 
         [DllImport("libc", SetLastError = true)]
-        private static extern int open(string path, int flags);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int close(int fd);
-
-        [DllImport("libc", SetLastError = true)]
         private static extern IntPtr read(int fd, byte[] buffer, UIntPtr count);
 
         [DllImport("libc", SetLastError = true)]
         private static extern IntPtr write(int fd, byte[] buffer, UIntPtr count);
-
-        // struct termios is handled as an opaque buffer larger than it is on any Linux.
-        [DllImport("libc", SetLastError = true)]
-        private static extern int tcgetattr(int fd, byte[] termios);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int tcsetattr(int fd, int action, byte[] termios);
-
-        [DllImport("libc")]
-        private static extern void cfmakeraw(byte[] termios);
 
         [DllImport("libc", SetLastError = true)]
         private static extern int tcflush(int fd, int queue);
@@ -101,24 +85,7 @@ namespace CALVAVO.ControllerStandIn
                 throw Failure("grantpt/unlockpt");
             }
             SlavePath = Marshal.PtrToStringAnsi(ptsname(_master));
-
-            int slave = open(SlavePath, O_RDWR | O_NOCTTY);
-            if (slave < 0)
-            {
-                throw Failure("open " + SlavePath);
-            }
-            var termios = new byte[256];
-            bool raw = tcgetattr(slave, termios) == 0;
-            if (raw)
-            {
-                cfmakeraw(termios);
-                raw = tcsetattr(slave, TCSANOW, termios) == 0;
-            }
-            close(slave);
-            if (!raw)
-            {
-                throw Failure("Setting " + SlavePath + " raw");
-            }
+            UnixTerminalStream.Open(SlavePath, SerialPortInstance.LINUX_B115200).Dispose();
 
             if ((long)readlink(linkPath, new byte[1], (UIntPtr)1) >= 0)
             {

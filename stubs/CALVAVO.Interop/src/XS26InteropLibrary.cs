@@ -54,7 +54,6 @@ namespace CALVAVO
         #region Layout
 
         private const ushort CONFIG_CONFIRMED = 0xB59E;
-        private const ushort CONFIG_CONFIRMED_INV = 0x4A61;
         private const ushort CONFIG_UNCONFIRMED = 0x2C3A;
         private const ushort CONFIG_UNCONFIRMED_INV = 0xD3C5;
 

@@ -14,6 +14,7 @@ using CALVAVO.Model;
 using CALVAVO.Model.Services;
 using CALVAVO.Networking;
 using CALVAVO.Tests.Model;
+using CALVAVO.Tests.ViewModel;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Communication;
 using CALVAVO.ViewModel.Dialogs;
@@ -149,7 +150,7 @@ namespace CALVAVO.Tests.Device
 
         private readonly StandInFixture _standIn;
         private readonly RootVM _root;
-        private readonly TestDialogs _dialogs = new TestDialogs();
+        private readonly TestDialogs _dialogs = NewDialogs();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "calvavo-" + Guid.NewGuid().ToString("N"));
 
         public DeviceTests(StandInFixture standIn)
@@ -464,34 +465,10 @@ namespace CALVAVO.Tests.Device
             }
         }
 
-        internal sealed class TestSettings : ISettingsProvider
+        /// <summary>A user who does not save and goes on past the network password question.</summary>
+        internal static TestDialogs NewDialogs()
         {
-            public void RecordFile(FileInfo savedFile) { }
-            public IEnumerable<FileInfo> RecentFiles() { return new FileInfo[0]; }
-            public void Persist() { }
-            public DirectoryInfo LastDirectory { get; set; }
-            public string Language { get; set; }
-            public bool ShowAboutOnStartup { get; set; }
-            public bool ShowResponseTimeDifferenceAlert { get; set; }
-            public bool EuroIcons { get; set; }
-            public string LastEthernetProtocol { get; set; }
-        }
-
-        internal sealed class TestDialogs : IDialogProvider
-        {
-            public FileInfo GetSaveFileConfirmed(DirectoryInfo directoryInfo, string fileName) { return null; }
-            public FileInfo SaveFile;
-            public FileInfo GetSaveFile(DirectoryInfo directoryInfo, string fileName, string filter = null) { return SaveFile; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo) { return null; }
-            public FileInfo GetOpenFile(DirectoryInfo directoryInfo, string filter) { return null; }
-            public SaveCancelResult AskSaveDontCancel() { return SaveCancelResult.DONT_SAVE; }
-            public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
-            public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-            public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CONTINUE; }
-            public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
-            public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
-            public void ShowLanguageEditor(LanguageEditorVM editor) { }
-            public TextVM AskGenericQuestion(IEnumerable<TextVM> choices, TextVM questionText, TextVM header) { return null; }
+            return new TestDialogs { SaveAnswer = SaveCancelResult.DONT_SAVE, PasswordAnswer = ContinueFixCancelResult.CONTINUE };
         }
 
         #endregion

@@ -4,6 +4,7 @@ using System.Linq;
 using CALVAVO.GaldeNo;
 using CALVAVO.Model;
 using CALVAVO.Model.Services;
+using CALVAVO.Tests.ViewModel;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Communication;
 using CALVAVO.ViewModel.Dialogs;
@@ -26,7 +27,7 @@ namespace CALVAVO.Tests.Device
         {
             _standIn = standIn;
             File.WriteAllBytes(standIn.CardFile, new byte[0]);
-            _root = new RootVM(new DeviceTests.TestSettings(), new DeviceTests.TestDialogs());
+            _root = new RootVM(new TestSettings(), DeviceTests.NewDialogs());
             _manager = _root.DeviceVM;
             DeviceTests.WaitFor(() => _manager.XMProgrammer != null && _manager.XMProgrammer.CardPluggedIn);
         }

@@ -28,12 +28,13 @@ namespace CALVAVO.Tests.ViewModel
         public string LastEthernetProtocol { get; set; }
     }
 
-    /// <summary>A user who chooses the files given, answers the save question with SaveAnswer and cancels the rest.</summary>
+    /// <summary>A user who chooses the files given, answers the save and password questions with SaveAnswer and PasswordAnswer and cancels the rest.</summary>
     internal sealed class TestDialogs : IDialogProvider
     {
         public FileInfo OpenFile { get; set; }
         public FileInfo SaveFile { get; set; }
         public SaveCancelResult SaveAnswer { get; set; } = SaveCancelResult.CANCEL;
+        public ContinueFixCancelResult PasswordAnswer { get; set; } = ContinueFixCancelResult.CANCEL;
         public int SaveQuestions { get; private set; }
         public int SaveFileQuestions { get; private set; }
         /// <summary>The filter of the last GetSaveFile.</summary>
@@ -59,7 +60,7 @@ namespace CALVAVO.Tests.ViewModel
 
         public SaveCancelResult AskChangeCveLve() { return SaveCancelResult.CANCEL; }
         public SaveCancelResult AskSaveConfirmedConfiguration() { return SaveCancelResult.CANCEL; }
-        public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return ContinueFixCancelResult.CANCEL; }
+        public ContinueFixCancelResult AskSecureNetworkPasswordWriteConfigAttempt() { return PasswordAnswer; }
         public bool BannerMessageBoxShow(string mainText, string titleText, string buttonText) { return true; }
         public SaveCancelResult AskCountChanged() { return SaveCancelResult.CANCEL; }
         public void ShowLanguageEditor(LanguageEditorVM editor) { }

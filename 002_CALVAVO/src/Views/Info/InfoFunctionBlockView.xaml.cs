@@ -5,8 +5,7 @@ namespace CALVAVO.Views.Info
     public partial class InfoFunctionBlockView : UserControl
     {
         /// <summary>
-        /// Only builds the XAML; the ScrollViewer sv is declared with no content, so its content
-        /// must be supplied from outside.
+        /// Only builds the XAML; the ScrollViewer sv holds the block's properties.
         /// </summary>
         public InfoFunctionBlockView()
         {

@@ -5,7 +5,7 @@ namespace CALVAVO.Views.Info
     public partial class InfoMultiItemView : UserControl
     {
         /// <summary>
-        /// The XAML holds only an empty Grid, so the panel shows nothing until content is added.
+        /// The XAML shows how many items are selected and the names of the elements among them.
         /// </summary>
         public InfoMultiItemView()
         {

@@ -5,7 +5,7 @@ namespace CALVAVO.Views.Info
     public partial class InfoSimulationControls : UserControl
     {
         /// <summary>
-        /// Loads a XAML body holding only an empty Grid; no controls are declared.
+        /// Loads the XAML body: the simulation heading and whether simulation mode is on.
         /// </summary>
         public InfoSimulationControls()
         {

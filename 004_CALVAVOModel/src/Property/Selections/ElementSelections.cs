@@ -21,12 +21,6 @@ namespace CALVAVO.Model.Property.Selections
         /// <summary>The elements of the project this selection may name.</summary>
         public abstract IEnumerable<Base> Candidates(Project project);
 
-        /// <summary>The element named, or null.</summary>
-        public Base Find(Project project)
-        {
-            return Candidates(project).FirstOrDefault(e => e.FullName == Value);
-        }
-
         public override Property.Base CreateCopy()
         {
             return (Property.Base)System.Activator.CreateInstance(GetType(), Type, Value);
