@@ -1,16 +1,19 @@
 using System;
 using GalaSoft.MvvmLight.Messaging;
+using CALVAVO.ViewModel.Messages;
 
 namespace CALVAVO.ViewModel.Command
 {
     /// <summary>
     /// A command that acts on the configuration being edited: editing an object, reading or
-    /// writing the controller's configuration. It also keeps the messenger of the view model that
-    /// made it, the channel on which the program's editing state (for example live mode, in which
-    /// the configuration is only watched) is announced; otherwise it behaves as a StandardCommand.
+    /// writing the controller's configuration. It listens on the messenger of the view model that
+    /// made it for the live state (DeviceStateChangedMessage): in live mode the configuration is
+    /// only watched, so the command cannot execute; otherwise it behaves as a StandardCommand.
     /// </summary>
     public class EditModeCommand : StandardCommand
     {
+        private bool _isLive;
+
         public EditModeCommand(IMessenger messenger, Action execute)
             : this(messenger, execute, null)
         {
@@ -19,13 +22,22 @@ namespace CALVAVO.ViewModel.Command
         public EditModeCommand(IMessenger messenger, Action execute, Func<bool> canExecute)
             : base(execute, canExecute)
         {
-            Messenger = messenger;
+            messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
         }
 
-        /// <summary>
-        /// The messenger of the view model that made the command.
-        /// </summary>
-        protected IMessenger Messenger { get; private set; }
+        public override bool CanExecute(object parameter)
+        {
+            return !_isLive && base.CanExecute(parameter);
+        }
+
+        private void OnDeviceStateChanged(DeviceStateChangedMessage message)
+        {
+            if (_isLive != message.IsLive)
+            {
+                _isLive = message.IsLive;
+                RaiseCanExecuteChanged();
+            }
+        }
     }
 
     /// <summary>
@@ -33,15 +45,26 @@ namespace CALVAVO.ViewModel.Command
     /// </summary>
     public class EditModeCommand<T> : StandardCommand<T>
     {
+        private bool _isLive;
+
         public EditModeCommand(IMessenger messenger, Action<T> execute)
             : base(execute)
         {
-            Messenger = messenger;
+            messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
         }
 
-        /// <summary>
-        /// The messenger of the view model that made the command.
-        /// </summary>
-        protected IMessenger Messenger { get; private set; }
+        public override bool CanExecute(object parameter)
+        {
+            return !_isLive && base.CanExecute(parameter);
+        }
+
+        private void OnDeviceStateChanged(DeviceStateChangedMessage message)
+        {
+            if (_isLive != message.IsLive)
+            {
+                _isLive = message.IsLive;
+                RaiseCanExecuteChanged();
+            }
+        }
     }
 }

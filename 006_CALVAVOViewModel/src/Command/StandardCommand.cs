@@ -37,7 +37,7 @@ namespace CALVAVO.ViewModel.Command
         /// <summary>
         /// The parameter is ignored.
         /// </summary>
-        public bool CanExecute(object parameter)
+        public virtual bool CanExecute(object parameter)
         {
             return _canExecute == null || _canExecute();
         }
@@ -100,7 +100,7 @@ namespace CALVAVO.ViewModel.Command
         /// </summary>
         public TextVM Label { get; set; }
 
-        public bool CanExecute(object parameter)
+        public virtual bool CanExecute(object parameter)
         {
             return _canExecute == null || _canExecute(Convert(parameter));
         }

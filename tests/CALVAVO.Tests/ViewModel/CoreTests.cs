@@ -58,6 +58,17 @@ namespace CALVAVO.Tests.ViewModel
             int? edited = null;
             new EditModeCommand<int>(new Messenger(), i => edited = i).Execute(7);
             Assert.Equal(7, edited);
+
+            // In live mode an edit command cannot execute, and it asks again when live mode ends.
+            var messenger = new Messenger();
+            var live = new EditModeCommand(messenger, () => runs++);
+            int asked = 0;
+            live.CanExecuteChanged += (s, e) => asked++;
+            messenger.Send(new DeviceStateChangedMessage(true, CALVAVO.Model.Services.OperatingStateType.NORMAL, null, null, null));
+            Assert.False(live.CanExecute(null));
+            messenger.Send(new DeviceStateChangedMessage(false, CALVAVO.Model.Services.OperatingStateType.NORMAL, null, null, null));
+            Assert.True(live.CanExecute(null));
+            Assert.Equal(2, asked);
         }
 
         [Fact]
