@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 
@@ -10,10 +11,11 @@ namespace CALVAVO.Language
 {
     /// <summary>
     /// The texts of every language the program knows. English is built in: one embedded resource
-    /// holds an English text for each <see cref="TextKey"/> member. Every other language is a file
+    /// holds an English text for each <see cref="TextKey"/> member. German ships beside it, as an
+    /// embedded language file ("CALVAVO.Language.Languages.de.xml"). Every other language is a file
     /// that the language editor saves in the languages folder, named by its culture tag (for
-    /// example "de.xml" or "zh-TW.xml"); none is shipped. A language that lacks a key falls back to
-    /// the English text of that key.
+    /// example "de.xml" or "zh-TW.xml"); such a file wins over the shipped file of its language key
+    /// by key. A language that lacks a key falls back to the English text of that key.
     /// </summary>
     /// <remarks>
     /// A language file has the layout that -dumplang writes:
@@ -34,6 +36,7 @@ namespace CALVAVO.Language
         public const string LanguagesFolderName = "BSCXLanguages";
 
         private const string EnglishResourceName = "CALVAVO.Language.English.xml";
+        private const string ShippedLanguagePrefix = "CALVAVO.Language.Languages.";
 
         private static readonly object _sync = new object();
         private static Translations _current;
@@ -105,24 +108,29 @@ namespace CALVAVO.Language
         public static CultureInfo GetCultureInfo() => CurrentCulture;
 
         /// <summary>
-        /// Reads the English resource and every language file in the given folder. A folder that
-        /// does not exist gives English only. A file whose name is no culture tag, or which is not a
-        /// translations document, is skipped.
+        /// Reads the English resource, the shipped languages and every language file in the given
+        /// folder. A folder that does not exist gives the built-in languages only. A file whose name
+        /// is no culture tag, or which is not a translations document, is skipped.
         /// </summary>
         public static Translations Load(string languagesFolder)
         {
             Translation english = new Translation(EnglishCulture, ReadEnglish(), null, null);
-            List<Translation> languages = new List<Translation>();
+            Dictionary<string, Translation> languages = new Dictionary<string, Translation>(StringComparer.OrdinalIgnoreCase);
+            Assembly assembly = typeof(Translations).Assembly;
+            foreach (string name in assembly.GetManifestResourceNames().Where(n => n.StartsWith(ShippedLanguagePrefix, StringComparison.Ordinal)))
+            {
+                ReadLanguageFile(languages, Path.GetFileNameWithoutExtension(name.Substring(ShippedLanguagePrefix.Length)), document =>
+                {
+                    using (Stream stream = assembly.GetManifestResourceStream(name))
+                        document.Load(stream);
+                }, english);
+            }
             if (!string.IsNullOrEmpty(languagesFolder) && Directory.Exists(languagesFolder))
             {
                 foreach (string file in Directory.GetFiles(languagesFolder, "*.xml").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
-                {
-                    Translation language = ReadLanguageFile(file, english);
-                    if (language != null)
-                        languages.Add(language);
-                }
+                    ReadLanguageFile(languages, Path.GetFileNameWithoutExtension(file), document => document.Load(file), english);
             }
-            return new Translations(english, languages);
+            return new Translations(english, languages.Values);
         }
 
         /// <summary>
@@ -194,36 +202,42 @@ namespace CALVAVO.Language
             return texts;
         }
 
-        private static Translation ReadLanguageFile(string file, Translation english)
+        /// <summary>
+        /// Reads a language file named by its culture tag into languages; the keys it has replace
+        /// those of a file of the same language read before (the shipped one).
+        /// </summary>
+        private static void ReadLanguageFile(Dictionary<string, Translation> languages, string tag, Action<XmlDocument> load, Translation english)
         {
             CultureInfo culture;
             try
             {
-                culture = CultureInfo.GetCultureInfo(Path.GetFileNameWithoutExtension(file));
+                culture = CultureInfo.GetCultureInfo(tag);
             }
             catch (CultureNotFoundException)
             {
-                return null;
+                return;
             }
             // English comes from the resource only.
             if (string.IsNullOrEmpty(culture.Name) || string.Equals(culture.Name, english.Culture.Name, StringComparison.OrdinalIgnoreCase))
-                return null;
+                return;
 
             XmlDocument document = new XmlDocument();
             document.PreserveWhitespace = true;
             try
             {
-                document.Load(file);
+                load(document);
             }
             catch (XmlException)
             {
-                return null;
+                return;
             }
             if (document.DocumentElement == null || document.DocumentElement.Name != "translations")
-                return null;
+                return;
 
-            Dictionary<TextKey, string> texts = new Dictionary<TextKey, string>();
-            Dictionary<TextKey, uint?> enHashes = new Dictionary<TextKey, uint?>();
+            Translation before;
+            languages.TryGetValue(culture.Name, out before);
+            Dictionary<TextKey, string> texts = before == null ? new Dictionary<TextKey, string>() : new Dictionary<TextKey, string>(before._texts);
+            Dictionary<TextKey, uint?> enHashes = before == null ? new Dictionary<TextKey, uint?>() : new Dictionary<TextKey, uint?>(before._enHashes);
             foreach (XmlElement text in document.DocumentElement.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "text"))
             {
                 TextKey key;
@@ -235,7 +249,7 @@ namespace CALVAVO.Language
                 texts[key] = translation.InnerText;
                 enHashes[key] = uint.TryParse(text.GetAttribute("enHash"), NumberStyles.None, CultureInfo.InvariantCulture, out enHash) ? enHash : (uint?)null;
             }
-            return new Translation(culture, texts, enHashes, english);
+            languages[culture.Name] = new Translation(culture, texts, enHashes, english);
         }
 
         private static bool TryParseKey(string id, out TextKey key)
@@ -251,8 +265,8 @@ namespace CALVAVO.Language
     /// </summary>
     public sealed class Translation
     {
-        private readonly Dictionary<TextKey, string> _texts;
-        private readonly Dictionary<TextKey, uint?> _enHashes;
+        internal readonly Dictionary<TextKey, string> _texts;
+        internal readonly Dictionary<TextKey, uint?> _enHashes;
         private readonly Translation _fallback;
 
         internal Translation(CultureInfo culture, Dictionary<TextKey, string> texts, Dictionary<TextKey, uint?> enHashes, Translation fallback)

@@ -107,7 +107,8 @@ namespace CALVAVO.ViewModel
         }
 
         /// <summary>
-        /// The languages that have texts: English first, then those the language editor saved.
+        /// The languages that have texts: English first, then the shipped German and those the
+        /// language editor saved.
         /// </summary>
         public IEnumerable<CultureInfo> Languages
         {

@@ -16,31 +16,31 @@ namespace CALVAVO.Tests.ViewModel
 {
     /// <summary>
     /// The language editor saves into the folder Translations reads (%APPDATA%\BSCXLanguages); each
-    /// test puts back the Welsh file that was there before (or removes its own).
+    /// test starts without the Welsh and German files there and puts back those that were there.
     /// </summary>
     [Collection("RootVM")]
     public class LanguageTests : IDisposable
     {
         private static readonly CultureInfo Welsh = CultureInfo.GetCultureInfo("cy");
         private readonly string _file = Path.Combine(Translations.DefaultLanguagesFolder, "cy.xml");
-        private readonly byte[] _before;
+        private readonly Dictionary<string, byte[]> _before = new Dictionary<string, byte[]>();
 
         public LanguageTests()
         {
-            if (File.Exists(_file))
+            foreach (string file in new[] { _file, Path.Combine(Translations.DefaultLanguagesFolder, "de.xml") }.Where(File.Exists))
             {
-                _before = File.ReadAllBytes(_file);
-                File.Delete(_file);
+                _before[file] = File.ReadAllBytes(file);
+                File.Delete(file);
             }
             Translations.Reload();
         }
 
         public void Dispose()
         {
-            if (_before != null)
-                File.WriteAllBytes(_file, _before);
-            else if (File.Exists(_file))
+            if (File.Exists(_file))
                 File.Delete(_file);
+            foreach (KeyValuePair<string, byte[]> file in _before)
+                File.WriteAllBytes(file.Key, file.Value);
             Translations.Reload();
         }
 
@@ -48,6 +48,25 @@ namespace CALVAVO.Tests.ViewModel
         private static IEnumerable<LanguageEditorRowVM> Missing(LanguageEditorVM editor)
         {
             return editor.Rows.Where(r => r.EnglishHash != r.TranslationEnHash);
+        }
+
+        [Fact]
+        public void GermanShipsWithTheToolbarTextsAndFallsBackToEnglish()
+        {
+            var settings = new TestSettings();
+            var root = new RootVM(settings, new TestDialogs());
+            try
+            {
+                root.CurrentLanguage = Assert.Single(root.Languages, l => l.Name == "de");
+                Assert.Equal("de", settings.Language);
+                Assert.Equal("Projekt öffnen", root.OpenFileCommand.Label.Translate(Translations.CurrentCulture));
+                Assert.Equal("About", Translations.Current[root.CurrentLanguage][TextKey.ABOUT_TITLE]);
+            }
+            finally
+            {
+                root.CurrentLanguage = Translations.EnglishCulture;
+                root.Dispose();
+            }
         }
 
         [Fact]
