@@ -1,7 +1,13 @@
 namespace CALVAVO.Model
 {
+    #region Using Directives
+
+    using System;
+
+    #endregion
+
     /// <summary>
-    /// Fixed sizes of a configuration.
+    /// Fixed sizes of a configuration, and the times new elements start with.
     /// </summary>
     public static class Constants
     {
@@ -31,5 +37,21 @@ namespace CALVAVO.Model
 
         /// <summary>Status outputs of an SC10 controller.</summary>
         public const int MAXIMUM_SC10_STATUS_OUTPUTS = 4;
+
+        /// <summary>
+        /// The times of a new block (bypass and muting time limits, muting end delay, maximum
+        /// enabling time): each starts at BLOCK_TIME and is set between BLOCK_TIME_MINIMUM and
+        /// BLOCK_TIME_MAXIMUM in steps of BLOCK_TIME_INCREMENT.
+        /// </summary>
+        public static readonly TimeSpan BLOCK_TIME = TimeSpan.FromSeconds(10);
+        public static readonly TimeSpan BLOCK_TIME_MINIMUM = TimeSpan.FromMilliseconds(100);
+        public static readonly TimeSpan BLOCK_TIME_MAXIMUM = TimeSpan.FromHours(1);
+        public static readonly TimeSpan BLOCK_TIME_INCREMENT = TimeSpan.FromMilliseconds(100);
+
+        /// <summary>The debounce times of a new safety input, in the same way.</summary>
+        public static readonly TimeSpan DEBOUNCE_TIME = TimeSpan.FromMilliseconds(6);
+        public static readonly TimeSpan DEBOUNCE_TIME_MINIMUM = TimeSpan.FromMilliseconds(6);
+        public static readonly TimeSpan DEBOUNCE_TIME_MAXIMUM = TimeSpan.FromMilliseconds(1000);
+        public static readonly TimeSpan DEBOUNCE_TIME_INCREMENT = TimeSpan.FromMilliseconds(1);
     }
 }

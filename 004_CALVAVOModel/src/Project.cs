@@ -303,8 +303,8 @@ namespace CALVAVO.Model
 
         /// <summary>
         /// The properties of a safety output on the given module: name, module, circuit, delay,
-        /// an input node taking several signals, and a place in the last column of the first page,
-        /// below the outputs already made.
+        /// power-up mode, an input node taking several signals, and a place in the last column of
+        /// the first page, below the outputs already made.
         /// </summary>
         public Owner CreateDefaultSafetyOutputProperties(Module module, string name)
         {
@@ -313,6 +313,7 @@ namespace CALVAVO.Model
                 new ModuleReference(module),
                 new Circuit(new[] { CircuitType.TwoC, CircuitType.OneC }, CircuitType.TwoC),
                 new SafetyOutputDelay(TimeSpan.Zero, TimeSpan.FromSeconds(300), DelayType.NONE, TimeSpan.Zero),
+                new PowerUpMode(PowerUpType.POWER_UP_NORMAL),
                 new InputNodePrimary { MaximumConnections = Constants.MAXIMUM_INPUT_NODE_CONNECTIONS },
                 new Location(new PageLocation(_FunctionalPages[0], _SafetyOutputs.Count * 2, Constants.FUNCTIONAL_DIAGRAM_COLUMNS - 1)));
         }

@@ -68,6 +68,8 @@ namespace CALVAVO.Model
         /// The properties a new input of the kind on the module starts with: the first free name
         /// of its prefix, the first of its circuits that the free terminals fit (wired to the
         /// first of them), its output node, and the first free row of the first column on the pages.
+        /// A safety input has its start-up test and debounce times as well, and with more than one
+        /// channel its simultaneity.
         /// </summary>
         public Owner CreateDefaultElementProperties(Module module, PhysicalElementDescriptor descriptor)
         {
@@ -75,12 +77,25 @@ namespace CALVAVO.Model
             CircuitType circuit = descriptor.Circuits.Where(c => PhysicalElementDescriptor.TerminalCount(c) <= free).DefaultIfEmpty(descriptor.Circuits.First()).First();
             int row = 0;
             Page page = _FunctionalPages.FirstOrDefault(p => { row = 0; return p.GetNextAvailableRow(0, 1, ref row); }) ?? _FunctionalPages[0];
-            return new Owner(
+            var properties = new Owner(
                 new TextString(PropertyType.Name, NextFreeName(descriptor.NamePrefix), descriptor.NamePrefix),
                 new ModuleReference(module),
                 new Circuit(descriptor.Circuits, circuit, FreeTerminals(module).Take(PhysicalElementDescriptor.TerminalCount(circuit))),
                 new OutputNode(),
                 new Location(new PageLocation(page, row, 0)));
+            if (descriptor.IsSafety)
+            {
+                properties.Add(new Property.Boolean(PropertyType.EnableStartupTest, false));
+                foreach (PropertyType type in new[] { PropertyType.DebounceTimeClosedOpen, PropertyType.DebounceTimeOpenClosed })
+                {
+                    properties.Add(new TimeLimit(type, Constants.DEBOUNCE_TIME, Constants.DEBOUNCE_TIME_MINIMUM, Constants.DEBOUNCE_TIME_MAXIMUM, Constants.DEBOUNCE_TIME_INCREMENT));
+                }
+                if (!new CircuitDescriptor(circuit).IsSingleChannel)
+                {
+                    properties.Add(Choice(PropertyType.Simultaneity, SimultaneityType.CONCURRENT));
+                }
+            }
+            return properties;
         }
 
         /// <summary>

@@ -128,7 +128,8 @@ namespace CALVAVO.Model
 
         /// <summary>
         /// The properties a new block of this kind starts with: the first free name of its prefix,
-        /// its nodes, and a place at the top of the second column of the first page.
+        /// its nodes, a place at the top of the second column of the first page, and the settings
+        /// of its kind (CreateDefaultBlockSettings).
         /// </summary>
         public Owner CreateDefaultBlockProperties(BlockElementDescriptor descriptor)
         {
@@ -146,7 +147,50 @@ namespace CALVAVO.Model
                 primary = false;
             }
             properties.Add(OutputNode.Create(PropertyType.OutputNodePrimary));
+            properties.AddRange(CreateDefaultBlockSettings(descriptor));
             return new Owner(properties);
+        }
+
+        /// <summary>
+        /// The settings the edit dialog offers for the kind of block: the one-shot's mode; the
+        /// bypass time and override of the block with a bypass input; the muting mode, end delay
+        /// and time of the block with muting pairs; the time of the enabling-device block; the
+        /// reset of the latch-reset block.
+        /// </summary>
+        private static IEnumerable<Property.Base> CreateDefaultBlockSettings(BlockElementDescriptor descriptor)
+        {
+            Func<PropertyType, TimeLimit> time = type => new TimeLimit(type, Constants.BLOCK_TIME,
+                Constants.BLOCK_TIME_MINIMUM, Constants.BLOCK_TIME_MAXIMUM, Constants.BLOCK_TIME_INCREMENT);
+            if (descriptor.ElementType == ElementType.OneShot)
+            {
+                yield return Choice(PropertyType.OneShotMode, OneShotType.NORMAL);
+            }
+            if (descriptor.InputNodes.Contains(PropertyType.InputNodeBypass))
+            {
+                yield return time(PropertyType.BypassTimeLimit);
+                yield return Choice(PropertyType.BypassOverrideMode, BypassOverrideModeType.BYPASS);
+            }
+            if (descriptor.InputNodes.Contains(PropertyType.MutePair1))
+            {
+                yield return Choice(PropertyType.MutingMode, MutingModeType.TWO_PAIR);
+                yield return time(PropertyType.MutingEndDelay);
+                yield return time(PropertyType.Muting);
+            }
+            if (descriptor.InputNodes.Contains(PropertyType.InputNodeEnablingDevice))
+            {
+                yield return time(PropertyType.MaximumEnablingTime);
+            }
+            if (descriptor.InputNodes.Contains(PropertyType.InputNodeLatchReset))
+            {
+                yield return Choice(PropertyType.ResetOptions, ManualResetOptionType.SYSTEM);
+                yield return new Property.Boolean(PropertyType.MonitoredReset, false);
+            }
+        }
+
+        /// <summary>A setting that takes any value of its enumeration.</summary>
+        private static ChoiceList<T> Choice<T>(PropertyType type, T value)
+        {
+            return new ChoiceList<T>(type, (T[])Enum.GetValues(typeof(T)), value);
         }
 
         /// <summary>Adds a block of the kind with the given properties.</summary>

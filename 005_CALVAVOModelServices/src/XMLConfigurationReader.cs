@@ -40,7 +40,10 @@ namespace CALVAVO.Model.Services
             { PropertyType.ResetOptions, typeof(ManualResetOptionType) },
             { PropertyType.OutputControl, typeof(OutputControlType) },
             { PropertyType.BypassOverrideMode, typeof(BypassOverrideModeType) },
-            { PropertyType.Simultaneity, typeof(SimultaneityType) }
+            { PropertyType.Simultaneity, typeof(SimultaneityType) },
+            { PropertyType.PowerUpMode, typeof(PowerUpType) },
+            { PropertyType.SignalConvention, typeof(SignalConventionType) },
+            { PropertyType.FlashingRate, typeof(FlashingRateType) }
         };
 
         /// <summary>The kinds of Boolean, by property type (each kind has its own).</summary>

@@ -85,6 +85,22 @@ namespace CALVAVO.Tests.Model
         }
 
         [Fact]
+        public void APlainPowerUpChoiceListReadsBack()
+        {
+            Project project = ProjectFactory.NewProject(ModuleType.SC26_2de);
+            project.SafetyOutputs[0].Properties.Add(new ChoiceList<PowerUpType>(PropertyType.PowerUpMode,
+                new[] { PowerUpType.POWER_UP_NORMAL, PowerUpType.POWER_UP_MANUAL }, PowerUpType.POWER_UP_MANUAL));
+
+            var stream = new MemoryStream();
+            new XmlProject(project).CopyToStream(stream);
+            stream.Position = 0;
+            ChoiceList<PowerUpType> read = new XmlProject(stream).ToProject().SafetyOutputs[0].Properties.PowerUpMode;
+
+            Assert.Equal(PowerUpType.POWER_UP_MANUAL, read.Value);
+            Assert.Equal(new[] { PowerUpType.POWER_UP_NORMAL, PowerUpType.POWER_UP_MANUAL }, read.Choices);
+        }
+
+        [Fact]
         public void UnreadableXmlEndsInXmlProjectParsingException()
         {
             var notXml = new XmlProject(new MemoryStream(Encoding.UTF8.GetBytes("<Project><Modules>")));

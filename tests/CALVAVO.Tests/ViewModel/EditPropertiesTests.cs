@@ -153,8 +153,6 @@ namespace CALVAVO.Tests.ViewModel
                 Project project = root.Model;
                 AddStop(project, "ES1");
                 Input input = AddStop(project, "ES2");
-                input.Properties.Add(new TimeLimit(PropertyType.DebounceTimeClosedOpen, TimeSpan.FromMilliseconds(6),
-                    TimeSpan.FromMilliseconds(6), TimeSpan.FromMilliseconds(1000), TimeSpan.FromMilliseconds(1)));
                 EditPropertiesVM dialog = Open(root, input);
 
                 // A terminal another input takes.
@@ -167,7 +165,7 @@ namespace CALVAVO.Tests.ViewModel
 
                 // A time outside its limits.
                 dialog.AdvancedCommand.Execute(null);
-                EditPropertyTimeVM debounce = dialog.EditArea.Items.OfType<EditPropertyTimeVM>().Single();
+                EditPropertyTimeVM debounce = dialog.EditArea.Items.OfType<EditPropertyTimeVM>().First();
                 debounce.Milliseconds = 2000;
                 Assert.False(dialog.SaveCommand.CanExecute(null));
                 debounce.Milliseconds = 20;

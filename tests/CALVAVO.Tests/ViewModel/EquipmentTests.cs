@@ -89,6 +89,27 @@ namespace CALVAVO.Tests.ViewModel
         }
 
         [Fact]
+        public void ANewSafetyInputOffersItsStartupTestDebounceTimesAndSimultaneity()
+        {
+            var root = new RootVM(new TestSettings(), new TestDialogs());
+            try
+            {
+                AddInputVM addInput = root.Equipment.Modules[0].AddInput;
+                addInput.AddCommand.Execute(addInput.SafetyInputs.Single(r => r.Value.ElementType == ElementType.EmergencyStop).Value);
+                var dialog = (EditPropertiesVM)root.DialogStack.Single();
+
+                Assert.Equal("Enable start-up test", dialog.BasicProperties.Items.OfType<EditPropertyBooleanVM>().Single().Label.Translate(Translations.EnglishCulture));
+                dialog.AdvancedCommand.Execute(null);
+                Assert.Equal(2, dialog.EditArea.Items.OfType<EditPropertyTimeOpenCloseVM>().Count());
+                Assert.Single(dialog.EditArea.Items.OfType<EditPropertyEnumSimultaneity>());
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
         public void InputsTakeFreeTerminalsAndDeletingOneFreesThem()
         {
             var root = new RootVM(new TestSettings(), new TestDialogs());

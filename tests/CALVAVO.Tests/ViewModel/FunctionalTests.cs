@@ -316,6 +316,28 @@ namespace CALVAVO.Tests.ViewModel
             }
         }
 
+        [Fact]
+        public void ANewBypassBlockShowsItsBypassTimeWhichTheXscKeeps()
+        {
+            var root = new RootVM(new TestSettings(), new TestDialogs());
+            try
+            {
+                EditPropertiesVM dialog = root.Functional.AddFunctionalElement.Add(BlockElementDescriptor.All.Single(d => d.InputNodes.Contains(PropertyType.InputNodeBypass)));
+                dialog.AdvancedCommand.Execute(null);
+                dialog.EditArea.Items.OfType<EditPropertyTimeVM>().Single(e => e.Label.Translate(English) == "Bypass time limit").Milliseconds = 30000;
+                dialog.SaveCommand.Execute(null);
+
+                var stream = new MemoryStream();
+                new XmlProject(root.Model).CopyToStream(stream);
+                stream.Position = 0;
+                Assert.Equal(30, new XmlProject(stream).ToProject().FunctionBlocks.Single().Properties.BypassTimeLimit.Value.TotalSeconds);
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
         /// <summary>Runs a block menu command and saves the edit dialog it opens.</summary>
         private static void SaveNew(RootVM root, StandardCommand add)
         {
