@@ -13,7 +13,7 @@ namespace CALVAVO.Model
 
     /// <summary>
     /// What the program knows of one kind of module: its controller family (MasterId), whether it
-    /// is a controller, and how many input terminals and safety outputs it has.
+    /// is a controller, how many input terminals and safety outputs it has, and its features.
     /// </summary>
     public class ModuleDescriptor
     {
@@ -22,10 +22,10 @@ namespace CALVAVO.Model
         private static readonly List<ModuleDescriptor> _All = new List<ModuleDescriptor>
         {
             new ModuleDescriptor(ModuleType.SC26_2,         2, true,  26, 2, false),
-            new ModuleDescriptor(ModuleType.SC26_2d,        2, true,  26, 2, false),
+            new ModuleDescriptor(ModuleType.SC26_2d,        2, true,  26, 2, false) { HasDisplay = true },
             new ModuleDescriptor(ModuleType.SC26_2e,        2, true,  26, 2, true),
-            new ModuleDescriptor(ModuleType.SC26_2de,       2, true,  26, 2, true),
-            new ModuleDescriptor(ModuleType.SC26_2ISDd,     2, true,  26, 2, true),
+            new ModuleDescriptor(ModuleType.SC26_2de,       2, true,  26, 2, true) { HasDisplay = true },
+            new ModuleDescriptor(ModuleType.SC26_2ISDd,     2, true,  26, 2, true) { HasDisplay = true, HasIsd = true },
             new ModuleDescriptor(ModuleType.SC10_2ro,       4, true,  10, 2, false),
             new ModuleDescriptor(ModuleType.SC10_2roe,      4, true,  10, 2, true),
             new ModuleDescriptor(ModuleType.XS8si,          2, false, 8,  0, false),
@@ -74,6 +74,17 @@ namespace CALVAVO.Model
 
         public bool HasEthernet { get; private set; }
 
+        public bool HasDisplay { get; private set; }
+
+        /// <summary>The controller has ISD chains.</summary>
+        public bool HasIsd { get; private set; }
+
+        /// <summary>A controller whose family has expansion modules.</summary>
+        public bool IsExpandable
+        {
+            get { return IsController && _All.Any(d => !d.IsController && d.MasterId == MasterId); }
+        }
+
         #endregion Properties
 
         #region Methods
@@ -104,7 +115,6 @@ namespace CALVAVO.Model
     {
         #region Fields
 
-        private readonly ModuleDescriptor _Descriptor;
         private readonly List<Terminal> _Terminals = new List<Terminal>();
 
         #endregion Fields
@@ -117,10 +127,9 @@ namespace CALVAVO.Model
             {
                 throw new ArgumentException("A module's properties name its module type", "properties");
             }
-            _Descriptor = ModuleDescriptor.Lookup(properties.ModuleType.Value);
             SlotNumber = slotNumber;
             Properties = properties;
-            for (int number = 1; number <= _Descriptor.InputTerminals; number++)
+            for (int number = 1; number <= Descriptor.InputTerminals; number++)
             {
                 _Terminals.Add(new Terminal(this, number));
             }
@@ -137,14 +146,15 @@ namespace CALVAVO.Model
 
         public Owner Properties { get; set; }
 
+        /// <summary>The kind its ModuleType property names: a controller changes with the project's features.</summary>
         public ModuleDescriptor Descriptor
         {
-            get { return _Descriptor; }
+            get { return ModuleDescriptor.Lookup(Properties.ModuleType.Value); }
         }
 
         public ModuleType ModuleType
         {
-            get { return _Descriptor.ModuleType; }
+            get { return Descriptor.ModuleType; }
         }
 
         public IList<Terminal> Terminals
@@ -158,7 +168,7 @@ namespace CALVAVO.Model
 
         public ModuleDescriptor GetModuleDescriptpr()
         {
-            return _Descriptor;
+            return Descriptor;
         }
 
         #endregion Methods

@@ -70,6 +70,7 @@ namespace CALVAVO.Model
                 throw new ArgumentException("Slot 0 takes a controller of family " + masterId, "initialControllerProperties");
             }
             _Modules.Add(controller);
+            ShowControllerFeatures();
             WatchFunctionalCollections();
             WatchModules();
             _FunctionalPages.Add(new Page(1));

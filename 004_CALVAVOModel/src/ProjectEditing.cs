@@ -93,10 +93,41 @@ namespace CALVAVO.Model
             }
         }
 
+        /// <summary>
+        /// Takes the edited project settings. The controller becomes the member of its family with
+        /// the display, Ethernet and ISD chosen (ISD: the ISD model), its Ethernet turned on or off
+        /// with it; its terminals, the modules, the elements and the other network settings stay.
+        /// </summary>
         public void UpdateProjectProperties(Owner newProperties)
         {
             ProjectProperties = newProperties;
+            Func<PropertyType, bool> chosen = type => newProperties.Find<Property.Boolean>(type).Value;
+            Module controller = _Modules[0];
+            ModuleDescriptor member = ModuleDescriptor.All.FirstOrDefault(d => d.IsController && d.MasterId == _MasterId && d.HasIsd == chosen(PropertyType.HasIsd)
+                && (d.HasIsd || (d.HasDisplay == chosen(PropertyType.DisplaySupport) && d.HasEthernet == chosen(PropertyType.HasEthernet))));
+            if (member != null && member != controller.Descriptor)
+            {
+                if (member.HasEthernet != controller.Descriptor.HasEthernet)
+                {
+                    EthernetProperties.EthernetSettings.EthernetEnabled = member.HasEthernet;
+                    FeatureIDRecalculate();
+                }
+                controller.Properties.Add(member.CreateDefaultProperties().ModuleType);
+                // Put back in its place, the controller tells those who follow the modules of its change.
+                _Modules[0] = controller;
+            }
+            ShowControllerFeatures();
             OnPropertyChanged("ProjectProperties");
+        }
+
+        /// <summary>The project settings hold the display, Ethernet, ISD and expansion of the controller.</summary>
+        private void ShowControllerFeatures()
+        {
+            ModuleDescriptor controller = _Modules[0].Descriptor;
+            ProjectProperties.Add(new Property.Booleans.HasDisplay(controller.HasDisplay));
+            ProjectProperties.Add(new Property.Booleans.HasEthernet(controller.HasEthernet));
+            ProjectProperties.Add(new Property.Booleans.HasIsd(controller.HasIsd));
+            ProjectProperties.Add(new Property.Booleans.IsExpandable(controller.IsExpandable));
         }
 
         /// <summary>The numbers a virtual status output can take: each is available unless another output has it.</summary>

@@ -497,12 +497,17 @@ namespace CALVAVO.ViewModel
 
         /// <summary>
         /// The model's default project with the controller of the family: its safety outputs
-        /// made, Ethernet off.
+        /// made, Ethernet off; with the analog input feature on, its settings hold the analog input.
         /// </summary>
         private static Project CreateNewProject(bool sc10)
         {
             CALVAVO.Model.ModuleDescriptor controller = CALVAVO.Model.ModuleDescriptor.Lookup(sc10 ? CALVAVO.Device.ModuleType.SC10_2ro : CALVAVO.Device.ModuleType.SC26_2);
-            return new Project(Project.DefaultProjectProperties, controller.CreateDefaultProperties(), Project.DefaultEthernetProperties, true, controller.MasterId);
+            CALVAVO.Model.Property.Owner properties = Project.DefaultProjectProperties;
+            if (CALVAVO.Common.ApplicationSettings.Instance.AnalogInputFeature)
+            {
+                properties.Add(new CALVAVO.Model.Property.Booleans.HasAnalogInput(false));
+            }
+            return new Project(properties, controller.CreateDefaultProperties(), Project.DefaultEthernetProperties, true, controller.MasterId);
         }
 
         /// <summary>
