@@ -38,6 +38,9 @@ namespace CALVAVO.Model
         /// <summary>Status outputs of an SC10 controller.</summary>
         public const int MAXIMUM_SC10_STATUS_OUTPUTS = 4;
 
+        /// <summary>Devices one ISD chain takes.</summary>
+        public const int MAXIMUM_ISD_DEVICES_PER_CHAIN = 32;
+
         /// <summary>
         /// The times of a new block (bypass and muting time limits, muting end delay, maximum
         /// enabling time): each starts at BLOCK_TIME and is set between BLOCK_TIME_MINIMUM and

@@ -11,7 +11,7 @@ namespace CALVAVO.Model
     /// <summary>
     /// Describes a kind of input the user can add to a module: its element type, whether it is a
     /// safety input, the prefix its names are numbered from and the circuits it can be wired in
-    /// (a new one takes the first that fits the module's free terminals).
+    /// (a new one takes the first that fits the module's free terminals; an ISD device has none).
     /// </summary>
     public class PhysicalElementDescriptor : ElementDescriptor
     {
@@ -30,6 +30,7 @@ namespace CALVAVO.Model
             new PhysicalElementDescriptor(ElementType.EnableDevice, true, "ED", CircuitType.TwoNc, CircuitType.ThreeNc),
             new PhysicalElementDescriptor(ElementType.MutingSystem, true, "MS", CircuitType.TwoNo, CircuitType.TwoNcNo),
             new PhysicalElementDescriptor(ElementType.ButtonBox, true, "BP", CircuitType.TwoNcNo, CircuitType.TwoNo),
+            new PhysicalElementDescriptor(ElementType.ISD, true, "ISD"),
             new PhysicalElementDescriptor(ElementType.ConveyorDisruptor, false, "CD", CircuitType.OneC),
             new PhysicalElementDescriptor(ElementType.MagnetRelease, false, "MR", CircuitType.OneC),
             new PhysicalElementDescriptor(ElementType.TensionElectromagnet, false, "ME", CircuitType.OneC)
@@ -73,7 +74,7 @@ namespace CALVAVO.Model
         /// <summary>The fewest terminals one of these inputs can be wired with.</summary>
         public int FewestTerminals
         {
-            get { return _Circuits.Min(c => TerminalCount(c)); }
+            get { return _Circuits.Select(c => TerminalCount(c)).DefaultIfEmpty(0).Min(); }
         }
 
         #endregion Properties

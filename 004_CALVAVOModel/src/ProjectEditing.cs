@@ -84,13 +84,7 @@ namespace CALVAVO.Model
                 _FunctionalConnections.Remove(connection);
             }
             element.Properties = newProperties;
-            if (element.Type == ElementType.ISD)
-            {
-                foreach (int chain in new[] { old.ISDChannel, newProperties.ISDChannel }.Where(c => c != null).Select(c => c.Value).Distinct())
-                {
-                    OnIsdChanged(chain);
-                }
-            }
+            KeepIsdChainsInStep(element, old);
         }
 
         /// <summary>

@@ -52,12 +52,12 @@ namespace CALVAVO.Model
 
         /// <summary>
         /// The kinds of input, each available when the module has terminals enough for one of its
-        /// circuits (LacksTerminals otherwise).
+        /// circuits (LacksTerminals otherwise); ISD devices on the controller of a project with ISD.
         /// </summary>
         public IEnumerable<Result<PhysicalElementDescriptor>> QueryAddablePhysicalElements(Module module)
         {
             int free = FreeTerminals(module).Count();
-            return PhysicalElementDescriptor.All.Select(d => new Result<PhysicalElementDescriptor>(d)
+            return PhysicalElementDescriptor.All.Where(d => d.ElementType != ElementType.ISD || (HasIsd && module == _Modules[0])).Select(d => new Result<PhysicalElementDescriptor>(d)
             {
                 IsAvailable = free >= d.FewestTerminals,
                 LacksTerminals = free < d.FewestTerminals
@@ -73,6 +73,10 @@ namespace CALVAVO.Model
         /// </summary>
         public Owner CreateDefaultElementProperties(Module module, PhysicalElementDescriptor descriptor)
         {
+            if (descriptor.ElementType == ElementType.ISD)
+            {
+                return CreateDefaultIsdProperties(module, descriptor);
+            }
             int free = FreeTerminals(module).Count();
             CircuitType circuit = descriptor.Circuits.Where(c => PhysicalElementDescriptor.TerminalCount(c) <= free).DefaultIfEmpty(descriptor.Circuits.First()).First();
             int row = 0;
@@ -101,14 +105,14 @@ namespace CALVAVO.Model
         /// <summary>
         /// Adds an input of the kind with the given properties. A circuit wired to fewer or more
         /// terminals than it takes is wired to the first free ones of the module instead; refused
-        /// (InvalidOperationException) when too few are free.
+        /// (InvalidOperationException) when too few are free. An ISD device takes none: it joins its chain.
         /// </summary>
         public Input AddNewEquipmentElement(PhysicalElementDescriptor descriptor, Owner properties)
         {
             Module module = properties.Module.Value;
             Circuit circuit = properties.Circuit;
-            int count = circuit.CircuitValue.TerminalCount;
-            if (circuit.TerminalsValue.Count != count)
+            int count = circuit != null ? circuit.CircuitValue.TerminalCount : 0;
+            if (circuit != null && circuit.TerminalsValue.Count != count)
             {
                 Terminal[] terminals = FreeTerminals(module).Take(count).ToArray();
                 if (terminals.Length < count)
@@ -119,6 +123,7 @@ namespace CALVAVO.Model
             }
             var input = new Input(descriptor.ElementType, module, properties);
             _Inputs.Add(input);
+            KeepIsdChainsInStep(input, null);
             return input;
         }
 
@@ -130,6 +135,7 @@ namespace CALVAVO.Model
             {
                 _StatusOutputs.Remove(element as StatusOutput);
             }
+            KeepIsdChainsInStep(element, element.Properties);
         }
 
         /// <summary>The module's terminals that can serve one more element, in number order.</summary>

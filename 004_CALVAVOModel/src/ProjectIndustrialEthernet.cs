@@ -5,6 +5,9 @@ namespace CALVAVO.Model
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using CALVAVO.Model.Element;
+    using CALVAVO.Model.Functional;
+    using CALVAVO.Model.Property;
     using CALVAVO.Model.Property.Selections.ProfinetLocation;
 
     #endregion
@@ -24,6 +27,65 @@ namespace CALVAVO.Model
             if (handler != null)
             {
                 handler(this, new IsdChangedEventArgs(index));
+            }
+        }
+
+        /// <summary>Whether the chain holds as many ISD inputs, the one given aside, as it takes.</summary>
+        public bool IsIsdChainFull(int chain, Element.Base except)
+        {
+            return IsdInputsOn(chain).Count(i => i != except) >= Constants.MAXIMUM_ISD_DEVICES_PER_CHAIN;
+        }
+
+        private IEnumerable<Input> IsdInputsOn(int chain)
+        {
+            return ISDInputs.Where(i => i.Properties.ISDChannel != null && i.Properties.ISDChannel.Value == chain);
+        }
+
+        /// <summary>
+        /// The properties a new ISD device on the module starts with: the first free name of its
+        /// prefix, the first chain with room, its output node and the first free row of the first
+        /// column on the pages. It takes no terminals.
+        /// </summary>
+        private Owner CreateDefaultIsdProperties(Module module, PhysicalElementDescriptor descriptor)
+        {
+            int row = 0;
+            Page page = _FunctionalPages.FirstOrDefault(p => { row = 0; return p.GetNextAvailableRow(0, 1, ref row); }) ?? _FunctionalPages[0];
+            return new Owner(
+                new TextString(PropertyType.Name, NextFreeName(descriptor.NamePrefix), descriptor.NamePrefix),
+                new ModuleReference(module),
+                new Integer(PropertyType.ISDChannel, Enumerable.Range(0, ISD_CHAINS).FirstOrDefault(c => !IsIsdChainFull(c, null)), 0, ISD_CHAINS - 1),
+                new OutputNodePrimary(),
+                new Location(new PageLocation(page, row, 0)));
+        }
+
+        /// <summary>
+        /// Keeps ISDInputsArr in step with an ISD input just added (no properties before), renamed,
+        /// moved to another chain or deleted (no longer among the inputs): its device, with the type
+        /// it had (Unknown when new), stands under the input's name on the input's chain, in the
+        /// order of the inputs. IsdChanged tells of each chain touched.
+        /// </summary>
+        private void KeepIsdChainsInStep(Element.Base input, Owner before)
+        {
+            if (input.Type != ElementType.ISD)
+            {
+                return;
+            }
+            Integer oldChain = before != null ? before.ISDChannel : null, chain = input.Properties.ISDChannel;
+            ISDInput device = oldChain != null ? _ISDInputsArr[oldChain.Value].FirstOrDefault(d => d.NodeName == before.Name.Value) : null;
+            if (device != null)
+            {
+                _ISDInputsArr[oldChain.Value].Remove(device);
+            }
+            if (chain != null && _Inputs.Contains(input as Input))
+            {
+                device = device ?? new ISDInput(null, IsdNodeType.Unknown);
+                device.NodeName = input.Properties.Name.Value;
+                int place = IsdInputsOn(chain.Value).TakeWhile(i => i != input).Count();
+                _ISDInputsArr[chain.Value].Insert(Math.Min(place, _ISDInputsArr[chain.Value].Count), device);
+            }
+            foreach (int touched in new[] { oldChain, chain }.Where(c => c != null).Select(c => c.Value).Distinct())
+            {
+                OnIsdChanged(touched);
             }
         }
 

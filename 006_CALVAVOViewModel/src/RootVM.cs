@@ -736,12 +736,19 @@ namespace CALVAVO.ViewModel
         }
 
         /// <summary>
-        /// The place of the tab shown, numbered as PageEnum; -1 while no tab is shown.
+        /// The place of the tab shown, numbered as PageEnum; -1 while no tab is shown. The ISD page
+        /// follows the chains while it is shown: shown, it takes each chain as it is now.
         /// </summary>
         public int CurrentTabIndex
         {
             get { return _currentTabIndex; }
-            set { Set(() => CurrentTabIndex, ref _currentTabIndex, value); }
+            set
+            {
+                if (Set(() => CurrentTabIndex, ref _currentTabIndex, value) && value == (int)PageEnum.ConfigisdPage && _model != null)
+                {
+                    Enumerable.Range(0, Project.ISD_CHAINS).ToList().ForEach(_model.OnIsdChanged);
+                }
+            }
         }
 
         // The view models of the tabs, which HelpProvider compares with CurrentTabSelection's

@@ -75,7 +75,7 @@ namespace CALVAVO.ViewModel.Equipment
         /// <summary>The kinds of input that can be dragged onto a module's drop point (InputDropPoint).</summary>
         public PhysicalElementDescriptor[] InputKinds
         {
-            get { return PhysicalElementDescriptor.All.ToArray(); }
+            get { return _project.QueryAddablePhysicalElements(_project.Modules[0]).Select(r => r.Value).ToArray(); }
         }
 
         /// <summary>Shows the dialog that adds a module; only while the project is not full.</summary>
@@ -156,6 +156,7 @@ namespace CALVAVO.ViewModel.Equipment
             AddVSOCommand.Label = AddVSOVM.RemainingText(_project);
             AddVSOCommand.RaiseCanExecuteChanged();
             RaisePropertyChanged(() => ModuleKinds);
+            RaisePropertyChanged(() => InputKinds);
             RaisePropertyChanged(() => AddVSOCommand);
         }
 

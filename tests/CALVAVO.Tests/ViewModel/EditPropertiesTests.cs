@@ -181,21 +181,17 @@ namespace CALVAVO.Tests.ViewModel
         }
 
         [Fact]
-        public void AnIsdChainOtherIsdInputHaveKeepsSaveBack()
+        public void AnIsdInputMovedToAnotherChainTellsOfBoth()
         {
             var root = new RootVM(new TestSettings(), new TestDialogs());
             try
             {
                 Project project = root.Model;
-                AddIsd(project, "ISD1", 0);
                 Input second = AddIsd(project, "ISD2", 0);
                 var changed = new List<int>();
                 project.IsdChanged += (s, e) => changed.Add(e.Index);
 
                 EditPropertiesVM dialog = Open(root, second);
-                Assert.False(dialog.SaveCommand.CanExecute(null));
-                Assert.Equal("1 is already in use.", dialog.ValidationIssues.Single().Message.Translate(Translations.EnglishCulture));
-
                 dialog.EditArea.Items.OfType<EditPropertyISDChannelVM>().Single().Selected = 3;
                 dialog.SaveCommand.Execute(null);
                 Assert.Equal(new[] { 0, 3 }, changed);

@@ -145,7 +145,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
         }
     }
 
-    /// <summary>The ISD chain of an ISD input: one no other ISD input has; the dialog saves only then (CanSaveIsd).</summary>
+    /// <summary>The ISD chain of an ISD input: one with room for it; the dialog saves only then (CanSaveIsd).</summary>
     public class EditPropertyISDChannelVM : EditPropertyNumberVM
     {
         private readonly Element.Base _existingElement;
@@ -160,7 +160,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 
         protected override bool IsTaken(int number)
         {
-            return Parent.Project.ISDInputs.Any(i => i != _existingElement && i.Properties.ISDChannel != null && i.Properties.ISDChannel.Value == number);
+            return Parent.Project.IsIsdChainFull(number, _existingElement);
         }
 
         protected override string NumberText(int number)
