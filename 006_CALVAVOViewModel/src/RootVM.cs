@@ -344,7 +344,7 @@ namespace CALVAVO.ViewModel
             {
                 if (_saveFileCommand == null)
                 {
-                    _saveFileCommand = new StandardCommand(OnSave) { Label = new KeyTextVM(TextKey.MENU_SAVE) };
+                    _saveFileCommand = new StandardCommand(() => OnSave()) { Label = new KeyTextVM(TextKey.MENU_SAVE) };
                 }
 
                 return _saveFileCommand;
@@ -357,7 +357,7 @@ namespace CALVAVO.ViewModel
             {
                 if (_saveFileAsCommand == null)
                 {
-                    _saveFileAsCommand = new StandardCommand(OnSaveAs) { Label = new KeyTextVM(TextKey.MENU_SAVE_AS) };
+                    _saveFileAsCommand = new StandardCommand(() => OnSaveAs()) { Label = new KeyTextVM(TextKey.MENU_SAVE_AS) };
                 }
 
                 return _saveFileAsCommand;
@@ -464,17 +464,17 @@ namespace CALVAVO.ViewModel
 
         /// <summary>
         /// Saves the project to its file (.xsc). A project with no file, or read from an .xcc
-        /// (which holds the confirmed configuration, not the project), asks for an .xsc.
+        /// (which holds the confirmed configuration, not the project), asks for an .xsc. True when
+        /// it wrote the file; false when the chooser was cancelled or the file could not be written.
         /// </summary>
-        public void OnSave()
+        public bool OnSave()
         {
             if (ModelFile == null || !string.Equals(ModelFile.Extension, ".xsc", StringComparison.OrdinalIgnoreCase))
             {
-                OnSaveAs();
-                return;
+                return OnSaveAs();
             }
 
-            SaveTo(ModelFile);
+            return SaveTo(ModelFile);
         }
 
         /// <summary>
@@ -512,7 +512,8 @@ namespace CALVAVO.ViewModel
 
         /// <summary>
         /// Before the project is replaced: true to go on. Unsaved changes ask save / don't save /
-        /// cancel; SAVE saves first (as DeviceManagerVM and SampleProject do), CANCEL stops.
+        /// cancel; SAVE saves first (as DeviceManagerVM and SampleProject do) and stops when nothing
+        /// was written, CANCEL stops.
         /// </summary>
         private bool AskToSaveChanges()
         {
@@ -524,8 +525,7 @@ namespace CALVAVO.ViewModel
             switch (_dialogProvider.AskSaveDontCancel())
             {
                 case SaveCancelResult.SAVE:
-                    OnSave();
-                    return true;
+                    return OnSave();
                 case SaveCancelResult.DONT_SAVE:
                     return true;
                 default:
@@ -542,16 +542,13 @@ namespace CALVAVO.ViewModel
             }
         }
 
-        private void OnSaveAs()
+        private bool OnSaveAs()
         {
             FileInfo fileInfo = _dialogProvider.GetSaveFile(_recentFileProvider.LastDirectory, GetFileName());
-            if (fileInfo != null)
-            {
-                SaveTo(fileInfo);
-            }
+            return fileInfo != null && SaveTo(fileInfo);
         }
 
-        private void SaveTo(FileInfo fileInfo)
+        private bool SaveTo(FileInfo fileInfo)
         {
             try
             {
@@ -564,13 +561,14 @@ namespace CALVAVO.ViewModel
             {
                 _log.Error("Saving " + fileInfo.FullName, ex);
                 ShowDialog(new ExceptionDialogVM(ex, new KeyTextVM(TextKey.ALERT_FILE_CANNOT_BE_SAVED), true, false));
-                return;
+                return false;
             }
 
             fileInfo.Refresh();
             ModelFile = fileInfo;
             ModelIsSaved = true;
             RecordFile(fileInfo);
+            return true;
         }
 
         /// <summary>

@@ -95,8 +95,8 @@ namespace CALVAVO.ViewModel.Samples
 
         private void OnOpen(object o)
         {
-            // Unsaved work prompts first; only Cancel stops the open, while Save stores the
-            // current model before it is replaced.
+            // Unsaved work prompts first; Cancel stops the open, and so does a Save that wrote
+            // nothing, while a Save that wrote stores the current model before it is replaced.
             if (!this.RootVM.ModelIsSaved)
             {
                 SaveCancelResult saveResult = this.RootVM.DialogProvider.AskSaveDontCancel();
@@ -107,7 +107,10 @@ namespace CALVAVO.ViewModel.Samples
                         // Nothing to do
                         return;
                     case SaveCancelResult.SAVE:
-                        this.RootVM.OnSave();
+                        if (!this.RootVM.OnSave())
+                        {
+                            return;
+                        }
                         break;
                     case SaveCancelResult.DONT_SAVE:
                         // Nothing to do

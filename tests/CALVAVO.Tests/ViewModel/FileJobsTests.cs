@@ -220,6 +220,13 @@ namespace CALVAVO.Tests.ViewModel
                 root.OnOpenFile(xsc, false);
                 Assert.Equal(3, dialogs.SaveQuestions);
                 Assert.Single(root.Model.Inputs);
+
+                // Save, then the file chooser cancelled: nothing is written and the project stays.
+                root.ModelFile = null;
+                root.Model.ProjectName = "Unsaved";
+                dialogs.SaveAnswer = SaveCancelResult.SAVE;
+                root.OnNewProject(false);
+                Assert.Equal("Unsaved", root.Model.ProjectName);
             }
             finally
             {

@@ -60,6 +60,11 @@ namespace CALVAVO.Tests.ViewModel
 
                 Assert.Equal(1, dialogs.SaveQuestions);
                 Assert.Same(project, root.Model);
+
+                // Save with the file chooser cancelled keeps it too.
+                dialogs.SaveAnswer = SaveCancelResult.SAVE;
+                SampleProject.SampleApplications().Single().OpenCommand.Execute(null);
+                Assert.Same(project, root.Model);
             }
             finally
             {
