@@ -16,8 +16,9 @@ using CALVAVO.Model.Terminals;
 namespace CALVAVO.ControllerStandIn
 {
     /// <summary>
-    /// Live mode's states, plainly: an input is on while all its terminals are on; an element with
-    /// input nodes (a block, an output) is on while every element connected to them is on; a delay
+    /// Live mode's states, plainly: an input is on while all its terminals are on; an OR, NAND,
+    /// NOR, XOR or NOT block follows its kind from the elements connected to it, any other element
+    /// with input nodes (a block, an output) is on while every one of them is on; a delay
     /// of an output holds it as its kind says while its timer runs. ISD chains are as configured,
     /// their devices with default values (on, actuator recognized, a live device).
     /// </summary>
@@ -137,7 +138,7 @@ namespace CALVAVO.ControllerStandIn
                     var user = element as IUser;
                     List<int> sources = project.FunctionalConnections.Where(c => c.Input.Owner == element.Properties)
                         .Select(c => elements.IndexOf(c.Output.Owner.Parent)).Where(i => i >= 0).ToList();
-                    bool value = element.Properties.OfType<InputNode>().Any() ? sources.Count > 0 && sources.All(on)
+                    bool value = element.Properties.OfType<InputNode>().Any() ? sources.Count > 0 && Logic(element.Type, sources.Count(on), sources.Count)
                         : user != null && user.TerminalUser.Terminals.Count > 0 && user.TerminalUser.Terminals.All(terminalOn);
                     control[index] = value;
                     live[index] = Delayed(index, element.Properties.Delay, value, state.Timers);
@@ -159,6 +160,28 @@ namespace CALVAVO.ControllerStandIn
                 {
                     state.IsdDevice = new IsdDeviceInfo { Channel = session.IsdChain, DeviceOffset = session.IsdDevice, DeviceId = ISD_DEVICE_LIVE };
                 }
+            }
+        }
+
+        /// <summary>
+        /// An element with input nodes, from how many of its sources are on: an OR, NAND, NOR, XOR
+        /// or NOT block by its kind, any other the AND of its sources.
+        /// </summary>
+        private static bool Logic(ElementType type, int on, int count)
+        {
+            switch (type)
+            {
+                case ElementType.OR:
+                    return on > 0;
+                case ElementType.NAND:
+                    return on < count;
+                case ElementType.NOR:
+                case ElementType.NOT:
+                    return on == 0;
+                case ElementType.XOR:
+                    return on == 1;
+                default:
+                    return on == count;
             }
         }
 

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading;
 using CALVAVO.Language;
 using CALVAVO.Model;
+using CALVAVO.Model.Element;
+using CALVAVO.Tests.Model;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Communication;
 using CALVAVO.ViewModel.Dialogs;
@@ -39,6 +41,33 @@ namespace CALVAVO.Tests.Device
             Assert.Equal(0, messages);
             Assert.Null(input.LiveOn);
             Assert.Equal(OffCauseType.SAFETY_OUTPUT_OFF, _root.OffCause.SafetyOutputs[0].Cause);
+        }
+
+        [Fact]
+        public void LogicBlocksFollowTheirKind()
+        {
+            var manager = UsbManager();
+            Project project = SampleProject();
+            Input es2 = ProjectFactory.AddInput(project, project.Modules[0], "ES2", 3, 4);
+            foreach (BlockElementDescriptor kind in BlockElementDescriptor.All.Take(5))
+            {
+                Block block = project.AddNewFunctionalBlock(kind, project.CreateDefaultBlockProperties(kind));
+                ProjectFactory.Connect(project, es2, block);
+                if (kind.ElementType != ElementType.NOR && kind.ElementType != ElementType.NOT)
+                {
+                    ProjectFactory.Connect(project, project.Inputs[0], block);
+                }
+            }
+            SendConfirmed(project);
+
+            // ES1 on, ES2 off: OR, NAND and XOR of the two, NOR and NOT of ES2 are all on.
+            manager.ToggleLiveModeCommand.Execute(null);
+            _standIn.Console("terminal 1 on");
+            _standIn.Console("terminal 2 on");
+            WaitFor(() => new[] { "OR1", "NAND1", "NOR1", "XOR1", "NOT1" }.All(n => _root.Functional.Pages[0].FunctionalLocationsVisible.Single(e => e.Name == n).LiveOn == true));
+            manager.ToggleLiveModeCommand.Execute(null);
+            _standIn.Console("terminal 1 off");
+            _standIn.Console("terminal 2 off");
         }
 
         [Fact]
