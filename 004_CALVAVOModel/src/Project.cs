@@ -44,6 +44,7 @@ namespace CALVAVO.Model
         private readonly List<ISDInput>[] _ISDInputsArr2 = Enumerable.Range(0, ISD_CHAINS).Select(i => new List<ISDInput>()).ToArray();
         private readonly List<string> _ISDDeviceNames = Enumerable.Repeat(string.Empty, ISD_CHAINS).ToList();
         private readonly int _MasterId;
+        private Owner _ProjectProperties;
         private int _FeatureID;
 
         #endregion Fields
@@ -60,8 +61,8 @@ namespace CALVAVO.Model
             {
                 throw new ArgumentNullException("initialEthernetProperties");
             }
-            ProjectProperties = initialProjectProperties;
             EthernetProperties = initialEthernetProperties;
+            ProjectProperties = initialProjectProperties;
             _MasterId = masterId;
 
             var controller = new Module(0, initialControllerProperties);
@@ -77,10 +78,7 @@ namespace CALVAVO.Model
 
             if (autoCreateSafetyOutputs)
             {
-                for (int index = 1; index <= controller.Descriptor.SafetyOutputs; index++)
-                {
-                    _SafetyOutputs.Add(new SafetyOutput(controller, CreateDefaultSafetyOutputProperties(controller, "SO" + index)));
-                }
+                AddDefaultSafetyOutputs(controller);
             }
             FeatureIDRecalculate();
         }
@@ -118,7 +116,22 @@ namespace CALVAVO.Model
             }
         }
 
-        public Owner ProjectProperties { get; private set; }
+        /// <summary>
+        /// The project properties. They hold the network properties' Profinet and EtherCAT switches
+        /// themselves, one value in both (the .xsc keeps it with the network properties).
+        /// </summary>
+        public Owner ProjectProperties
+        {
+            get { return _ProjectProperties; }
+            private set
+            {
+                foreach (Property.Base shared in EthernetProperties.Where(p => p.Type == PropertyType.ProfinetEnabled || p.Type == PropertyType.EthercatEnabled))
+                {
+                    value.Add(shared);
+                }
+                _ProjectProperties = value;
+            }
+        }
 
         public Owner EthernetProperties { get; private set; }
 

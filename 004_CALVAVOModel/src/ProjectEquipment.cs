@@ -35,15 +35,25 @@ namespace CALVAVO.Model
         }
 
         /// <summary>
-        /// Adds a module of the kind in the next slot, with its default properties; the project is
-        /// full once it holds MAXIMUM_MODULES.
+        /// Adds a module of the kind in the next slot, with its default properties and safety
+        /// outputs; the project is full once it holds MAXIMUM_MODULES.
         /// </summary>
         public Module AddNewEquipmentModule(ModuleDescriptor descriptor)
         {
             var module = new Module(_Modules.Count, descriptor.CreateDefaultProperties());
             _Modules.Add(module);
+            AddDefaultSafetyOutputs(module);
             IsFull = _Modules.Count >= Constants.MAXIMUM_MODULES;
             return module;
+        }
+
+        /// <summary>The safety outputs of the module's kind, SO1 on, with their default properties.</summary>
+        private void AddDefaultSafetyOutputs(Module module)
+        {
+            for (int index = 1; index <= module.Descriptor.SafetyOutputs; index++)
+            {
+                _SafetyOutputs.Add(new SafetyOutput(module, CreateDefaultSafetyOutputProperties(module, "SO" + index)));
+            }
         }
 
         #endregion Modules
@@ -85,7 +95,7 @@ namespace CALVAVO.Model
                 new TextString(PropertyType.Name, NextFreeName(descriptor.NamePrefix), descriptor.NamePrefix),
                 new ModuleReference(module),
                 new Circuit(descriptor.Circuits, circuit, FreeTerminals(module).Take(PhysicalElementDescriptor.TerminalCount(circuit))),
-                new OutputNode(),
+                new OutputNodePrimary(),
                 new Location(new PageLocation(page, row, 0)));
             if (descriptor.IsSafety)
             {

@@ -39,7 +39,8 @@ namespace CALVAVO.Model.Services
             var root = new XElement("Project",
                 new XAttribute("MasterId", project.MasterId),
                 new XAttribute("AutoConfig", project.AutoConfig),
-                WriteOwner("ProjectProperties", project.ProjectProperties),
+                // The switches the project properties share with the network properties are written once, with the latter.
+                WriteOwner("ProjectProperties", project.ProjectProperties.Except(project.EthernetProperties)),
                 WriteOwner("EthernetProperties", project.EthernetProperties),
                 new XElement("Modules", project.Modules.Select(m => WriteOwner("Module", m.Properties, new XAttribute("Slot", m.SlotNumber)))),
                 new XElement("Pages", project.FunctionalPages.Select(p => new XElement("Page", new XAttribute("Number", p.Number)))),
@@ -83,7 +84,7 @@ namespace CALVAVO.Model.Services
                 chain.Select(d => new XElement("Device", new XAttribute("Name", d.NodeName), new XAttribute("Type", d.NodeType))))));
         }
 
-        private static XElement WriteOwner(string name, Owner owner, params object[] content)
+        private static XElement WriteOwner(string name, IEnumerable<Property.Base> owner, params object[] content)
         {
             return new XElement(name, content, owner.Select(WriteProperty));
         }

@@ -120,17 +120,23 @@ namespace CALVAVO.ViewModel
       // were filled twice.
       if (this.dictionaryElementHelpTopic.Count == 0) {
         dictionaryElementHelpTopic.Add(ElementType.InterlockGuard, HelpTopic.INTERLOCKED_GUARD_OR_GATE);
+        dictionaryElementHelpTopic.Add(ElementType.GuardSwitch, HelpTopic.INTERLOCKED_GUARD_OR_GATE);
         dictionaryElementHelpTopic.Add(ElementType.OptoSafetyBox, HelpTopic.OPTICAL_SENSOR);
+        dictionaryElementHelpTopic.Add(ElementType.LightCurtain, HelpTopic.OPTICAL_SENSOR);
         dictionaryElementHelpTopic.Add(ElementType.TwoHandControl, HelpTopic.TWO_HAND_CONTROL);
+        dictionaryElementHelpTopic.Add(ElementType.TwoHandController, HelpTopic.TWO_HAND_CONTROL);
         dictionaryElementHelpTopic.Add(ElementType.SafetyMat, HelpTopic.SAFETY_MAT);
         dictionaryElementHelpTopic.Add(ElementType.ProxGuard, HelpTopic.PROTECTIVE_SAFETY_STOP);
         dictionaryElementHelpTopic.Add(ElementType.EDM, HelpTopic.EXTERNAL_DEVICE_MONITORING_EDM);
         dictionaryElementHelpTopic.Add(ElementType.RopePull, HelpTopic.ROPE_CABLE_PULL);
         dictionaryElementHelpTopic.Add(ElementType.EnablingDevice, HelpTopic.ENABLING_DEVICE);
+        dictionaryElementHelpTopic.Add(ElementType.EnableDevice, HelpTopic.ENABLING_DEVICE);
         dictionaryElementHelpTopic.Add(ElementType.MutingSensor, HelpTopic.MUTING_SENSOR);
+        dictionaryElementHelpTopic.Add(ElementType.MutingSystem, HelpTopic.MUTING_SENSOR);
         dictionaryElementHelpTopic.Add(ElementType.DynaSwitch, HelpTopic.BYPASS_SWITCH);
         dictionaryElementHelpTopic.Add(ElementType.AVM, HelpTopic.ADJUSTABLE_VALVE_MONITORING_AVM_FUNCTION);
         dictionaryElementHelpTopic.Add(ElementType.EStop, HelpTopic.EMERGENCY_STOP_PUSH_BUTTONS);
+        dictionaryElementHelpTopic.Add(ElementType.EmergencyStop, HelpTopic.EMERGENCY_STOP_PUSH_BUTTONS);
         dictionaryElementHelpTopic.Add(ElementType.SafeGuard, HelpTopic.SAFETY_INPUT_BUS_MONITOR);
         dictionaryElementHelpTopic.Add(ElementType.ISD, HelpTopic.ISD_INPUTS);
         dictionaryElementHelpTopic.Add(ElementType.CycleInit, HelpTopic.CYCLE_INITIATION_FOR_PRESS_CONTROL_FUNCTION_BLOCK);

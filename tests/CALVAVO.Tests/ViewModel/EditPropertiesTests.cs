@@ -55,12 +55,15 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal(CircuitType.OneC, input.Properties.Circuit.Value);
                 Assert.Equal(new[] { 1 }, input.TerminalUser.Terminals.Select(t => t.Number));
                 // The input keeps its connection, and the others learn its new name.
-                Assert.Equal(project.SafetyOutputs[0].Properties.InputNodePrimary, input.Properties.OutputNodePrimary.Destinations.Single());
+                Assert.Same(input.Properties.OutputNodePrimary, project.FunctionalConnections.Single().Output);
                 Assert.Equal("M0:ES1 M0:GATE", string.Join(" ", renames.Select(r => r.OldName + " " + r.NewName)));
 
                 // The project and its network settings open the same dialog on their properties.
                 Messenger.Default.Send(new EditObjectMessage(project.EthernetProperties));
                 Assert.Equal(ElementType.Ethernet, root.DialogStack.OfType<EditPropertiesVM>().Single().ElementType);
+                // So does a virtual status output.
+                new AddVSOVM(project, project.SafetyOutputs[0]).AddCommand.Execute(null);
+                Assert.Same(project.VirtualStatusOutputs[0], Open(root, project.VirtualStatusOutputs[0]).ExistingElement);
             }
             finally
             {

@@ -36,8 +36,9 @@ namespace CALVAVO.Tests.ViewModel
                 equipment.AddModuleCommand.Execute(null);
                 var dialog = (AddModuleVM)root.DialogStack.Single();
                 Assert.DoesNotContain(dialog.Modules, r => r.Value.IsController);
-                dialog.AddCommand.Execute(xs8si);
+                dialog.AddCommand.Execute(ModuleDescriptor.Lookup(ModuleType.XS2so));
                 Assert.Empty(root.DialogStack);
+                Assert.Equal(new[] { "M0:SO1", "M0:SO2", "M1:SO1", "M1:SO2" }, project.SafetyOutputs.Select(o => o.FullName));
 
                 // The rest are dropped on the drop point.
                 while (equipment.DropModuleCommand.CanExecute(xs8si))

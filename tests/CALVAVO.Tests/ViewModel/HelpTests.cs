@@ -1,3 +1,4 @@
+using System.Linq;
 using CALVAVO.Model;
 using CALVAVO.ViewModel;
 using Xunit;
@@ -22,6 +23,10 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal(HelpTopic.SAFETY_RELAY_OUTPUTS, help.GetHelpTopic(ElementType.RNSOutput));
                 Assert.Equal(HelpTopic.INTERFACE_MODULES, help.GetHelpTopic(ElementType.AddOn));
                 Assert.Equal(HelpTopic.ABOUT_THIS_DOCUMENT, help.GetHelpTopic(ElementType.BarMat));
+                // The input kinds the Equipment tab offers open the topics of their devices.
+                Assert.Equal(new[] { HelpTopic.EMERGENCY_STOP_PUSH_BUTTONS, HelpTopic.INTERLOCKED_GUARD_OR_GATE, HelpTopic.OPTICAL_SENSOR, HelpTopic.TWO_HAND_CONTROL,
+                    HelpTopic.SAFETY_MAT, HelpTopic.ABOUT_THIS_DOCUMENT, HelpTopic.ENABLING_DEVICE, HelpTopic.MUTING_SENSOR },
+                    root.Equipment.Modules[0].AddInput.SafetyInputs.Take(8).Select(r => help.GetHelpTopic(r.Value.ElementType)).ToArray());
 
                 root.IsSC10 = true;
                 Assert.Equal(HelpTopic.SC10_2_SAFETY_RELAY_OUTPUTS, help.GetHelpTopic(ElementType.RNSOutput));
