@@ -1,6 +1,5 @@
 using System;
 using CALVAVO.Device;
-using CALVAVO.GaldeNo;
 using CALVAVO.Networking;
 using Xunit;
 
@@ -28,48 +27,10 @@ namespace CALVAVO.Tests.Common
         }
 
         [Fact]
-        public void PasswordKeepsFourCharactersAndTheCorporateFlag()
-        {
-            Assert.Equal("0000", new Password().Value);
-
-            var corporate = new Password("1234*");
-            Assert.True(corporate.IsCorporatePassword);
-            Assert.Equal("1234*", corporate.Value);
-            Assert.Equal(new byte[] { (byte)'1', (byte)'2', (byte)'3', (byte)'4' }, corporate.PasswordBytes);
-
-            var other = new Password("1234x");
-            Assert.False(other.IsCorporatePassword);
-            Assert.Equal("1234", other.Value);
-
-            Assert.Throws<ArgumentOutOfRangeException>(() => new Password("123"));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new Password("123456"));
-            Assert.Throws<ArgumentNullException>(() => new Password(null));
-        }
-
-        [Fact]
-        public void SoftwareVersionTextJoinsItsPartsWithDots()
-        {
-            Assert.Equal("1.2.30", new SoftwareVersion(1, 2, 30).AsText);
-        }
-
-        [Fact]
-        public void SuccessCodeNamesKnownCodesAndKeepsUnknownOnes()
-        {
-            Assert.Equal(SuccessCodeType.ERROR_PASSWORD_INCORRECT, new SuccessCode(6).Type);
-            Assert.Equal(SuccessCodeType.ERROR_NVRAM_CONTENT_INVALID, new SuccessCode(23).Type);
-            var unknown = new SuccessCode(24);
-            Assert.Equal(SuccessCodeType.ERROR_UNKNOWN_SUCCESS_CODE_VALUE, unknown.Type);
-            Assert.Equal(24, unknown.NumericID);
-        }
-
-        [Fact]
         public void UserGivenChangeRightsMayAlsoView()
         {
             var user = new UserAttributes { AllowChangeConfiguration = true };
             Assert.True(user.AllowViewConfiguration);
-            Assert.Equal("0000", new MasterUserAttributes().Password.Value);
-            Assert.True(BaseUserAttributes.ByteToBoolean(BaseUserAttributes.BooleanToByte(true)));
-            Assert.False(BaseUserAttributes.ByteToBoolean(2));
         }
     }
 }

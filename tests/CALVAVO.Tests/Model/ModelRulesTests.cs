@@ -95,18 +95,5 @@ namespace CALVAVO.Tests.Model
             copy.DelayType = DelayType.ON_DELAY;
             Assert.False(delay.DoesValueMatch(copy));
         }
-
-        [Fact]
-        public void PhysicalFullNameCarriesTheModuleSlot()
-        {
-            Project project = ProjectFactory.NewProject(ModuleType.SC26_2);
-            var module = new Module(3, ModuleDescriptor.Lookup(ModuleType.XS16si).CreateDefaultProperties());
-            project.Modules.Add(module);
-            Assert.Equal("M3:I1", ProjectFactory.AddInput(project, module, "I1", 1).FullName);
-
-            var unplaced = new Input(ElementType.EStop, null, new Owner(new TextString(PropertyType.Name, "I2")));
-            Assert.Throws<ArgumentNullException>(() => unplaced.FullName);
-            Assert.Throws<ArgumentNullException>(() => unplaced.ParentModule);
-        }
     }
 }

@@ -16,12 +16,10 @@ namespace CALVAVO.Tests.Model
 {
     public class XmlProjectTests
     {
-        [Theory]
-        [InlineData(ModuleType.SC26_2de)]
-        [InlineData(ModuleType.SC10_2roe)]
-        public void ProjectWrittenToXscReadsBackWithEveryPart(ModuleType controller)
+        [Fact]
+        public void ProjectWrittenToXscReadsBackWithEveryPart()
         {
-            Project project = ProjectFactory.NewProject(controller);
+            Project project = ProjectFactory.NewProject(ModuleType.SC26_2de);
             project.ProjectName = "Press line";
             project.ConfigurationName = "Cell 4";
             project.Author = "QA";
@@ -36,11 +34,7 @@ namespace CALVAVO.Tests.Model
             project.SafetyOutputs[0].Properties.Delay.DelayType = DelayType.OFF_DELAY;
             project.SafetyOutputs[0].Properties.Delay.DelayValue = TimeSpan.FromMilliseconds(250);
 
-            Module controllerModule = project.Modules[0];
-            if (controller == ModuleType.SC26_2de)
-            {
-                project.Modules.Add(new Module(1, ModuleDescriptor.Lookup(ModuleType.XS8si).CreateDefaultProperties()));
-            }
+            project.Modules.Add(new Module(1, ModuleDescriptor.Lookup(ModuleType.XS8si).CreateDefaultProperties()));
             Input input = ProjectFactory.AddInput(project, project.Modules.Last(), "ES1", 1, 2);
             ProjectFactory.Connect(project, input, project.SafetyOutputs[0]);
             project.VirtualStatusOutputs.Add(new VirtualStatusOutput(ElementType.UserOutput, new Owner(

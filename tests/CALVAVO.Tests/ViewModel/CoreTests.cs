@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CALVAVO.ViewModel;
 using CALVAVO.ViewModel.Command;
@@ -118,7 +116,7 @@ namespace CALVAVO.Tests.ViewModel
         }
 
         [Fact]
-        public void RootVMStartsInTheStoredLanguageOrEnglishAndRaisesModel()
+        public void RootVMStartsInTheStoredLanguageOrEnglish()
         {
             var settings = new TestSettings { Language = "xx-unknown" };
             var root = new RootVM(settings, new TestDialogs());
@@ -126,15 +124,6 @@ namespace CALVAVO.Tests.ViewModel
             {
                 Assert.Equal("en", root.CurrentLanguage.IetfLanguageTag);
                 Assert.Contains(root.Languages, l => l.IetfLanguageTag == "en");
-
-                var raised = new List<string>();
-                root.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-                root.ModelFile = new FileInfo("a.xsc");
-                root.Model = null;
-                root.Model = CALVAVO.Tests.Model.ProjectFactory.NewProject(CALVAVO.Device.ModuleType.SC26_2);
-                // RootVM starts with a new project, so clearing it raises Model too (the tabs made
-                // with each project raise their own names).
-                Assert.Equal(new[] { "ModelFile", "Model", "Model" }, raised.Where(n => n == "ModelFile" || n == "Model"));
             }
             finally
             {

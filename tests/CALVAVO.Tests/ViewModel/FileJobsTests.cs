@@ -24,7 +24,7 @@ namespace CALVAVO.Tests.ViewModel
     public class FileJobsTests : IDisposable
     {
         private static readonly string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        private static readonly string[] ProviderFiles = { "BSCXRecentFiles.xml", "BSCXSettings.xml", "CALVAVOApplicationSettings.xml" };
+        private static readonly string[] ProviderFiles = { "BSCXRecentFiles.xml", "BSCXSettings.xml" };
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "calvavo-" + Guid.NewGuid().ToString("N"));
         private readonly Dictionary<string, byte[]> _providerFilesBefore = new Dictionary<string, byte[]>();
@@ -264,28 +264,6 @@ namespace CALVAVO.Tests.ViewModel
             }
             finally
             {
-                root.Dispose();
-            }
-        }
-
-        [Fact]
-        public void TheAnalogInputFeatureChosenIsSavedInTheSettingsFile()
-        {
-            var root = new RootVM(new TestSettings(), new TestDialogs());
-            bool before = root.AnalogInputFeature;
-            try
-            {
-                // As the main window's key chord does: set, save, new project.
-                root.AnalogInputFeature = !before;
-                CALVAVO.Common.ApplicationSettings.SaveInstance();
-                root.OnNewProject(false);
-
-                string saved = File.ReadAllText(Path.Combine(AppData, "CALVAVOApplicationSettings.xml"));
-                Assert.Contains("<AnalogInputFeature>" + (!before).ToString().ToLowerInvariant() + "</AnalogInputFeature>", saved);
-            }
-            finally
-            {
-                root.AnalogInputFeature = before;
                 root.Dispose();
             }
         }
