@@ -164,11 +164,6 @@ namespace CALVAVO.Language
         }
 
         /// <summary>
-        /// The hash of the current English text of a key, as a language file stores it in enHash.
-        /// </summary>
-        public uint GetEnglishHash(TextKey key) => ComputeHash(_english[key]);
-
-        /// <summary>
         /// A hash of a text that is the same in every run and on every machine: 32-bit FNV-1a over
         /// the text's UTF-8 bytes.
         /// </summary>

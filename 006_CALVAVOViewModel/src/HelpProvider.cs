@@ -40,14 +40,6 @@ namespace CALVAVO.ViewModel
 
     public void OnHelp() 
     {
-        ShowHelp(CurrentTabHelpTopic());
-    }
-
-    /// <summary>
-    /// The topic of the tab shown (RootVM.CurrentTabSelection), as OnHelp opens it.
-    /// </summary>
-    public HelpTopic? CurrentTabHelpTopic() 
-    {
         // Any tab not listed here leaves the topic null, which opens "about this document".
         HelpTopic? helpTopic = null;
         if (rootVM.CurrentTabSelection.DataContext == rootVM.Equipment) 
@@ -79,7 +71,7 @@ namespace CALVAVO.ViewModel
             helpTopic = HelpTopic.LIVE_MODE;
         }
         
-        return helpTopic;
+        ShowHelp(helpTopic);
     }
 
     public void ShowHelp(HelpTopic? helpTopic) {

@@ -52,13 +52,6 @@ namespace CALVAVO.Device
       _BlockInfo = blockInfo;
     }
 
-    ///<summary>What the controller told about the block when it was read; null for a block not read from a controller</summary>
-    public FlexBlockInfo BlockInfo {
-      get {
-        return _BlockInfo;
-      }
-    }
-
     ///<summary>Indicates if the user has set a network password of their own</summary>
     public bool IsNetworkPasswordSettingsSecured() {
       return _NetworkPasswordSecured;

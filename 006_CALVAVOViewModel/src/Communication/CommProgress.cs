@@ -89,19 +89,6 @@ namespace CALVAVO.ViewModel.Communication
         /// <summary>The step under way, or the last one.</summary>
         public ServiceType CurrentServiceType { get; private set; }
 
-        public int Percent { get; private set; }
-
-        public bool IsCompleted
-        {
-            get { lock (_sync) { return _completion != null; } }
-        }
-
-        /// <summary>How the job ended; null while it runs.</summary>
-        public CommProgressCompletedEventArgs Completion
-        {
-            get { lock (_sync) { return _completion; } }
-        }
-
         /// <summary>Marks the start of a step and reports it with the step's text.</summary>
         internal void Step(ServiceType serviceType, int percent)
         {
@@ -112,7 +99,6 @@ namespace CALVAVO.ViewModel.Communication
         internal void Step(ServiceType serviceType, int percent, TextVM text)
         {
             CurrentServiceType = serviceType;
-            Percent = percent;
             var arg = new ProgressReportArg(percent, text.Translate(Translations.GetCultureInfo()));
             EventHandler<ProgressReportArg> handler = ProgressChanged;
             if (handler != null)

@@ -133,11 +133,12 @@ namespace CALVAVO.ViewModel.Communication
 
         protected override void ReadAnswer(GaldeNoReader reader)
         {
-            byte blockNumber = reader.Byte();
+            // The block's number, its size and its CRC-32, then its bytes.
+            reader.Byte();
             ushort size = reader.UInt16();
-            uint crc = reader.UInt32();
+            reader.UInt32();
             FlexBlock = reader.Bytes(size);
-            FBlockInfo = new FlexBlockInfo(blockNumber, size, crc);
+            FBlockInfo = new FlexBlockInfo();
         }
     }
 

@@ -323,7 +323,6 @@ namespace CALVAVO.ViewModel.Communication
                     var block = new FlexBlock1();
                     block.SetBlock1Buffer(flex, (uint)flex.Length);
                     block.ParseBuffer();
-                    block.SetBlockInfo(new FlexBlockInfo(ReadFlexBlocksService.FLEX_BLOCK_1, (ushort)flex.Length, Crc(flex)));
                     binaryProject.flexBlock1 = block;
                 }
                 SC_Network_Configuration_t? networkConfiguration = null;

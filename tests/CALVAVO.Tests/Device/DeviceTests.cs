@@ -264,7 +264,7 @@ namespace CALVAVO.Tests.Device
             Assert.Equal(crc.CRC, saved.ConfigurationCRC);
 
             var read = manager.Device.ReadConfig();
-            WaitFor(() => read.IsCompleted);
+            Run(read);
             Project readProject = read.BatchResult.ToXml().ToProject();
             Assert.Equal("Device test", readProject.ProjectName);
             Assert.Equal(project.Elements.Select(e => e.FullName), readProject.Elements.Select(e => e.FullName));
@@ -281,9 +281,7 @@ namespace CALVAVO.Tests.Device
             settings.ControllerName = "Press 7";
 
             // DeviceManagerVM.OnSendNetwork's checks use WPF's MessageBox: the job it starts is run here.
-            var send = manager.Device.SendNetwork(_root.Model, "1901");
-            WaitFor(() => send.IsCompleted);
-            Assert.True(send.Completion.Success);
+            Assert.True(Run(manager.Device.SendNetwork(_root.Model, "1901")).Success);
 
             _root.OnNewProject(false);
             manager.OnImportNetwork();
@@ -344,7 +342,6 @@ namespace CALVAVO.Tests.Device
 
             Assert.Equal(block, binaryProject.flexBlock1.Block1Buffer);
             Assert.True(binaryProject.flexBlock1.IsNetworkPasswordSettingsSecured());
-            Assert.Equal(FlexBlock1.FLEX_BLOCK_1_SIZE, (int)binaryProject.flexBlock1.BlockInfo.Size);
         }
 
         [Fact]
@@ -463,6 +460,15 @@ namespace CALVAVO.Tests.Device
                 Assert.True(watch.Elapsed < Patience, "timed out");
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>Waits for the job's end and gives how it ended, as the progress dialog learns it (Ended).</summary>
+        internal static CommProgressCompletedEventArgs Run(CommProgress progress)
+        {
+            CommProgressCompletedEventArgs completion = null;
+            progress.Ended += (s, e) => completion = e;
+            WaitFor(() => completion != null);
+            return completion;
         }
 
         /// <summary>A user who does not save and goes on past the network password question.</summary>

@@ -73,12 +73,12 @@ namespace CALVAVO.Tests.Device
             Assert.False(_manager.XMWriteCommand.CanExecute(null));
             // Unlocking needs the session setting, which is off.
             Assert.False(_manager.XMUnLockCommand.CanExecute(null));
-            Assert.Equal(ResultCode.AccessDenied, Run(_manager.XMPDevice.Write(programmer, _root)).CompletionInfo.ResultCode);
+            Assert.Equal(ResultCode.AccessDenied, DeviceTests.Run(_manager.XMPDevice.Write(programmer, _root)).CompletionInfo.ResultCode);
             Assert.True(programmer.HasConfig);
 
-            Assert.True(Run(_manager.XMPDevice.SetLockedState(programmer, false)).Success);
+            Assert.True(DeviceTests.Run(_manager.XMPDevice.SetLockedState(programmer, false)).Success);
             Assert.True(_manager.XMWriteCommand.CanExecute(null));
-            Assert.True(Run(_manager.XMPDevice.Write(programmer, _root)).Success);
+            Assert.True(DeviceTests.Run(_manager.XMPDevice.Write(programmer, _root)).Success);
         }
 
         [Fact]
@@ -86,15 +86,15 @@ namespace CALVAVO.Tests.Device
         {
             XMProgrammer programmer = CardWithConfiguration();
             var dump = _manager.XMPDevice.ReadAllData(programmer);
-            Run(dump);
+            DeviceTests.Run(dump);
             Assert.Equal(File.ReadAllBytes(_standIn.CardFile), dump.BatchResult);
 
-            Run(_manager.XMPDevice.WriteAllData(programmer, new byte[dump.BatchResult.Length]));
+            DeviceTests.Run(_manager.XMPDevice.WriteAllData(programmer, new byte[dump.BatchResult.Length]));
             Assert.False(programmer.HasConfig);
-            Run(_manager.XMPDevice.WriteAllData(programmer, dump.BatchResult));
+            DeviceTests.Run(_manager.XMPDevice.WriteAllData(programmer, dump.BatchResult));
             Assert.True(_manager.XMReadCommand.CanExecute(null));
             var again = _manager.XMPDevice.ReadAllData(programmer);
-            Run(again);
+            DeviceTests.Run(again);
             Assert.Equal(dump.BatchResult, again.BatchResult);
         }
 
@@ -120,7 +120,7 @@ namespace CALVAVO.Tests.Device
             _root.ModelSetFromBinary(binaryProject, null, false);
             binaryProject.HasPassword = true;
             XMProgrammer programmer = _manager.XMProgrammer;
-            Assert.True(Run(_manager.XMPDevice.Write(programmer, _root)).Success);
+            Assert.True(DeviceTests.Run(_manager.XMPDevice.Write(programmer, _root)).Success);
             return programmer;
         }
 
@@ -129,12 +129,6 @@ namespace CALVAVO.Tests.Device
             T dialog = null;
             DeviceTests.WaitFor(() => (dialog = _root.DialogStack.OfType<T>().LastOrDefault()) != null);
             return dialog;
-        }
-
-        private static CommProgressCompletedEventArgs Run(CommProgress progress)
-        {
-            DeviceTests.WaitFor(() => progress.IsCompleted);
-            return progress.Completion;
         }
     }
 }

@@ -91,7 +91,7 @@ namespace CALVAVO.Tests.ViewModel
                 var document = new XmlDocument();
                 document.Load(_file);
                 XmlElement text = document.DocumentElement.ChildNodes.OfType<XmlElement>().Single(e => e.GetAttribute("id") == "MENU_LANGUAGE");
-                text.SetAttribute("enHash", (Translations.Current.GetEnglishHash(TextKey.MENU_LANGUAGE) + 1).ToString(CultureInfo.InvariantCulture));
+                text.SetAttribute("enHash", "1");
                 document.Save(_file);
                 Translations.Reload();
 
