@@ -40,12 +40,6 @@ namespace CALVAVO.Model.Services
         }
 
         /// <summary>The device count as a byte, then the status words in their order here.</summary>
-        public void Write(GaldeNoWriter writer)
-        {
-            writer.Byte((byte)Count);
-            IsdUInts.Write(this, writer);
-        }
-
         public static IsdChannelInfo Read(GaldeNoReader reader)
         {
             int count = reader.Byte();
@@ -55,20 +49,12 @@ namespace CALVAVO.Model.Services
         }
     }
 
-    /// <summary>Writes and reads the uint properties of the ISD data, in the order they are declared.</summary>
+    /// <summary>Reads the uint properties of the ISD data, in the order they are declared.</summary>
     internal static class IsdUInts
     {
         private static IEnumerable<System.Reflection.PropertyInfo> Properties(Type type)
         {
             return type.GetProperties().Where(p => p.PropertyType == typeof(uint)).OrderBy(p => p.MetadataToken);
-        }
-
-        public static void Write(object data, GaldeNoWriter writer)
-        {
-            foreach (var property in Properties(data.GetType()))
-            {
-                writer.UInt32((uint)property.GetValue(data));
-            }
         }
 
         public static T Read<T>(GaldeNoReader reader) where T : new()

@@ -355,11 +355,11 @@ namespace CALVAVO.Model.Services
     }
 
     /// <summary>
-    /// One state frame of live mode (layout in LiveMonitorService); both sides read and write it
-    /// with Read and Write. The lists follow the project's order: Terminals the modules' terminals
-    /// (modules in order, each by number), Elements Project.Elements, Connections
-    /// Project.FunctionalConnections. An element's byte: bit 0 control (its logic asks for on),
-    /// bit 1 live (on), bit 2 fault, bits 3 to 5 alternate 1 to 3.
+    /// One state frame of live mode (layout in LiveMonitorService), as Read reads it. The lists
+    /// follow the project's order: Terminals the modules' terminals (modules in order, each by
+    /// number), Elements Project.Elements, Connections Project.FunctionalConnections. An element's
+    /// byte: bit 0 control (its logic asks for on), bit 1 live (on), bit 2 fault, bits 3 to 5
+    /// alternate 1 to 3.
     /// </summary>
     public class LiveState
     {
@@ -382,36 +382,6 @@ namespace CALVAVO.Model.Services
 
         /// <summary>The ISD device asked for; null when none is.</summary>
         public IsdDeviceInfo IsdDevice { get; set; }
-
-        public void Write(GaldeNoWriter writer)
-        {
-            writer.Byte((byte)ControlMode).UInt32((uint)UpTime.TotalSeconds);
-            writer.UInt16((ushort)Terminals.Length);
-            Array.ForEach(Terminals, t => writer.Bool(t));
-            writer.UInt16((ushort)Elements.Length).Bytes(Elements);
-            writer.UInt16((ushort)Connections.Length);
-            Array.ForEach(Connections, c => writer.Bool(c));
-            writer.UInt16((ushort)Timers.Count);
-            foreach (LiveTimer timer in Timers)
-            {
-                writer.UInt16((ushort)timer.Element).Byte((byte)timer.Type).UInt32((uint)timer.Left.TotalMilliseconds);
-            }
-            writer.UInt16((ushort)LockoutLogRecords.Count);
-            foreach (FaultLogRecord record in LockoutLogRecords)
-            {
-                record.Write(writer);
-            }
-            writer.Byte((byte)IsdChannels.Length);
-            foreach (IsdChannelInfo channel in IsdChannels)
-            {
-                channel.Write(writer);
-            }
-            writer.Bool(IsdDevice != null);
-            if (IsdDevice != null)
-            {
-                IsdUInts.Write(IsdDevice, writer);
-            }
-        }
 
         public static LiveState Read(GaldeNoReader reader)
         {

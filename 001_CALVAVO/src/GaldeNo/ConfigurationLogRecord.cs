@@ -33,10 +33,5 @@ namespace CALVAVO.GaldeNo
                 ConfigurationName = reader.Ascii()
             };
         }
-
-        public void Write(GaldeNoWriter writer)
-        {
-            writer.UInt16(Order).UInt32(CRC).Byte(UserNumber).DateTime(DateTime).Bool(Active).Ascii(ConfigurationName);
-        }
     }
 }

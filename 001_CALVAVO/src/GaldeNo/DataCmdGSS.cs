@@ -24,10 +24,5 @@ namespace CALVAVO.GaldeNo
                 ProfileFlags = reader.UInt16()
             };
         }
-
-        public void Write(GaldeNoWriter writer)
-        {
-            writer.Byte(XMState).Byte(passwordSecured).UInt16(ProfileFlags);
-        }
     }
 }

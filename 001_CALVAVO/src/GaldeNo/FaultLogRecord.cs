@@ -6,7 +6,7 @@ namespace CALVAVO.GaldeNo
     /// One entry of a controller's fault log (FAULT_LOG_READ): its number, when it happened (time
     /// since the controller powered up), the general kind of the fault (named after the
     /// GENERALERRORCODETYPE_ texts), the advanced code, which is shown by its name, and the object
-    /// and source it names. Both sides read and write an entry with Read and Write.
+    /// and source it names.
     /// </summary>
     public class FaultLogRecord
     {
@@ -56,16 +56,6 @@ namespace CALVAVO.GaldeNo
                 ObjectIndex = reader.UInt16(),
                 SourceID = reader.Byte()
             };
-        }
-
-        public void Write(GaldeNoWriter writer)
-        {
-            writer.UInt16(FaultNumber)
-                  .UInt32((uint)Time.TotalSeconds)
-                  .Byte((byte)GeneralErrorCode)
-                  .UInt16((ushort)AdvancedErrorCode)
-                  .UInt16(ObjectIndex)
-                  .Byte(SourceID);
         }
     }
 }

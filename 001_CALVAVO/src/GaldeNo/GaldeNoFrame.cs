@@ -58,11 +58,6 @@ namespace CALVAVO.GaldeNo
       return new GaldeNoFrame(FrameKind.Request, serviceType, sequence, ResultCode.Success, payload);
     }
 
-    ///<summary>The answer to this request; a failure carries no payload</summary>
-    public GaldeNoFrame CreateAnswer(ResultCode result, byte[] payload) {
-      return new GaldeNoFrame(FrameKind.Answer, _ServiceType, _Sequence, result, result == ResultCode.Success ? payload : null);
-    }
-
     public FrameKind Kind {
       get {
         return _Kind;
@@ -229,24 +224,6 @@ namespace CALVAVO.GaldeNo
       int length = Math.Min(bytes.Length, 32);
       _Writer.Write((byte)length);
       _Writer.Write(bytes, 0, length);
-      return this;
-    }
-
-    public GaldeNoWriter Version(SoftwareVersion version) {
-      _Writer.Write(version.MajorVersion);
-      _Writer.Write(version.MinorVersion);
-      _Writer.Write(version.BuildCode);
-      return this;
-    }
-
-    ///<summary>Year (ushort), month, day, hour, minute, second</summary>
-    public GaldeNoWriter DateTime(DateTime value) {
-      _Writer.Write((ushort)value.Year);
-      _Writer.Write((byte)value.Month);
-      _Writer.Write((byte)value.Day);
-      _Writer.Write((byte)value.Hour);
-      _Writer.Write((byte)value.Minute);
-      _Writer.Write((byte)value.Second);
       return this;
     }
 

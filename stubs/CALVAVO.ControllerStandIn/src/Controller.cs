@@ -318,11 +318,6 @@ namespace CALVAVO.ControllerStandIn
                 case ServiceType.FAULT_LOG_READ:
                     End(request);
                     return ReadFaultLog(answer);
-                case ServiceType.FAULT_LOG_CLEAR:
-                    End(request);
-                    _faultLog.Clear();
-                    note = "fault log cleared";
-                    return ResultCode.Success;
                 case ServiceType.CONFIGURATION_LOG_READ:
                     End(request);
                     return ReadConfigurationLog(answer);

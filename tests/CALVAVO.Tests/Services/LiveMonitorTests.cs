@@ -38,15 +38,11 @@ namespace CALVAVO.Tests.Services
 
         private static LiveState State(byte[] elements, params LiveTimer[] timers)
         {
-            var state = new LiveState
+            return new LiveState
             {
                 Terminals = new bool[0], Elements = elements, Connections = new bool[0], Timers = timers,
                 LockoutLogRecords = new FaultLogRecord[0], IsdChannels = new IsdChannelInfo[0]
             };
-            // Both sides read and write the frame alike.
-            var writer = new GaldeNoWriter();
-            state.Write(writer);
-            return LiveState.Read(new GaldeNoReader(writer.ToArray()));
         }
     }
 }
