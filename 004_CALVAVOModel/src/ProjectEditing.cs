@@ -381,29 +381,3 @@ namespace CALVAVO.Model
         #endregion Press control
     }
 }
-
-namespace CALVAVO.Model.Element
-{
-    /// <summary>An element placed on a module (an input, a safety or status output).</summary>
-    public interface IPhysicalElement
-    {
-    }
-}
-
-namespace CALVAVO.Model.SafetyInput
-{
-    #region Using Directives
-
-    using CALVAVO.Model.Element;
-    using CALVAVO.Model.Property;
-
-    #endregion
-
-    /// <summary>An adjustable valve monitoring input; press controls name it for their closed-loop outputs.</summary>
-    public class AdjustableValveMonitor : Input
-    {
-        public AdjustableValveMonitor(ElementType type, Module parentModule, Owner initialProperties) : base(type, parentModule, initialProperties)
-        {
-        }
-    }
-}

@@ -1,5 +1,3 @@
-// The ISD part of live mode: what the live connection reports about the ISD chains, with the
-// members IsdPageVM reads (in the state frames, see LiveMonitorService).
 namespace CALVAVO.Model.Services
 {
     #region Using Directives
@@ -12,8 +10,9 @@ namespace CALVAVO.Model.Services
     #endregion
 
     /// <summary>
-    /// The status of one ISD chain: a bit per device in each status word, and the chain's series
-    /// status.
+    /// The status of one ISD chain, as the live connection reports it in the state frames (see
+    /// LiveMonitorService) and IsdPageVM reads it: a bit per device in each status word, and the
+    /// chain's series status.
     /// </summary>
     public class IsdChannelInfo
     {

@@ -1,5 +1,3 @@
-// Live mode: the monitor of a project that raises an event for each state that changed, and the
-// live link to the controller (LiveMonitorService) that feeds it the states the controller streams.
 namespace CALVAVO.Model.Services
 {
     #region Using Directives
@@ -411,9 +409,10 @@ namespace CALVAVO.Model.Services
     }
 
     /// <summary>
-    /// The live link to the controller on a GaldeNo client, and what it asks the controller for
-    /// besides the states: the ISD channels the project needs (a bit per channel) and the ISD
-    /// channel and device shown in detail.
+    /// The live link to the controller on a GaldeNo client, which feeds the monitor the states the
+    /// controller streams, and what it asks the controller for besides the states: the ISD
+    /// channels the project needs (a bit per channel) and the ISD channel and device shown in
+    /// detail.
     /// <para>
     /// On the wire (GaldeNoFrame), live mode is service LIVE_MODE; its request's first byte says
     /// what: START (1) () -> (): from its answer on, the controller streams a state frame about

@@ -1,14 +1,3 @@
-// The XM memory card's programmer, as DeviceManagerVM uses it. The programmer is a USB device that
-// shows as a serial port and speaks the controller's framing (GaldeNoFrame) with the XM_ services:
-// XM_STATUS_READ (card plugged in, card size), XM_MEMORY_READ / XM_MEMORY_WRITE (offset, bytes) and
-// XM_LOCK_WRITE. XMMonitor looks for it every two seconds: on Windows at every serial port, elsewhere
-// at /dev/ttyXM* (the controller listener looks at /dev/ttyACM* and /dev/ttyUSB*).
-// The card (little-endian):
-//   0  1  lock: 1 while locked; the programmer then refuses writes (SetLockedState changes it)
-//   1  1  layout: 0 for an empty card, 1 for this one; any other is not supported
-//   4 60  table of contents: offset, length and CRC-32 of each Section (length 0: none)
-//  64     the sections: configuration, notes, network (SC_Network_Configuration_t), passwords and
-//         controller name (SC_DeviceConfiguration_t, each PIN digit a byte 0-9), flex block 1
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -30,7 +19,14 @@ using static CALVAVO.XM.ScConfigH;
 
 namespace CALVAVO.ViewModel.Communication
 {
-    /// <summary>Looks for the card programmer; Programmer is null while there is none.</summary>
+    /// <summary>
+    /// Looks for the XM memory card's programmer, as DeviceManagerVM uses it; Programmer is null
+    /// while there is none. The programmer is a USB device that shows as a serial port and speaks
+    /// the controller's framing (GaldeNoFrame) with the XM_ services: XM_STATUS_READ (card plugged
+    /// in, card size), XM_MEMORY_READ / XM_MEMORY_WRITE (offset, bytes) and XM_LOCK_WRITE. The
+    /// monitor looks for it every two seconds: on Windows at every serial port, elsewhere at
+    /// /dev/ttyXM* (the controller listener looks at /dev/ttyACM* and /dev/ttyUSB*).
+    /// </summary>
     public class XMMonitor : INotifyPropertyChanged, IDisposable
     {
         public const int POLL_INTERVAL = 2000;
@@ -279,7 +275,17 @@ namespace CALVAVO.ViewModel.Communication
         }
     }
 
-    /// <summary>The jobs on a card: read, write, lock and unlock, dump and write an image.</summary>
+    /// <summary>
+    /// The jobs on a card: read, write, lock and unlock, dump and write an image. The card
+    /// (little-endian):
+    /// <code>
+    ///   0  1  lock: 1 while locked; the programmer then refuses writes (SetLockedState changes it)
+    ///   1  1  layout: 0 for an empty card, 1 for this one; any other is not supported
+    ///   4 60  table of contents: offset, length and CRC-32 of each Section (length 0: none)
+    ///  64     the sections: configuration, notes, network (SC_Network_Configuration_t), passwords and
+    ///         controller name (SC_DeviceConfiguration_t, each PIN digit a byte 0-9), flex block 1
+    /// </code>
+    /// </summary>
     public class XMPDevice
     {
         private static readonly TextKey[] _readSteps = { TextKey.XM_READ_CONFIG_DATA, TextKey.XM_READ_NOTES_DATA, TextKey.XM_READ_NETWORK_DATA, TextKey.XM_READ_PASSWORD_DATA, TextKey.XM_READ_FLEX_BLOCK_DATA };
