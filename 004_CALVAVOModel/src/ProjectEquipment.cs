@@ -78,26 +78,25 @@ namespace CALVAVO.Model
         /// The properties a new input of the kind on the module starts with: the first free name
         /// of its prefix, the first of its circuits that the free terminals fit (wired to the
         /// first of them), its output node, and the first free row of the first column on the pages.
-        /// A safety input has its start-up test and debounce times as well, and with more than one
-        /// channel its simultaneity.
+        /// An ISD device takes the first chain with room in place of a circuit (no terminals). Any
+        /// other safety input has its start-up test and debounce times as well, and with more than
+        /// one channel its simultaneity.
         /// </summary>
         public Owner CreateDefaultElementProperties(Module module, PhysicalElementDescriptor descriptor)
         {
-            if (descriptor.ElementType == ElementType.ISD)
-            {
-                return CreateDefaultIsdProperties(module, descriptor);
-            }
+            bool isd = descriptor.ElementType == ElementType.ISD;
             int free = FreeTerminals(module).Count();
-            CircuitType circuit = descriptor.Circuits.Where(c => PhysicalElementDescriptor.TerminalCount(c) <= free).DefaultIfEmpty(descriptor.Circuits.First()).First();
+            CircuitType circuit = descriptor.Circuits.Where(c => PhysicalElementDescriptor.TerminalCount(c) <= free).DefaultIfEmpty(descriptor.Circuits.FirstOrDefault()).First();
             int row = 0;
             Page page = _FunctionalPages.FirstOrDefault(p => { row = 0; return p.GetNextAvailableRow(0, 1, ref row); }) ?? _FunctionalPages[0];
             var properties = new Owner(
                 new TextString(PropertyType.Name, NextFreeName(descriptor.NamePrefix), descriptor.NamePrefix),
                 new ModuleReference(module),
-                new Circuit(descriptor.Circuits, circuit, FreeTerminals(module).Take(PhysicalElementDescriptor.TerminalCount(circuit))),
+                isd ? (Property.Base)new Integer(PropertyType.ISDChannel, Enumerable.Range(0, ISD_CHAINS).FirstOrDefault(c => !IsIsdChainFull(c, null)), 0, ISD_CHAINS - 1)
+                    : new Circuit(descriptor.Circuits, circuit, FreeTerminals(module).Take(PhysicalElementDescriptor.TerminalCount(circuit))),
                 new OutputNodePrimary(),
                 new Location(new PageLocation(page, row, 0)));
-            if (descriptor.IsSafety)
+            if (descriptor.IsSafety && !isd)
             {
                 properties.Add(new Property.Boolean(PropertyType.EnableStartupTest, false));
                 foreach (PropertyType type in new[] { PropertyType.DebounceTimeClosedOpen, PropertyType.DebounceTimeOpenClosed })

@@ -6,7 +6,6 @@ namespace CALVAVO.Model
     using System.Collections.Generic;
     using System.Linq;
     using CALVAVO.Model.Element;
-    using CALVAVO.Model.Functional;
     using CALVAVO.Model.Property;
     using CALVAVO.Model.Property.Selections.ProfinetLocation;
 
@@ -39,23 +38,6 @@ namespace CALVAVO.Model
         private IEnumerable<Input> IsdInputsOn(int chain)
         {
             return ISDInputs.Where(i => i.Properties.ISDChannel != null && i.Properties.ISDChannel.Value == chain);
-        }
-
-        /// <summary>
-        /// The properties a new ISD device on the module starts with: the first free name of its
-        /// prefix, the first chain with room, its output node and the first free row of the first
-        /// column on the pages. It takes no terminals.
-        /// </summary>
-        private Owner CreateDefaultIsdProperties(Module module, PhysicalElementDescriptor descriptor)
-        {
-            int row = 0;
-            Page page = _FunctionalPages.FirstOrDefault(p => { row = 0; return p.GetNextAvailableRow(0, 1, ref row); }) ?? _FunctionalPages[0];
-            return new Owner(
-                new TextString(PropertyType.Name, NextFreeName(descriptor.NamePrefix), descriptor.NamePrefix),
-                new ModuleReference(module),
-                new Integer(PropertyType.ISDChannel, Enumerable.Range(0, ISD_CHAINS).FirstOrDefault(c => !IsIsdChainFull(c, null)), 0, ISD_CHAINS - 1),
-                new OutputNodePrimary(),
-                new Location(new PageLocation(page, row, 0)));
         }
 
         /// <summary>
