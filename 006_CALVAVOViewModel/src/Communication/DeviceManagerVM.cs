@@ -438,14 +438,17 @@ namespace CALVAVO.ViewModel.Communication
 
 		public void OnXMRead ()
 		{
-			// A NO answer saves before continuing, and CANCEL stops. The same pattern is used
+			// A NO answer saves before continuing and stops when nothing was written; CANCEL stops. The same pattern is used
 			// before every operation that replaces the model.
 			if (!RootVM.ModelIsSaved)
 			{
 				var result = RootVM.DialogProvider.AskSaveDontCancel();
 				if (result == SaveCancelResult.NO)
 				{
-					RootVM.OnSave();
+					if (!RootVM.OnSave())
+					{
+						return;
+					}
 				}
 				else if (result == SaveCancelResult.CANCEL)
 				{
@@ -969,7 +972,10 @@ namespace CALVAVO.ViewModel.Communication
 
 					if (result == SaveCancelResult.NO)
 					{
-						RootVM.OnSave();
+						if (!RootVM.OnSave())
+						{
+							return;
+						}
 					}
 					else if (result == SaveCancelResult.CANCEL)
 					{
@@ -1334,7 +1340,10 @@ namespace CALVAVO.ViewModel.Communication
 
 						if (result == SaveCancelResult.NO)
 						{
-							root.OnSave();
+							if (!root.OnSave())
+							{
+								return;
+							}
 						}
 						else if (result == SaveCancelResult.CANCEL)
 						{
@@ -2131,7 +2140,10 @@ namespace CALVAVO.ViewModel.Communication
 
 						if (result == SaveCancelResult.NO)
 						{
-							root.OnSave();
+							if (!root.OnSave())
+							{
+								return;
+							}
 						}
 						else if (result == SaveCancelResult.CANCEL)
 						{

@@ -66,7 +66,10 @@ namespace CALVAVO.ViewModel.Dialogs
                             }
                             if (result == SaveCancelResult.SAVE)
                             {
-                                RootVM.OnSave();
+                                if (!RootVM.OnSave())
+                                {
+                                    return;
+                                }
                             }
                         }
                         OnImportWiring(null);

@@ -22,12 +22,13 @@ namespace CALVAVO.Tests.Device
         private readonly StandInFixture _standIn;
         private readonly RootVM _root;
         private readonly DeviceManagerVM _manager;
+        private readonly TestDialogs _dialogs = DeviceTests.NewDialogs();
 
         public XMCardTests(StandInFixture standIn)
         {
             _standIn = standIn;
             File.WriteAllBytes(standIn.CardFile, new byte[0]);
-            _root = new RootVM(new TestSettings(), DeviceTests.NewDialogs());
+            _root = new RootVM(new TestSettings(), _dialogs);
             _manager = _root.DeviceVM;
             DeviceTests.WaitFor(() => _manager.XMProgrammer != null && _manager.XMProgrammer.CardPluggedIn);
         }
@@ -96,6 +97,22 @@ namespace CALVAVO.Tests.Device
             var again = _manager.XMPDevice.ReadAllData(programmer);
             DeviceTests.Run(again);
             Assert.Equal(dump.BatchResult, again.BatchResult);
+        }
+
+        /// <summary>Save, then the file chooser cancelled: the card is not read and the changes stay.</summary>
+        [Fact]
+        public void SaveThenCancelledChooserKeepsTheProject()
+        {
+            CardWithConfiguration();
+            _root.OnNewProject(false);
+            _root.Model.ProjectName = "Unsaved";
+
+            _dialogs.SaveAnswer = SaveCancelResult.SAVE;
+            _manager.XMReadCommand.Execute(null);
+            Assert.Equal(1, _dialogs.SaveFileQuestions);
+            Assert.Empty(_root.DialogStack.OfType<CommProgressVM>());
+            Assert.Equal("Unsaved", _root.Model.ProjectName);
+            Assert.False(_root.ModelIsSaved);
         }
 
         /// <summary>A pulled card disables the card commands; one plugged back damaged cannot be read.</summary>
