@@ -28,7 +28,7 @@ namespace CALVAVO.ViewModel.Functional
         private readonly ObservableCollection<InputPointVM> _inputPoints = new ObservableCollection<InputPointVM>();
         private readonly ObservableCollection<OutputPointVM> _outputPoints = new ObservableCollection<OutputPointVM>();
         private StandardCommand _selectCommand;
-        private StandardCommand _editCommand;
+        private EditModeCommand _editCommand;
         private StandardCommand<Point> _moveCommand;
         private Rect _layout;
         private bool? _liveOn;
@@ -129,7 +129,7 @@ namespace CALVAVO.ViewModel.Functional
             {
                 if (_editCommand == null)
                 {
-                    _editCommand = new StandardCommand(() => MessengerInstance.Send(new EditObjectMessage(Element)));
+                    _editCommand = new EditModeCommand(MessengerInstance, () => MessengerInstance.Send(new EditObjectMessage(Element)));
                 }
                 return _editCommand;
             }

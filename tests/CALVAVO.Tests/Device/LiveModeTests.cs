@@ -26,12 +26,15 @@ namespace CALVAVO.Tests.Device
             manager.ToggleLiveModeCommand.Execute(null);
             WaitFor(() => _root.CurrentTabIndex == (int)PageEnum.OffCausePage);
             var input = _root.Functional.Pages[0].FunctionalLocationsVisible.Single(e => e.Name == "ES1");
+            var edit = input.EditCommand;
             _standIn.Console("terminal 1 on");
             _standIn.Console("terminal 2 on");
             WaitFor(() => input.LiveOn == true && _root.OffCause.SafetyOutputs[0].Cause == OffCauseType.SAFETY_OUTPUT_ON);
+            Assert.False(edit.CanExecute(null));
 
             manager.ToggleLiveModeCommand.Execute(null);
             Assert.Equal(tab, _root.CurrentTabIndex);
+            Assert.True(edit.CanExecute(null));
             int messages = 0;
             Messenger.Default.Register<DeviceStateChangedMessage>(this, m => messages++);
             _standIn.Console("terminal 1 off");
