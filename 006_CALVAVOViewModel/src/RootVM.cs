@@ -1214,6 +1214,15 @@ namespace CALVAVO.ViewModel
         }
 
         /// <summary>
+        /// True while the device manager watches the controller in live mode (it holds a
+        /// FunctionalMonitor).
+        /// </summary>
+        public bool IsLiveMode
+        {
+            get { return _deviceVM != null && _deviceVM.FunctionalMonitor != null; }
+        }
+
+        /// <summary>
         /// Where the sample project shown came from, below the samples (folder\name).
         /// </summary>
         public string SampleProjectPath

@@ -8,7 +8,8 @@ namespace CALVAVO.ViewModel.Command
     /// A command that acts on the configuration being edited: editing an object, reading or
     /// writing the controller's configuration. It listens on the messenger of the view model that
     /// made it for the live state (DeviceStateChangedMessage): in live mode the configuration is
-    /// only watched, so the command cannot execute; otherwise it behaves as a StandardCommand.
+    /// only watched, so the command cannot execute, and one made during live mode starts locked;
+    /// otherwise it behaves as a StandardCommand.
     /// </summary>
     public class EditModeCommand : StandardCommand
     {
@@ -22,6 +23,8 @@ namespace CALVAVO.ViewModel.Command
         public EditModeCommand(IMessenger messenger, Action execute, Func<bool> canExecute)
             : base(execute, canExecute)
         {
+            var root = RootVM.Find(messenger);
+            _isLive = root != null && root.IsLiveMode;
             messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
         }
 
@@ -50,6 +53,8 @@ namespace CALVAVO.ViewModel.Command
         public EditModeCommand(IMessenger messenger, Action<T> execute)
             : base(execute)
         {
+            var root = RootVM.Find(messenger);
+            _isLive = root != null && root.IsLiveMode;
             messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
         }
 

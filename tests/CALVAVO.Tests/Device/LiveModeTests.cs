@@ -27,6 +27,7 @@ namespace CALVAVO.Tests.Device
             WaitFor(() => _root.CurrentTabIndex == (int)PageEnum.OffCausePage);
             var input = _root.Functional.Pages[0].FunctionalLocationsVisible.Single(e => e.Name == "ES1");
             var edit = input.EditCommand;
+            Assert.False(edit.CanExecute(null));
             _standIn.Console("terminal 1 on");
             _standIn.Console("terminal 2 on");
             WaitFor(() => input.LiveOn == true && _root.OffCause.SafetyOutputs[0].Cause == OffCauseType.SAFETY_OUTPUT_ON);
