@@ -67,6 +67,8 @@ namespace CALVAVO.Model.Services
         {
             public BinaryRuleCheckException(uint errorCode)
             {
+                ErrorCode = errorCode;
+
                 RegionID = System.Convert.ToByte(((errorCode >> 24) & 0xFF));
                 FieldID = System.Convert.ToByte(((errorCode >> 16) & 0xFF));
                 ErrorID = System.Convert.ToByte(((errorCode >> 8) & 0xFF));
@@ -504,7 +506,7 @@ namespace CALVAVO.Model.Services
                             binaryProject.User2.Password.Value = ConvertToPasswordFromBytes(br.ReadBytes(8));
                             binaryProject.User3.Password.Value = ConvertToPasswordFromBytes(br.ReadBytes(8));
                         }
-                        var reqPWORDView = br.ReadByte();
+                        binaryProject.User1.RequirePasswordToViewConfiguration = (br.ReadByte() == 0) ? false : true;
                         binaryProject.User2.AllowChangeConfiguration = (br.ReadByte() == 0) ? false : true;
                         binaryProject.User2.AllowChangeNetworkSettings = (br.ReadByte() == 0) ? false : true;
                         binaryProject.User2.AllowViewConfiguration = (br.ReadByte() == 0) ? false : true;
@@ -521,16 +523,16 @@ namespace CALVAVO.Model.Services
                             ethernetSettings2.EthernetSettings.QuickSetIPFlag = (quickSetIPFlag == 1);
 
                             // XCC-16 records
-                            _valid_flex_data = false;
+                            binaryProject._valid_flex_data = false;
                             while ((br.BaseStream.Length - br.BaseStream.Position) >= XCC_records.RECORD_SIZE)
                             {
                                 XCC_records temp_record = new XCC_records(br.ReadBytes(XCC_records.RECORD_SIZE));
                                 if (temp_record.Type == RecordType_t.XCC_ADDED_NETWORK_SETTINGS)
                                 {
-                                    _additionalNWSettings = new AdditionalNWSettings(br.ReadBytes(temp_record.Size), temp_record.CRC);
-                                    if (_additionalNWSettings.valid)
+                                    binaryProject._additionalNWSettings = new AdditionalNWSettings(br.ReadBytes(temp_record.Size), temp_record.CRC);
+                                    if (binaryProject._additionalNWSettings.valid)
                                     {
-                                        binaryProject.EthernetProperties = _additionalNWSettings.apply_settings(binaryProject.EthernetProperties);
+                                        binaryProject.EthernetProperties = binaryProject._additionalNWSettings.apply_settings(binaryProject.EthernetProperties);
                                     }
                                     else
                                     {
@@ -539,10 +541,10 @@ namespace CALVAVO.Model.Services
                                 }
                                 else if (temp_record.Type == RecordType_t.XCC_CONTROLLER_NAME)
                                 {
-                                    _controllerName = new ControllerName(br.ReadBytes(temp_record.Size), temp_record.CRC);
-                                    if (_controllerName.valid)
+                                    binaryProject._controllerName = new ControllerName(br.ReadBytes(temp_record.Size), temp_record.CRC);
+                                    if (binaryProject._controllerName.valid)
                                     {
-                                        binaryProject.EthernetProperties.EthernetSettings.ControllerName = _controllerName.Value;
+                                        binaryProject.EthernetProperties.EthernetSettings.ControllerName = binaryProject._controllerName.Value;
                                     }
                                     else
                                     {
@@ -554,7 +556,7 @@ namespace CALVAVO.Model.Services
                                     FlexBlockHandler temp_fbHandle = new FlexBlockHandler(br.ReadBytes(temp_record.Size), temp_record.CRC);
                                     if (temp_fbHandle.valid)
                                     {
-                                        _fbHandler = temp_fbHandle;
+                                        binaryProject._fbHandler = temp_fbHandle;
                                         binaryProject.flexBlock1 = temp_fbHandle.block1;
                                     }
                                     else
@@ -567,7 +569,7 @@ namespace CALVAVO.Model.Services
                                     br.BaseStream.Seek(0, SeekOrigin.Begin);
                                     byte[] buff = br.ReadBytes((int)br.BaseStream.Length - 4);
                                     UInt32 whole_data_crc = CrcOp.Whole_crc(buff);
-                                    _valid_flex_data = (whole_data_crc == temp_record.CRC);
+                                    binaryProject._valid_flex_data = (whole_data_crc == temp_record.CRC);
                                 }
                             }
                         }
@@ -846,12 +848,12 @@ namespace CALVAVO.Model.Services
             _fbHandler = new FlexBlockHandler();
             _fbHandler.validate();
         }
-        private static FlexBlockHandler _fbHandler;
+        private FlexBlockHandler _fbHandler;
 
-        private static bool _valid_flex_data;
+        private bool _valid_flex_data;
 
         // XCC-16 additional network settings and controller name
-        public static AdditionalNWSettings additionalNWSettings
+        public AdditionalNWSettings additionalNWSettings
         {
             get { return _additionalNWSettings; }
             set { _additionalNWSettings = value; }
@@ -862,7 +864,7 @@ namespace CALVAVO.Model.Services
             _additionalNWSettings = new AdditionalNWSettings();
         }
 
-        private static AdditionalNWSettings _additionalNWSettings;
+        private AdditionalNWSettings _additionalNWSettings;
 
         public string controllerName
         {
@@ -875,7 +877,7 @@ namespace CALVAVO.Model.Services
             _controllerName = new ControllerName();
         }
 
-        private static ControllerName _controllerName;
+        private ControllerName _controllerName;
 
         // user password conversion
         private const UInt64 R1 = 31662479;

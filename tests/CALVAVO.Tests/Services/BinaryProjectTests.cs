@@ -13,8 +13,8 @@ using Xunit;
 namespace CALVAVO.Tests.Services
 {
     /// <summary>
-    /// BinaryProject keeps its record state in static fields, so its tests run in one class, and
-    /// not beside the RootVM tests that open .xcc files (FileJobsTests).
+    /// The .xcc jobs through BinaryProject, run in one class with the RootVM tests that open .xcc
+    /// files (FileJobsTests).
     /// </summary>
     [Collection("RootVM")]
     public class BinaryProjectTests : IDisposable
@@ -81,6 +81,11 @@ namespace CALVAVO.Tests.Services
                 binary.EthernetProperties.ModbusSettings.SwapCharacterBytes = true;
                 binary.controllerName = "Cell4";
                 binary.User1.Password.Value = "4711";
+                binary.User1.RequirePasswordToViewConfiguration = true;
+                var block = new FlexBlock1();
+                block.SetBlock1Buffer(new byte[] { 1 }, 1);
+                block.ParseBuffer();
+                binary.flexBlock1 = block;
                 binary.User3.AllowChangeNetworkSettings = false;
             });
 
@@ -94,9 +99,14 @@ namespace CALVAVO.Tests.Services
             Assert.True(written.EthernetProperties.DoesValueMatch(read.EthernetProperties));
             Assert.Equal("Cell4", read.controllerName);
             Assert.Equal("4711", read.User1.Password.Value);
+            Assert.True(read.User1.RequirePasswordToViewConfiguration);
             Assert.Equal("1902", read.User2.Password.Value);
             Assert.False(read.User3.AllowChangeNetworkSettings);
             Assert.True(read.User3.AllowChangeConfiguration);
+
+            // Another project made meanwhile leaves the one read as it was.
+            BinaryProject.CreateFromXml(new XmlProject(SampleProject()));
+            Assert.True(read.flexBlock1.IsNetworkPasswordSettingsSecured());
         }
 
         [Fact]
