@@ -63,7 +63,12 @@ namespace CALVAVO.Tests.ViewModel
                 Assert.Equal(ElementType.Ethernet, root.DialogStack.OfType<EditPropertiesVM>().Single().ElementType);
                 // So does a virtual status output.
                 new AddVSOVM(project, project.SafetyOutputs[0]).AddCommand.Execute(null);
-                Assert.Same(project.VirtualStatusOutputs[0], Open(root, project.VirtualStatusOutputs[0]).ExistingElement);
+                dialog = Open(root, project.VirtualStatusOutputs[0]);
+                Assert.Same(project.VirtualStatusOutputs[0], dialog.ExistingElement);
+                // Its number chosen in the list reads back as chosen, read after read.
+                EditPropertyVirtualOutputVM number = dialog.BasicProperties.Items.Concat(dialog.AdvancedProperties.Items).OfType<EditPropertyVirtualOutputVM>().Single();
+                number.SelectedOutput = 2;
+                Assert.Equal(new[] { 2, 2 }, new[] { number.SelectedOutput, number.SelectedOutput });
             }
             finally
             {
@@ -176,6 +181,30 @@ namespace CALVAVO.Tests.ViewModel
 
                 Assert.Equal(TimeSpan.FromMilliseconds(20), input.Properties.DebounceTimeClosedOpen.Value);
                 Assert.Equal(new[] { 6, 4 }, input.TerminalUser.Terminals.Select(t => t.Number));
+            }
+            finally
+            {
+                root.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AnAvmNodeHiddenHidesTheMonitoringLimitsOfItsSignals()
+        {
+            var root = new RootVM(new TestSettings(), new TestDialogs());
+            try
+            {
+                Project project = root.Model;
+                SafetyOutput output = project.SafetyOutputs[0];
+                var avm = new InputNodeAVM();
+                output.Properties.Add(avm);
+                project.FunctionalConnections.Add(new Connection(AddStop(project, "AVM1").Properties.OutputNodePrimary, avm));
+
+                EditPropertiesVM dialog = Open(root, output);
+                Func<IEnumerable<ViewModelBase>> shown = () => dialog.BasicProperties.Items.Concat(dialog.AdvancedProperties.Items);
+                Assert.Single(shown().OfType<EditPropertyTimeAVMMonitoringLimitVM>());
+                shown().OfType<EditPropertyNodeVisibilityVM>().Single(n => n.ManagedNode is InputNodeAVM).IsVisible = false;
+                Assert.Empty(shown().OfType<EditPropertyTimeAVMMonitoringLimitVM>());
             }
             finally
             {

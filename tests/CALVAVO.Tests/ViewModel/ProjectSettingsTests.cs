@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using CALVAVO.Common;
 using CALVAVO.Device;
 using CALVAVO.Model;
 using CALVAVO.Model.Property;
@@ -58,6 +59,25 @@ namespace CALVAVO.Tests.ViewModel
             dialog = OpenSettings();
             Assert.All(new[] { PropertyType.DisplaySupport, PropertyType.IsExpandable, PropertyType.HasEthernet }.Select(t => Feature(dialog, t)),
                 b => Assert.True(b.Value && !b.IsEnabled));
+        }
+
+        [Fact]
+        public void AnSC10sAnalogInputTurnsOnEthernetThoughItIsHidden()
+        {
+            ApplicationSettings.Instance.AnalogInputFeature = true;
+            try
+            {
+                _root.OnNewProject(true);
+                EditPropertiesVM dialog = OpenSettings();
+                Assert.DoesNotContain(dialog.BasicProperties.Items.OfType<EditPropertyBooleanVM>(), b => b.Property.Type == PropertyType.HasEthernet);
+                Feature(dialog, PropertyType.HasAnalogInput).Value = true;
+                dialog.SaveCommand.Execute(null);
+                Assert.True(_root.Model.ProjectProperties.Find<CALVAVO.Model.Property.Boolean>(PropertyType.HasEthernet).Value);
+            }
+            finally
+            {
+                ApplicationSettings.Instance.AnalogInputFeature = false;
+            }
         }
 
         private EditPropertiesVM OpenSettings()

@@ -655,11 +655,13 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                 return;
             }
 
-            EditPropertyBooleanVM displaySupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
+            // Looked up among all the editors: an SC10 hides these three, and BasicProperties
+            // lists only the visible ones.
+            EditPropertyBooleanVM displaySupport = _basicHandlers.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is HasDisplay);
-            EditPropertyBooleanVM mutedOutput = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
+            EditPropertyBooleanVM mutedOutput = _basicHandlers.OfType<EditPropertyBooleanVM>()
                .FirstOrDefault(p => p.Property is IsExpandable);
-            EditPropertyBooleanVM ethernetSupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
+            EditPropertyBooleanVM ethernetSupport = _basicHandlers.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is HasEthernet);
 
             if (hasAnalogInput)
@@ -1002,6 +1004,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                         new StringTextVM(i.ToString()));
                     var editor = new EditPropertyTimeAVMMonitoringLimitVM(this, source, header);
                     editor.Visible = source.IsEnabled;
+                    editors.Add(editor);
                     yield return editor;
                 }
 

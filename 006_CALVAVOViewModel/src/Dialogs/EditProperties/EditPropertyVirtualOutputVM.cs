@@ -31,6 +31,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 		private void Property_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			RaisePropertyChanged(() => Outputs);
+			RaisePropertyChanged(() => SelectedOutput);
 		}
 
 		/// <summary>
@@ -57,7 +58,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 			get
 			{
 				// Numbers are zero-based but shown one-based, so value 2 appears as "VSO3".
-				string tempName = $"VSO{_selected + 1}";
+				string tempName = $"VSO{_property.Value + 1}";
 
 				int i = 0;
 				for (; i < Outputs.Count; i++)
@@ -65,9 +66,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 						break;
 
 				// If the name is not in the list, the index ends up equal to Outputs.Count.
-				_selected = i;
-
-				return _selected;
+				return i;
 			}
 			set
 			{
@@ -75,8 +74,6 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 				// stored as value 2.
 				int.TryParse(Outputs[value].Remove(0, 3), out _selected);
 
-				// _selected holds the one-based number here but a list index after the getter
-				// runs.
 				_property.Value = _selected - 1;
 				RaisePropertyChanged("SelectedOutput");
 			}
