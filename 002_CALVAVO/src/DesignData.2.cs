@@ -263,9 +263,8 @@ namespace CALVAVO
 
         public static AddFunctionalElementVM Dialogs_AddFunctionalElementVM()
         {
-            // Project() is called twice here, which gives two separate instances; the page passed
-            // in belongs to the second project, not the one given to the dialog.
-            return new AddFunctionalElementVM(Project(), Project().FunctionalPages[0], 0, 0);
+            var project = Project();
+            return new AddFunctionalElementVM(project, project.FunctionalPages[0], 0, 0);
         }
 
         public static TableVM TableVM()

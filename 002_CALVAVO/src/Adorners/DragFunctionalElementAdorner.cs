@@ -158,6 +158,7 @@ namespace CALVAVO.Adorners
             // against this shared instance to tell whether a snapshot is showing.
             _border = new Border();
             _border.Background = _blueBrush;
+            AddVisualChild(_border);
             if (_log.IsDebugEnabled)
                 _log.DebugFormat("Created");
         }

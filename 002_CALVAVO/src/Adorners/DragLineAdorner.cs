@@ -145,6 +145,7 @@ namespace CALVAVO.Adorners
             _line = new Line();
             _line.Stroke = new SolidColorBrush(Colors.Black);
             _line.StrokeThickness = 1;
+            AddVisualChild(_line);
         }
 
         private void adornedElement_Unloaded(object sender, RoutedEventArgs e)

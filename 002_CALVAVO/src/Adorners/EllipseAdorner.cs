@@ -123,7 +123,7 @@ namespace CALVAVO.Adorners
 
             // The white fill covers the adorned control underneath.
             _child.Fill = new SolidColorBrush(Colors.White);
-
+            AddVisualChild(_child);
 
         }
 

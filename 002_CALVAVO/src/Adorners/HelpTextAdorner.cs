@@ -106,6 +106,7 @@ namespace CALVAVO.Adorners
 			_help = new HelpText();
 			_help.DataContext = _label;
             _help.Language = adornedElement.Language;
+            AddVisualChild(_help);
 
             // Handle help text specific texts like manual info
             if (label != null && label is KeyTextVM && (((KeyTextVM)label).TextKey == TextKey.HELP_TEXT_CALCULATION_BASKETRISKPOINTS || 

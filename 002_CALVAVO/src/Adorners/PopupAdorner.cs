@@ -79,6 +79,7 @@ namespace CALVAVO.Adorners
             _help = new PopupView();
             _help.DataContext = _label;
             _help.Language = adornedElement.Language;
+            AddVisualChild(_help);
 
             // hide manual info for certain texts
             if (label != null && (label as KeyTextVM) is KeyTextVM keyTextVM)

@@ -12,7 +12,7 @@ namespace CALVAVO.Controls
             double x = 0;
             double y = 0;
 
-            var pen = new Pen(Brushes.Black, 0);
+            var pen = new Pen(Brushes.Black, 1);
             pen.Freeze();
 
             foreach (var rowDefinition in RowDefinitions)

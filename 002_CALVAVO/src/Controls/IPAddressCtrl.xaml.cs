@@ -4,23 +4,34 @@ using System.Windows.Controls;
 namespace CALVAVO.Controls
 {
     /// <summary>
-    /// Holds four int octets. Each has a string counterpart for text entry.
+    /// Holds four int octets. Each has a string counterpart for text entry; setting either one sets
+    /// the other.
     /// </summary>
     public class IPAddressCtrl : Control
     {
-        public static readonly DependencyProperty Octet1Property = DependencyProperty.Register("Octet1", typeof(int), typeof(IPAddressCtrl));
-        public static readonly DependencyProperty Octet2Property = DependencyProperty.Register("Octet2", typeof(int), typeof(IPAddressCtrl));
-        public static readonly DependencyProperty Octet3Property = DependencyProperty.Register("Octet3", typeof(int), typeof(IPAddressCtrl));
-        public static readonly DependencyProperty Octet4Property = DependencyProperty.Register("Octet4", typeof(int), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet1Property = DependencyProperty.Register("Octet1", typeof(int), typeof(IPAddressCtrl), new PropertyMetadata(0, (d, e) => d.SetValue(Octet1StringProperty, e.NewValue.ToString())));
+        public static readonly DependencyProperty Octet2Property = DependencyProperty.Register("Octet2", typeof(int), typeof(IPAddressCtrl), new PropertyMetadata(0, (d, e) => d.SetValue(Octet2StringProperty, e.NewValue.ToString())));
+        public static readonly DependencyProperty Octet3Property = DependencyProperty.Register("Octet3", typeof(int), typeof(IPAddressCtrl), new PropertyMetadata(0, (d, e) => d.SetValue(Octet3StringProperty, e.NewValue.ToString())));
+        public static readonly DependencyProperty Octet4Property = DependencyProperty.Register("Octet4", typeof(int), typeof(IPAddressCtrl), new PropertyMetadata(0, (d, e) => d.SetValue(Octet4StringProperty, e.NewValue.ToString())));
 
-        public static readonly DependencyProperty Octet1StringProperty = DependencyProperty.Register("Octet1String", typeof(string), typeof(IPAddressCtrl));
-        public static readonly DependencyProperty Octet2StringProperty = DependencyProperty.Register("Octet2String", typeof(string), typeof(IPAddressCtrl));
-        public static readonly DependencyProperty Octet3StringProperty = DependencyProperty.Register("Octet3String", typeof(string), typeof(IPAddressCtrl));
-        public static readonly DependencyProperty Octet4StringProperty = DependencyProperty.Register("Octet4String", typeof(string), typeof(IPAddressCtrl));
+        public static readonly DependencyProperty Octet1StringProperty = DependencyProperty.Register("Octet1String", typeof(string), typeof(IPAddressCtrl), new PropertyMetadata("0", (d, e) => d.SetValue(Octet1Property, ParseOctet((string)e.NewValue))));
+        public static readonly DependencyProperty Octet2StringProperty = DependencyProperty.Register("Octet2String", typeof(string), typeof(IPAddressCtrl), new PropertyMetadata("0", (d, e) => d.SetValue(Octet2Property, ParseOctet((string)e.NewValue))));
+        public static readonly DependencyProperty Octet3StringProperty = DependencyProperty.Register("Octet3String", typeof(string), typeof(IPAddressCtrl), new PropertyMetadata("0", (d, e) => d.SetValue(Octet3Property, ParseOctet((string)e.NewValue))));
+        public static readonly DependencyProperty Octet4StringProperty = DependencyProperty.Register("Octet4String", typeof(string), typeof(IPAddressCtrl), new PropertyMetadata("0", (d, e) => d.SetValue(Octet4Property, ParseOctet((string)e.NewValue))));
 
 
         public IPAddressCtrl()
         {
+        }
+
+        /// <summary>
+        /// The parse rule of the OctetNString properties, which their dependency properties share
+        /// with their setters, so a binding to either keeps the text and the int octet in step.
+        /// </summary>
+        private static int ParseOctet(string value)
+        {
+            int octet;
+            return int.TryParse(value, out octet) ? octet : 0;
         }
 
         public int Octet1

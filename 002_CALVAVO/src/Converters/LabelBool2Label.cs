@@ -8,7 +8,7 @@ using CALVAVO.ViewModel.Text;
 namespace CALVAVO.Converters
 {
     /// <summary>
-    /// Takes in a label followed by bool values; the result is true only when all the bools are true, otherwise null.
+    /// Takes in a label followed by bool values; the result is the label only when all the bools are true, otherwise null.
     /// </summary>
     public class LabelBool2Label : IMultiValueConverter
     {
@@ -40,8 +40,7 @@ namespace CALVAVO.Converters
                 }
             }
             
-            // Returns true rather than the label when every bool holds.
-            return true;
+            return theOutputValue;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

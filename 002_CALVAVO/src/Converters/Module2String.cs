@@ -37,6 +37,7 @@ namespace CALVAVO.Converters
                 case ModuleType.RS26_2d:
                 case ModuleType.RS26_2e:
                 case ModuleType.RS26_2de:
+                case ModuleType.RS26_2evm:
                 case ModuleType.RS26_isdd:
                 case ModuleType.SC26_2:
                 case ModuleType.SC26_2d:
@@ -110,6 +111,14 @@ namespace CALVAVO.Converters
                         new StringTextVM("2"));
                     break;
 
+                case ModuleType.XS4ro:
+                    vm = new FormatTextVM(
+                        new StringTextVM("{2} {1}"),
+                        m,
+                        TextVM.FromTextKey(TextKey.Channel_Relay),
+                        new StringTextVM("4"));
+                    break;
+
                 case ModuleType.XSEcat:
                 case ModuleType.SCeCAT:
                     vm = new FormatTextVM(
@@ -118,8 +127,6 @@ namespace CALVAVO.Converters
                         TextVM.FromTextKey(TextKey.Channel_Fieldbus));
                     break;
 
-                // RS26_2evm and XS4ro are mapped by the image converters but are not listed here,
-                // so they land in this default and throw.
                 default:
                     throw new ArgumentException("Unknown module type");
             }

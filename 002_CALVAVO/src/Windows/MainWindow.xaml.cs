@@ -52,6 +52,8 @@ namespace CALVAVO.Windows
                     File.Delete(filename);
                 }
                 Properties.Settings.Default.Reload();
+                // The window's place is still saved on closing, into the settings just reloaded.
+                Closing += new CancelEventHandler(MainWindow_Closing);
             }
             catch (Exception)
             {
