@@ -199,9 +199,9 @@ namespace CALVAVO.ViewModel.Dialogs
                 }
             }
 
-            // A supplied PIN equal to the device's current user PIN means the PIN was never
-            // changed, so the user is offered to set a new one.
-            if (!needSetPassword && configModePassword != null && readPasswords.Success && readPasswords.ReturnValue.User1.Password.Value == configModePassword)
+            // A supplied PIN equal to the device's current user PIN while that is still the
+            // default PIN means the PIN was never changed, so the user is offered to set a new one.
+            if (!needSetPassword && configModePassword != null && RootVM.DeviceVM.DefaultPin && readPasswords.ReturnValue.User1.Password.Value == configModePassword)
             {
                 needSetPassword = true;
             }
@@ -392,7 +392,7 @@ namespace CALVAVO.ViewModel.Dialogs
                                         //and therefore the display message must warn the user
                                         //about the expected disconnect.
 
-                                        if (sendNetwork)
+                                        if (SendNetwork)
                                         {
                                             
                                             // On SC10 with a pending PIN change, the completion

@@ -272,6 +272,34 @@ namespace CALVAVO.Tests.Device
         }
 
         [Fact]
+        public void AChangedPinIsNotAskedToChangeAgain()
+        {
+            DeviceManagerVM manager = UsbManager();
+            var passwords = PasswordsWithUser2("1902");
+            passwords.User1.Password.Value = "2468";
+            Assert.True(manager.Device.PasswordsWrite(passwords, "1901").Success);
+            try
+            {
+                new SendConfigurationVM(SampleProject(), manager.Device).OnSendConfiguration(false, null, null);
+                EnterPassword("2468");
+                var confirm = WaitForDialog<ConfirmVM>();
+                confirm.HasScrolledToBottom = true;
+                confirm.IsAgreed = true;
+                confirm.ConfirmCommand.Execute(null);
+                var progress = WaitForDialog<CommProgressVM>();
+                WaitFor(() => _root.ModelConfirmed != null);
+
+                // The save button comes only when no new PIN is asked for.
+                Assert.Equal(2, progress.Commands.Count);
+                Assert.False(manager.NeedSetPassword);
+            }
+            finally
+            {
+                manager.Device.PasswordsWrite(PasswordsWithUser2("1902"), "2468");
+            }
+        }
+
+        [Fact]
         public void SendNetworkSettingsThenImportThem()
         {
             DeviceManagerVM manager = UsbManager();
