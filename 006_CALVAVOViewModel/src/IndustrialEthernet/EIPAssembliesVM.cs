@@ -668,8 +668,8 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             writer.WriteAttributeString("TargetType", "Module");
             writer.WriteAttributeString("ContainsContext", "false");
             // The "r" format gives an RFC 1123 style timestamp, which doesn't depend on the
-            // culture.
-            writer.WriteAttributeString("ExportDate", DateTime.Now.ToString("r"));
+            // culture; it is labelled GMT, so the time is taken in UTC.
+            writer.WriteAttributeString("ExportDate", DateTime.UtcNow.ToString("r"));
             writer.WriteAttributeString("ExportOptions", "NoRawData DecoratedData Context Dependencies ForceProtectedEncoding AllProjDocTrans");
             writer.WriteStartElement("Module");
             writer.WriteAttributeString("Use", "Target");

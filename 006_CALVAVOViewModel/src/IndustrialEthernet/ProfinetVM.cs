@@ -209,7 +209,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 addressVal = addressVal + 4;
 
                 //48 Boolean Registers (12 lot x 4 byte)
-                hmiIncVal = WriteIsdBoolAsXml(w, addressVal, controllerName, defaultDeiceName1, defaultDeiceName2);
+                hmiIncVal = WriteIsdBoolAsXml(w, addressVal, controllerName, defaultDeiceName1, defaultDeiceName2, 2 * i);
 
                 //Map the status
                 WriteUDSintAsXml(w, hmiIncVal, defaultDeiceName1, "Series Status", UDINT_DATATYPE, UDINT_PREFIX);
@@ -418,7 +418,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 names[i] = "Device" + (i + 1).ToString();
             }
         }
-        private int WriteIsdBoolAsXml(XmlWriter w, int init_address, string controllerName, string channel1, string channel2)
+        private int WriteIsdBoolAsXml(XmlWriter w, int init_address, string controllerName, string channel1, string channel2, int chain)
         {
             var address = init_address;
 
@@ -430,13 +430,13 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
             // Configured node names replace the defaults in order. Devices past the configured
             // count keep their DeviceN label.
-            for (int i = 0; i < _project.ISDInputsArr[0].Count; i++)
+            for (int i = 0; i < _project.ISDInputsArr[chain].Count; i++)
             {
-                deviceNames1[i] = _project.ISDInputsArr[0].ElementAt(i).NodeName;
+                deviceNames1[i] = _project.ISDInputsArr[chain].ElementAt(i).NodeName;
             }
-            for (int i = 0; i < _project.ISDInputsArr[1].Count; i++)
+            for (int i = 0; i < _project.ISDInputsArr[chain + 1].Count; i++)
             {
-                deviceNames2[i] = _project.ISDInputsArr[1].ElementAt(i).NodeName;
+                deviceNames2[i] = _project.ISDInputsArr[chain + 1].ElementAt(i).NodeName;
             }
 
             //ISD Faulted

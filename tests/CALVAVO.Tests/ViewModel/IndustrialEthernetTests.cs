@@ -168,6 +168,20 @@ namespace CALVAVO.Tests.ViewModel
             Assert.False(isd.CurrentPage.Channel0Visible);
         }
 
+        [Fact]
+        public void TheProfinetIsdTagsOfChainThreeNameItsDevices()
+        {
+            _project.ISDInputsArr[0].Add(new ISDInput("Gate", IsdNodeType.SafeGuard));
+            _project.ISDInputsArr[2].Add(new ISDInput("Lift", IsdNodeType.SafeGuard));
+            _root.IE.ControllerName = "Cell1";
+            _root.IE.ExportProfinetCommand.Execute(null);
+
+            string[] tags = XDocument.Load(_file).Root.Elements("Tag").Select(t => t.Value).ToArray();
+            Assert.Contains(tags, t => t.StartsWith("ISD1 Gate "));
+            Assert.Contains(tags, t => t.StartsWith("ISD3 Lift "));
+            Assert.DoesNotContain(tags, t => t.StartsWith("ISD3 Gate "));
+        }
+
         private void AddOutput(string name, int number, ElementType type, CALVAVO.Model.Element.Base source)
         {
             _project.VirtualStatusOutputs.Add(new VirtualStatusOutput(type, new Owner(
