@@ -2187,6 +2187,11 @@ namespace CALVAVO.ViewModel.Communication
 					if(doLiveReadAfterEmulation)
                     {
 						var sr =  Device.ReadDeviceInformation();
+						if (!sr.Success)
+						{
+							ShowDialog(new CommFailureVM(sr));
+							return;
+						}
 						var t = new ReceiveConfigurationVM(this, sr.ReturnValue);
 						t.OnImportWiring(passthrough);
 					}

@@ -55,8 +55,8 @@ namespace CALVAVO.ViewModel.Info
                 }
                 columnSearchOrder.AddRange(Enumerable.Range(1, Constants.FUNCTIONAL_DIAGRAM_COLUMNS - 2));
 
-                // row is passed by ref and not reset between columns, so each column's search
-                // starts where the previous one left it.
+                // GetNextAvailableRow moves row only when it finds a free cell, and the search
+                // then stops, so each column is searched from row 0.
                 int row = 0;
                 foreach (int col in columnSearchOrder)
                 {
@@ -103,10 +103,10 @@ namespace CALVAVO.ViewModel.Info
             }
 
             int row = 0;
-            // A page qualifies if column 0 has one free row; the shared row carries over between
-            // pages as the query runs.
+            // A page qualifies if column 0 has one free row; each page is searched from row 0.
             Func<Model.Functional.Page, bool> searchFunction = page =>
             {
+                row = 0;
                 return page.GetNextAvailableRow(0, 1, ref row);
             };
 

@@ -23,9 +23,9 @@ namespace CALVAVO.ViewModel.Text
                 return String.Format("{0} ms", _timeSpan.Milliseconds);
             }
 
-            // The fraction is formatted with the current thread culture, not the culture passed
-            // in, then trimmed to e.g. ".25" for 250 ms.
-            String ms = (_timeSpan.Milliseconds > 0 ? (_timeSpan.Milliseconds / 1000.0).ToString() : "");
+            // The fraction is formatted with the culture passed in, then trimmed to e.g. ".25"
+            // for 250 ms.
+            String ms = (_timeSpan.Milliseconds > 0 ? (_timeSpan.Milliseconds / 1000.0).ToString(culture) : "");
 
             while (ms.StartsWith("0"))
             {
