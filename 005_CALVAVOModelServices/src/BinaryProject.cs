@@ -140,6 +140,9 @@ namespace CALVAVO.Model.Services
             User3.Password.Value = Encoding.ASCII.GetString(CovertToBytes(deviceConfig.Passwords[2].Password));
 
             CALVAVO.XM.ScConfigH.PrivilegeFlags userPrivileges;
+            userPrivileges = (CALVAVO.XM.ScConfigH.PrivilegeFlags)deviceConfig.PasswordPrivilege[0];
+            User1.RequirePasswordToViewConfiguration = (userPrivileges & CALVAVO.XM.ScConfigH.PrivilegeFlags.PRIVILEGE_READ) != 0;
+
             userPrivileges = (CALVAVO.XM.ScConfigH.PrivilegeFlags)deviceConfig.PasswordPrivilege[1];
             User2.AllowChangeConfiguration = (userPrivileges & CALVAVO.XM.ScConfigH.PrivilegeFlags.PRIVILEGE_WRITE) != 0;
             User2.AllowChangeNetworkSettings = (userPrivileges & CALVAVO.XM.ScConfigH.PrivilegeFlags.PRIVILEGE_NETWORK) != 0;
@@ -782,6 +785,7 @@ namespace CALVAVO.Model.Services
             if (passwords != null)
             {
                 this._user1.Password.Value = passwords.User1.Password.Value;
+                this._user1.RequirePasswordToViewConfiguration = passwords.User1.RequirePasswordToViewConfiguration;
 
                 this._user2.Password.Value = passwords.User2.Password.Value;
                 this._user2.AllowChangeConfiguration = passwords.User2.AllowChangeConfiguration;

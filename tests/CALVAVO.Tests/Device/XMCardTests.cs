@@ -49,6 +49,7 @@ namespace CALVAVO.Tests.Device
             _manager.XMWriteCommand.Execute(null);
             var passwords = Dialog<PasswordManagerVM>();
             passwords.User2Pin = "2468";
+            passwords.RequirePasswordToViewConfiguration = true;
             passwords.SaveCommand.Execute(null);
             var progress = Dialog<CommProgressVM>();
             DeviceTests.WaitFor(() => progress.Commands.Count == 2);
@@ -61,6 +62,7 @@ namespace CALVAVO.Tests.Device
             Assert.Equal(project.Elements.Select(e => e.FullName), _root.Model.Elements.Select(e => e.FullName));
             Assert.Equal("Press 9", _root.Model.EthernetProperties.EthernetSettings.ControllerName);
             Assert.Equal("2468", _root.ModelConfirmed.User2.Password.Value);
+            Assert.True(_root.ModelConfirmed.User1.RequirePasswordToViewConfiguration);
         }
 
         [Fact]
