@@ -25,8 +25,8 @@ namespace CALVAVO.Controls
         }
 
         /// <summary>
-        /// The parse rule of the OctetNString properties, which their dependency properties share
-        /// with their setters, so a binding to either keeps the text and the int octet in step.
+        /// The parse rule of the OctetNString properties, for their setters and their dependency
+        /// properties alike.
         /// </summary>
         private static int ParseOctet(string value)
         {
@@ -71,8 +71,7 @@ namespace CALVAVO.Controls
             }
             set 
             {
-                int octet1;
-                Octet1 = int.TryParse(value, out octet1) ? octet1 : 0;
+                Octet1 = ParseOctet(value);
             }
         }
 
@@ -84,8 +83,7 @@ namespace CALVAVO.Controls
             get { return Octet2.ToString(); }
             set
             {
-                int octet2;
-                Octet2 = int.TryParse(value, out octet2) ? octet2 : 0;
+                Octet2 = ParseOctet(value);
             }
         }
 
@@ -94,8 +92,7 @@ namespace CALVAVO.Controls
             get { return Octet3.ToString(); }
             set
             {
-                int octet3;
-                Octet3 = int.TryParse(value, out octet3) ? octet3 : 0;
+                Octet3 = ParseOctet(value);
             }
         }
 
@@ -104,8 +101,7 @@ namespace CALVAVO.Controls
             get { return Octet4.ToString(); }
             set
             {
-                int octet4;
-                Octet4 = int.TryParse(value, out octet4) ? octet4 : 0;
+                Octet4 = ParseOctet(value);
             }
         }
     }

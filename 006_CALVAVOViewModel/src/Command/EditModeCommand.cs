@@ -13,7 +13,7 @@ namespace CALVAVO.ViewModel.Command
     /// </summary>
     public class EditModeCommand : StandardCommand
     {
-        private bool _isLive;
+        private readonly LiveState _live;
 
         public EditModeCommand(IMessenger messenger, Action execute)
             : this(messenger, execute, null)
@@ -23,23 +23,12 @@ namespace CALVAVO.ViewModel.Command
         public EditModeCommand(IMessenger messenger, Action execute, Func<bool> canExecute)
             : base(execute, canExecute)
         {
-            var root = RootVM.Find(messenger);
-            _isLive = root != null && root.IsLiveMode;
-            messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
+            _live = new LiveState(messenger, RaiseCanExecuteChanged);
         }
 
         public override bool CanExecute(object parameter)
         {
-            return !_isLive && base.CanExecute(parameter);
-        }
-
-        private void OnDeviceStateChanged(DeviceStateChangedMessage message)
-        {
-            if (_isLive != message.IsLive)
-            {
-                _isLive = message.IsLive;
-                RaiseCanExecuteChanged();
-            }
+            return !_live.IsLive && base.CanExecute(parameter);
         }
     }
 
@@ -48,27 +37,44 @@ namespace CALVAVO.ViewModel.Command
     /// </summary>
     public class EditModeCommand<T> : StandardCommand<T>
     {
-        private bool _isLive;
+        private readonly LiveState _live;
 
         public EditModeCommand(IMessenger messenger, Action<T> execute)
             : base(execute)
         {
-            var root = RootVM.Find(messenger);
-            _isLive = root != null && root.IsLiveMode;
-            messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
+            _live = new LiveState(messenger, RaiseCanExecuteChanged);
         }
 
         public override bool CanExecute(object parameter)
         {
-            return !_isLive && base.CanExecute(parameter);
+            return !_live.IsLive && base.CanExecute(parameter);
         }
+    }
+
+    /// <summary>
+    /// The live state an EditModeCommand follows on its messenger: RootVM's at the start, then
+    /// each DeviceStateChangedMessage; the command is told when it turns.
+    /// </summary>
+    internal sealed class LiveState
+    {
+        private readonly Action _changed;
+
+        public LiveState(IMessenger messenger, Action changed)
+        {
+            _changed = changed;
+            var root = RootVM.Find(messenger);
+            IsLive = root != null && root.IsLiveMode;
+            messenger.Register<DeviceStateChangedMessage>(this, OnDeviceStateChanged);
+        }
+
+        public bool IsLive { get; private set; }
 
         private void OnDeviceStateChanged(DeviceStateChangedMessage message)
         {
-            if (_isLive != message.IsLive)
+            if (IsLive != message.IsLive)
             {
-                _isLive = message.IsLive;
-                RaiseCanExecuteChanged();
+                IsLive = message.IsLive;
+                _changed();
             }
         }
     }

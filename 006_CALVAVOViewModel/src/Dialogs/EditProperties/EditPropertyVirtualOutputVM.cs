@@ -10,7 +10,6 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 	/// </summary>
 	public class EditPropertyVirtualOutputVM : EditPropertyVM<Integer>
 	{
-		private int _selected;
 		private List<string> _outputs = new List<string>();
 
 		/// <summary>
@@ -20,7 +19,6 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 		public EditPropertyVirtualOutputVM(EditPropertiesVM parent, Integer property)
 			: base(parent, property)
 		{
-			_selected = _property.Value;
 			ResetOutputs();
 			Property.PropertyChanged += Property_PropertyChanged;
 		}
@@ -72,9 +70,10 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 			{
 				// The three-character "VSO" prefix is stripped before parsing; "VSO3" gives 3,
 				// stored as value 2.
-				int.TryParse(Outputs[value].Remove(0, 3), out _selected);
+				int selected;
+				int.TryParse(Outputs[value].Remove(0, 3), out selected);
 
-				_property.Value = _selected - 1;
+				_property.Value = selected - 1;
 				RaisePropertyChanged("SelectedOutput");
 			}
 		}
