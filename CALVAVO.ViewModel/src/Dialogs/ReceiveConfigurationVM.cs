@@ -33,7 +33,7 @@ namespace CALVAVO.ViewModel.Dialogs
         /// <summary>The controller's modules, base first.</summary>
         public IEnumerable<TextVM> Modules
         {
-            get { return new[] { ModelInformation.BaseModuleInformation }.Concat(ModelInformation.ExpansionModules).Select(TextVM.Fromxxx).ToList(); }
+            get { return new[] { ModelInformation.BaseModuleInformation }.Concat(ModelInformation.ExpansionModules).Select(TextVM.FromModuleInformation).ToList(); }
         }
 
         public StandardCommand ImportConfigCommand

@@ -358,7 +358,7 @@ namespace CALVAVO.ViewModel.Text
             return (TextVM)new TimeSpanTextVM(value, false);
         }
 
-        public static TextVM Fromxxx(ModuleInformation moduleInformation)
+        public static TextVM FromModuleInformation(ModuleInformation moduleInformation)
         {
             // This produces the module index and the model text, for example index 2 gives "M2:"
             // followed by the model's TextID.
