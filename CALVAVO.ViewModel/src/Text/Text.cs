@@ -126,10 +126,10 @@ namespace CALVAVO.ViewModel.Text
 
         public static TextVM FromCircuitType(CircuitType circuitType)
         {
-            // Value 35 has no entry of its own here and is shown with the label of value 6. Every
-            // other circuit type needs its own CIRCUITTYPE_ key.
-            return circuitType == (CircuitType)35 ? (TextVM)new KeyTextVM(TextVM._circuitTypeMap[(CircuitType)6]) :
-                  (TextVM)new KeyTextVM(TextVM._circuitTypeMap[circuitType]);
+            // TwoNoNcSsd is shown with the label of OneCSsd. Every other circuit type is shown
+            // with its own CIRCUITTYPE_ key.
+            return circuitType == CircuitType.TwoNoNcSsd ? new KeyTextVM(TextVM._circuitTypeMap[CircuitType.OneCSsd]) :
+                  new KeyTextVM(TextVM._circuitTypeMap[circuitType]);
         }
 
         public static TextVM FromPropertyType(PropertyType propertyType)
@@ -378,11 +378,11 @@ namespace CALVAVO.ViewModel.Text
 
         public static TextVM FromBuildEntry(Entry buildEntry)
         {
-            // A message of type 0 is replaced by BUILD_ISNOTEXPANDABLE only when the first module
+            // CONFIGURATION_EMPTY is replaced by BUILD_ISNOTEXPANDABLE only when the first module
             // has an IsExpandable property and that property is false. The project must therefore
             // have at least one module. In every other case the message format gets the element's
             // full name, or "" when the entry has no element.
-            return buildEntry.MessageType == 0 && buildEntry.Project.Modules[0].Properties.IsExpandable != null && !((CALVAVO.Model.Property.Boolean) buildEntry.Project.Modules[0].Properties.IsExpandable).Value ? (TextVM) new KeyTextVM(TextKey.BUILD_ISNOTEXPANDABLE) : (TextVM) new FormatTextVM(TextVM.FromBuildMessageType(buildEntry.MessageType), new TextVM[1] { buildEntry.Element == null ? (TextVM) new StringTextVM("") : (TextVM) new StringTextVM(buildEntry.Element.FullName) });
+            return buildEntry.MessageType == CheckListMessageType.CONFIGURATION_EMPTY && buildEntry.Project.Modules[0].Properties.IsExpandable != null && !buildEntry.Project.Modules[0].Properties.IsExpandable.Value ? new KeyTextVM(TextKey.BUILD_ISNOTEXPANDABLE) : (TextVM)new FormatTextVM(TextVM.FromBuildMessageType(buildEntry.MessageType), new StringTextVM(buildEntry.Element == null ? "" : buildEntry.Element.FullName));
         }
 
         /// <summary>
