@@ -34,9 +34,7 @@ namespace CALVAVO.ViewModel.Text
     /// <inheritdoc />
     public override string Translate(CultureInfo culture)
     {
-      // The cast assumes the translation source returns a string for this key; any other value
-      // fails the cast.
-      return (string)Translations.Current[culture][this._textKey];
+      return Translations.Current[culture][this._textKey];
     }
 
     /// <inheritdoc />

@@ -38,7 +38,7 @@ namespace CALVAVO.ViewModel.Text
             // The colon test uses only the English text, so a key whose English label already ends
             // in ":" is returned unchanged in every culture. Otherwise the text is wrapped in
             // "{0}:", which gives "Name" -> "Name:".
-            return Translate(TextVM._englishCulture).Trim().EndsWith(":") ? this : new FormatTextVM((TextVM)TextVM._colonFormatTextVM, new TextVM[1] { this });
+            return Translate(TextVM._englishCulture).Trim().EndsWith(":") ? this : new FormatTextVM(TextVM._colonFormatTextVM, this);
         }
 
         public static TextVM FromFunctionalPage(Page page, int ShortMedLong012 = 2)
@@ -65,12 +65,12 @@ namespace CALVAVO.ViewModel.Text
 
         public static TextVM FromTextKey(TextKey textKey)
         {
-            return (TextVM)new KeyTextVM(textKey);
+            return new KeyTextVM(textKey);
         }
 
         public static TextVM FromInputNodeSource(Model.Property.InputNode.Source source)
         {
-            return (TextVM)new StringTextVM(((Base)source.Node).Owner.Parent.FullName);
+            return new StringTextVM(source.Node.Owner.Parent.FullName);
         }
 
         public static TextVM FromInputTrackingGroup(InputTrackingGroupType group)
@@ -79,16 +79,16 @@ namespace CALVAVO.ViewModel.Text
             {
                 case InputTrackingGroupType.Circuits:
 
-                    return (TextVM)new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_CIRCUITS);
+                    return new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_CIRCUITS);
                 case InputTrackingGroupType.PPS:
 
-                    return (TextVM)new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_PPS);
+                    return new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_PPS);
                 case InputTrackingGroupType.ISD:
 
-                    return (TextVM)new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_ISD);
+                    return new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_ISD);
                 default:
 
-                    return (TextVM)new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_UNKNOWN);
+                    return new KeyTextVM(TextKey.INPUTTRACKINGGROUPTYPE_UNKNOWN);
             }
         }
 
@@ -96,32 +96,32 @@ namespace CALVAVO.ViewModel.Text
         {
             // Every enum lookup in these factories throws ArgumentException if the value had no
             // TextKey when its map was built.
-            return (TextVM)new KeyTextVM(TextVM._outputDelayTypeMap[outputDelayType]);
+            return new KeyTextVM(TextVM._outputDelayTypeMap[outputDelayType]);
         }
 
         public static TextVM FromOneShotType(OneShotType oneShotType)
         {
-            return (TextVM)new KeyTextVM(TextVM._oneShotModeTypeMap[oneShotType]);
+            return new KeyTextVM(TextVM._oneShotModeTypeMap[oneShotType]);
         }
 
         public static TextVM FromMutingModeType(MutingModeType mutingModeType)
         {
-            return (TextVM)new KeyTextVM(TextVM._mutingModeTypeMap[mutingModeType]);
+            return new KeyTextVM(TextVM._mutingModeTypeMap[mutingModeType]);
         }
 
         public static TextVM FromIsdNodeType(IsdNodeType isdNodeType)
         {
-            return (TextVM)new KeyTextVM(TextVM._isdNodeTypeMap[isdNodeType]);
+            return new KeyTextVM(TextVM._isdNodeTypeMap[isdNodeType]);
         }
 
         public static TextVM FromBypassOverrideModeType(BypassOverrideModeType bypassOverrideModeType)
         {
-            return (TextVM)new KeyTextVM(TextVM._bypassOverrideModeTypeMap[bypassOverrideModeType]);
+            return new KeyTextVM(TextVM._bypassOverrideModeTypeMap[bypassOverrideModeType]);
         }
 
         public static TextVM FromManualResetOptionType(ManualResetOptionType option)
         {
-            return (TextVM)new KeyTextVM(TextVM._manualResetOptionMap[option]);
+            return new KeyTextVM(TextVM._manualResetOptionMap[option]);
         }
 
         public static TextVM FromCircuitType(CircuitType circuitType)
@@ -134,7 +134,7 @@ namespace CALVAVO.ViewModel.Text
 
         public static TextVM FromPropertyType(PropertyType propertyType)
         {
-            return (TextVM)new KeyTextVM(TextVM._propertyTypeMap[propertyType]);
+            return new KeyTextVM(TextVM._propertyTypeMap[propertyType]);
         }
 
         /// <summary>
@@ -145,11 +145,11 @@ namespace CALVAVO.ViewModel.Text
         /// </summary>
         public static TextVM FunctionalConnectionToInitials(Node fc, bool unusedParam)
         {
-            string s = (string)null;
+            string s = null;
             if (fc is InputNodePrimary)
                 s = "IN";
             else if (fc is OutputNodeSecondary)
-                s = !(((Base)fc).Owner != null && ((Base)fc).Owner.Parent is PressControl) ? "S" : "D";
+                s = !(fc.Owner != null && fc.Owner.Parent is PressControl) ? "S" : "D";
             else if (fc is InputNodeAVM)
                 s = "AVM";
             else if (fc is InputNodeBypass)
@@ -161,7 +161,7 @@ namespace CALVAVO.ViewModel.Text
             else if (fc is InputNodeEnablingDevice)
                 s = "ED";
             else if (fc is InputNodeESRP)
-                s = !(((Base)fc).Owner != null && ((Base)fc).Owner.Parent is PressControl) ? "ES" : "NM Safety";
+                s = !(fc.Owner != null && fc.Owner.Parent is PressControl) ? "ES" : "NM Safety";
             else if (fc is InputNodeFaultReset)
                 s = "FR";
             else if (fc is InputNodeJog)
@@ -175,7 +175,7 @@ namespace CALVAVO.ViewModel.Text
             else if (fc is InputNodeMutePair2)
                 s = "MP2";
             else if (fc is OutputNodePrimary)
-                s = !(((Base)fc).Owner != null && ((Base)fc).Owner.Parent is PressControl) ? "P" : "U";
+                s = !(fc.Owner != null && fc.Owner.Parent is PressControl) ? "P" : "U";
             else if (fc is InputNodeReset)
                 s = "RST";
             else if (fc is InputNodeResetEnable)
@@ -183,7 +183,7 @@ namespace CALVAVO.ViewModel.Text
             else if (fc is InputNodeSet)
                 s = "SET";
             else if (fc is InputNodeTHC)
-                s = !(((Base)fc).Owner != null && ((Base)fc).Owner.Parent is PressControl) ? "TC" : "GO";
+                s = !(fc.Owner != null && fc.Owner.Parent is PressControl) ? "TC" : "GO";
             else if (fc is InputNodePressControlTOS)
                 s = "TOS";
             else if (fc is InputNodePressControlBOS)
@@ -220,29 +220,29 @@ namespace CALVAVO.ViewModel.Text
                 s = "L";
             else
                 s = "";
-            return (TextVM) new StringTextVM(s);
+            return new StringTextVM(s);
         }
 
         public static TextVM FromCategoryType(CategoryType categoryType)
         {
-            return (TextVM)new KeyTextVM(TextVM._categoryTypeMap[categoryType]);
+            return new KeyTextVM(TextVM._categoryTypeMap[categoryType]);
         }
 
         public static TextVM FromCategoryTypePlural(CategoryType categoryType, bool usePlural)
         {
             // When plural is requested but the category has no _PLURAL key, this falls back to the
             // singular label instead of throwing.
-            return usePlural && TextVM._categoryTypePluralMap.ContainsKey(categoryType) ? (TextVM)new KeyTextVM(TextVM._categoryTypePluralMap[categoryType]) : TextVM.FromCategoryType(categoryType);
+            return usePlural && TextVM._categoryTypePluralMap.ContainsKey(categoryType) ? new KeyTextVM(TextVM._categoryTypePluralMap[categoryType]) : TextVM.FromCategoryType(categoryType);
         }
 
         public static TextVM FromElementType(ElementType elementType)
         {
-            return (TextVM)new KeyTextVM(TextVM._elementTypeMap[elementType]);
+            return new KeyTextVM(TextVM._elementTypeMap[elementType]);
         }
 
         public static TextVM FromPowerUpType(PowerUpType powerUpType)
         {
-            return (TextVM)new KeyTextVM(TextVM._powerUpTypeMap[powerUpType]);
+            return new KeyTextVM(TextVM._powerUpTypeMap[powerUpType]);
         }
 
         public static TextVM FromAdvancedErrorCodeType(GaldeNo.FaultLogRecord.AdvancedErrorCodeType errorCode)
@@ -250,77 +250,77 @@ namespace CALVAVO.ViewModel.Text
             string str = "??";
             // The raw enum name is shown between "??" markers, not localized. For example, a value
             // named X appears as "??X??".
-            return (TextVM) new StringTextVM(string.Format("{0}{1}{0}", (object) str, (object) ((object) errorCode).ToString()));
+            return new StringTextVM(string.Format("{0}{1}{0}", str, errorCode.ToString()));
         }
 
         public static TextVM FromGeneralErrorCodeType(GaldeNo.FaultLogRecord.GeneralErrorCodeType errorCode)
         {
-            return (TextVM)new KeyTextVM(TextVM._generalErrorCodeTypeMap[errorCode]);
+            return new KeyTextVM(TextVM._generalErrorCodeTypeMap[errorCode]);
         }
 
         public static TextVM FromSimultaneityType(SimultaneityType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._simultaneityTypeMap[value]);
+            return new KeyTextVM(TextVM._simultaneityTypeMap[value]);
         }
 
         public static TextVM FromConnectionErrorType(ConnectionErrorType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._connectionErrorTypeMap[value]);
+            return new KeyTextVM(TextVM._connectionErrorTypeMap[value]);
         }
 
         public static TextVM FromLinkOptionType(LinkOptionType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._linkOptionTypeMap[value]);
+            return new KeyTextVM(TextVM._linkOptionTypeMap[value]);
         }
 
         public static TextVM FromBuildMessageType(CheckListMessageType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._buildMessageTypeFormatMap[value]);
+            return new KeyTextVM(TextVM._buildMessageTypeFormatMap[value]);
         }
 
         public static TextVM FromSignalConventionType(SignalConventionType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._SignalConventionTypeMap[value]);
+            return new KeyTextVM(TextVM._SignalConventionTypeMap[value]);
         }
 
         public static TextVM FromFlashingRateType(FlashingRateType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._FlashingRateTypeMap[value]);
+            return new KeyTextVM(TextVM._FlashingRateTypeMap[value]);
         }
 
         public static TextVM FromInputClassType(InputClassType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._InputClassTypeMap[value]);
+            return new KeyTextVM(TextVM._InputClassTypeMap[value]);
         }
 
         public static TextVM FromOffCauseType(OffCauseType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._offCauseTypeMap[value]);
+            return new KeyTextVM(TextVM._offCauseTypeMap[value]);
         }
 
         public static TextVM FromOutputControlType(OutputControlType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._outputControlTypeMap[value]);
+            return new KeyTextVM(TextVM._outputControlTypeMap[value]);
         }
 
         public static TextVM FromOffDelayCancelType(OffDelayCancelType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._offDelayCancelTypeMap[value]);
+            return new KeyTextVM(TextVM._offDelayCancelTypeMap[value]);
         }
 
         public static TextVM FromOneShotCancelType(OneShotCancelType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._oneShotCancelTypeMap[value]);
+            return new KeyTextVM(TextVM._oneShotCancelTypeMap[value]);
         }
 
         public static TextVM FromOffDelayEndLogicType(OffDelayEndLogicType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._offDelayEndLogicTypeMap[value]);
+            return new KeyTextVM(TextVM._offDelayEndLogicTypeMap[value]);
         }
 
         public static TextVM FromServiceType(ServiceType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._serviceTypeMap[value]);
+            return new KeyTextVM(TextVM._serviceTypeMap[value]);
         }
 
         public static TextVM FromService(BaseService baseService)
@@ -335,27 +335,27 @@ namespace CALVAVO.ViewModel.Text
         /// </summary>
         public static TextVM FromGaldeNoSuccessCodeType(GaldeNo.SuccessCodeType value)
         {
-            return (TextVM) new StringTextVM(((object) value).ToString());
+            return new StringTextVM(value.ToString());
         }
 
         public static TextVM FromGaldeNoResultCode(GaldeNo.ResultCode value)
         {
-            return (TextVM) new StringTextVM(((object) value).ToString());
+            return new StringTextVM(value.ToString());
         }
 
         public static TextVM FromControlMode(GaldeNo.ControlModeType controlMode)
         {
-            return (TextVM)new KeyTextVM(TextVM._controlModeTypeMap[controlMode]);
+            return new KeyTextVM(TextVM._controlModeTypeMap[controlMode]);
         }
 
         public static TextVM FromTrackerState(TrackerStateType value)
         {
-            return (TextVM)new KeyTextVM(TextVM._trackerStateTypeMap[value]);
+            return new KeyTextVM(TextVM._trackerStateTypeMap[value]);
         }
 
         public static TextVM FromTimeSpan(TimeSpan value)
         {
-            return (TextVM)new TimeSpanTextVM(value, false);
+            return new TimeSpanTextVM(value, false);
         }
 
         public static TextVM FromModuleInformation(ModuleInformation moduleInformation)
@@ -368,7 +368,7 @@ namespace CALVAVO.ViewModel.Text
         public static TextVM FromModelType(ModuleDescriptor moduleDescriptor)
         {
             // TextID is shown as given, not looked up as a TextKey.
-            return (TextVM)new StringTextVM(moduleDescriptor.TextID);
+            return new StringTextVM(moduleDescriptor.TextID);
         }
 
         public static TextVM FromElementDescriptor(ElementDescriptor descriptor)
@@ -394,27 +394,27 @@ namespace CALVAVO.ViewModel.Text
             switch (inputTrackingGroupType)
             {
                 case InputTrackingGroupType.Circuits:
-                    return (TextVM)new KeyTextVM(TextKey.INPUT_TRACKING_GROUP_CIRCUITS);
+                    return new KeyTextVM(TextKey.INPUT_TRACKING_GROUP_CIRCUITS);
                 case InputTrackingGroupType.PPS:
-                    return (TextVM)new KeyTextVM(TextKey.INPUT_TRACKING_GROUP_PPS);
+                    return new KeyTextVM(TextKey.INPUT_TRACKING_GROUP_PPS);
                 case InputTrackingGroupType.ISD:
-                    return (TextVM)new KeyTextVM(TextKey.INPUT_TRACKING_GROUP_ISD);
+                    return new KeyTextVM(TextKey.INPUT_TRACKING_GROUP_ISD);
                 default:
                     // This falls back to the enum name, so a new group value still displays
                     // without a new TextKey.
-                    return (TextVM)new StringTextVM(inputTrackingGroupType.ToString());
+                    return new StringTextVM(inputTrackingGroupType.ToString());
             }
         }
 
         public static TextVM FromIPAddress(IPv4Address ipAddress)
         {
-            return (TextVM)new StringTextVM(ipAddress.Text);
+            return new StringTextVM(ipAddress.Text);
         }
 
         public static TextVM FromMacAddress(MACAddress macAddress)
         {
             // Each byte is shown as two upper-case hex digits, for example 0A:1B:2C:3D:4E:5F.
-            return (TextVM)new StringTextVM(string.Format("{0:X2}:{1:X2}:{2:X2}:{3:X2}:{4:X2}:{5:X2}", (object)macAddress.Byte0, (object)macAddress.Byte1, (object)macAddress.Byte2, (object)macAddress.Byte3, (object)macAddress.Byte4, (object)macAddress.Byte5));
+            return new StringTextVM(string.Format("{0:X2}:{1:X2}:{2:X2}:{3:X2}:{4:X2}:{5:X2}", macAddress.Byte0, macAddress.Byte1, macAddress.Byte2, macAddress.Byte3, macAddress.Byte4, macAddress.Byte5));
         }
 
         /// <summary>
@@ -446,7 +446,7 @@ namespace CALVAVO.ViewModel.Text
                     return new FormatTextVM(new KeyTextVM(TextKey.COMMON_REMAINING_FUNCTION_BLOCKS_FORMAT), new TextVM[1] { new StringTextVM(project.TotalRemainingFunctionBlocks.ToString()) });
                 default:
                     // Null means this category has no remaining count to show.
-                    return (TextVM)null;
+                    return null;
             }
         }
 
@@ -538,7 +538,7 @@ namespace CALVAVO.ViewModel.Text
                     break;
             }
             // The module labels are fixed strings and are not translated per culture.
-            return (TextVM)new StringTextVM(str);
+            return new StringTextVM(str);
         }
 
         /// <summary>
@@ -629,13 +629,13 @@ namespace CALVAVO.ViewModel.Text
                 this._dic = new Dictionary<EType, TextKey>();
                 foreach (EType type in Enum.GetValues(typeof(EType)).OfType<EType>())
                 {
-                    string name = Enum.GetName(typeof(EType), (object)type);
-                    string s = string.Format(enumFormatString, (object)name);
+                    string name = Enum.GetName(typeof(EType), type);
+                    string s = string.Format(enumFormatString, name);
                     TextKey result;
                     if (Enum.TryParse<TextKey>(s, true, out result))
                         this._dic.Add(type, result);
                     else if (TextVM.EnumMap<EType>._log.IsErrorEnabled)
-                        TextVM.EnumMap<EType>._log.ErrorFormat("expected TextKey: \"{0}\" for Enum:{1}.{2}", (object)s, (object)typeof(EType).Name, (object)type.ToString());
+                        TextVM.EnumMap<EType>._log.ErrorFormat("expected TextKey: \"{0}\" for Enum:{1}.{2}", s, typeof(EType).Name, type.ToString());
                 }
             }
 
@@ -653,7 +653,7 @@ namespace CALVAVO.ViewModel.Text
                         return this._dic[enumVal];
                     // Looking up a value whose key was not found at build time throws
                     // ArgumentException here, not KeyNotFoundException.
-                    throw new ArgumentException(string.Format("Cannot find TextKey for {0}", (object)((object)enumVal).ToString()));
+                    throw new ArgumentException(string.Format("Cannot find TextKey for {0}", enumVal.ToString()));
                 }
             }
         }
