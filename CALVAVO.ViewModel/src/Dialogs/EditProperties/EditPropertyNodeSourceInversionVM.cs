@@ -12,7 +12,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 		private readonly TextVM _label;
 
 		/// <summary>
-		/// Initializes a new EditPropertyNodeSourceInversionVM for specified node source and a parent JointlyVM to synchronize this instance with other instances.
+		/// Initializes a new EditPropertyNodeSourceInversionVM for specified node source and a parent EditPropertiesVM to synchronize this instance with other instances.
 		/// </summary>
 		public EditPropertyNodeSourceInversionVM(EditPropertiesVM parent, Model.Property.InputNode node, Model.Property.InputNode.Source nodeSource)
 			: base(parent)

@@ -9,7 +9,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 	{
 		/// <summary>
 		/// Initializes a new EditPropertyTextMultiLineVM for specified Property
-		/// and a parent JointlyVM to synchronize this instance with other instances.
+		/// and a parent EditPropertiesVM to synchronize this instance with other instances.
 		/// </summary>
 		public EditPropertyTextMultiLineVM(EditPropertiesVM parent, TextString property)
 			: base(parent, property)

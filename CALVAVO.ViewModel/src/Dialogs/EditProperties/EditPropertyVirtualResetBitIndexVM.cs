@@ -13,7 +13,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 	public class EditPropertyVirtualResetBitIndexVM : EditPropertyVM<Integer>
 	{
 		/// <summary>
-		/// Initializes a new EditPropertyVirtualResetBitIndexVM for specified Property and a parent JointlyVM to synchronize this instance with other instances.
+		/// Initializes a new EditPropertyVirtualResetBitIndexVM for specified Property and a parent EditPropertiesVM to synchronize this instance with other instances.
 		/// </summary>
 		public EditPropertyVirtualResetBitIndexVM(EditPropertiesVM parent, Integer property)
 			: base(parent, property)
