@@ -615,7 +615,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                     UpdateModulePropertyIsdCheckBoxes(((EditPropertyBooleanVM)inputA1).Value);
                 }
 
-                EditPropertyBooleanVM mutedOutput = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
+                EditPropertyBooleanVM expansionSupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                    .FirstOrDefault(p => p.Property is IsExpandable);
                 EditPropertyBooleanVM ethernetSupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                    .FirstOrDefault(p => p.Property is HasEthernet);
@@ -625,18 +625,18 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                     EditPropertyBooleanVM displaySupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                     .FirstOrDefault(p => p.Property is HasDisplay);
 
-                    if (displaySupport != null && ethernetSupport != null &&  mutedOutput!= null)
+                    if (displaySupport != null && ethernetSupport != null &&  expansionSupport!= null)
                     {
                         displaySupport.Visible = false;
                         ethernetSupport.Visible = false;
                         ethernetSupport.IsEnabled = false;
-                        mutedOutput.Visible = false;
+                        expansionSupport.Visible = false;
                       
                     } 
                 }
                 else
                 {
-                    if (mutedOutput != null && mutedOutput.Value && ethernetSupport.Value)
+                    if (expansionSupport != null && expansionSupport.Value && ethernetSupport.Value)
                     {
                         _project.IsFull = _project.Modules.Count == Constants.MAXIMUM_MODULES;
                     }
@@ -659,7 +659,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             // lists only the visible ones.
             EditPropertyBooleanVM displaySupport = _basicHandlers.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is HasDisplay);
-            EditPropertyBooleanVM mutedOutput = _basicHandlers.OfType<EditPropertyBooleanVM>()
+            EditPropertyBooleanVM expansionSupport = _basicHandlers.OfType<EditPropertyBooleanVM>()
                .FirstOrDefault(p => p.Property is IsExpandable);
             EditPropertyBooleanVM ethernetSupport = _basicHandlers.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is HasEthernet);
@@ -668,8 +668,8 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             {
                 displaySupport.Value = false;
                 displaySupport.IsEnabled = false;
-                mutedOutput.Value = false;
-                mutedOutput.IsEnabled = false;
+                expansionSupport.Value = false;
+                expansionSupport.IsEnabled = false;
                 ethernetSupport.Value = true;
                 ethernetSupport.IsEnabled = false;
             }
@@ -677,8 +677,8 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             {
                 displaySupport.Value = true;
                 displaySupport.IsEnabled = true;
-                mutedOutput.Value = true;
-                mutedOutput.IsEnabled = true;
+                expansionSupport.Value = true;
+                expansionSupport.IsEnabled = true;
                 ethernetSupport.IsEnabled = true;
             }
         }
@@ -687,7 +687,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
         {
             EditPropertyBooleanVM displaySupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is HasDisplay);
-            EditPropertyBooleanVM mutedOutput = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
+            EditPropertyBooleanVM expansionSupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                .FirstOrDefault(p => p.Property is IsExpandable);
             EditPropertyBooleanVM ethernetSupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is HasEthernet);
@@ -698,22 +698,22 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 
             if (value)
             {
-                displaySupport.Value = mutedOutput.Value = ethernetSupport.Value = value;
-                displaySupport.IsEnabled = mutedOutput.IsEnabled = ethernetSupport.IsEnabled = false;
+                displaySupport.Value = expansionSupport.Value = ethernetSupport.Value = value;
+                displaySupport.IsEnabled = expansionSupport.IsEnabled = ethernetSupport.IsEnabled = false;
             }
             else
             {
                 displaySupport.IsEnabled = true;
-                mutedOutput.IsEnabled = _project.Modules.Count == 1;
+                expansionSupport.IsEnabled = _project.Modules.Count == 1;
                 ethernetSupport.IsEnabled = !_project.IsEthercatAdded;
             }
         }
 
         private void UpdateAddModule(bool value)
         {
-            EditPropertyBooleanVM mutedOutput = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
+            EditPropertyBooleanVM expansionSupport = BasicProperties.Items.OfType<EditPropertyBooleanVM>()
                 .FirstOrDefault(p => p.Property is IsExpandable);
-            if (mutedOutput.Value && value)
+            if (expansionSupport.Value && value)
             {
                 _project.IsFull = _project.Modules.Count == Constants.MAXIMUM_MODULES;
             }
