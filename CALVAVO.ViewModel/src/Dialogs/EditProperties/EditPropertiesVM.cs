@@ -110,11 +110,11 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                 }
             }
 
-            var header = _basicHandlers.OfType<EditPropertyNodeVisibilityVM>()
-                .FirstOrDefault(p => ((Property.Base)p.ManagedNode).Type == PropertyType.InputNodeAVM);
-            if (header != null) {
-                _basicHandlers.Remove(header);
-                _advancedHandlers.Insert(0, header);
+            var avmVisibility = _basicHandlers.OfType<EditPropertyNodeVisibilityVM>()
+                .FirstOrDefault(p => p.ManagedNode.Type == PropertyType.InputNodeAVM);
+            if (avmVisibility != null) {
+                _basicHandlers.Remove(avmVisibility);
+                _advancedHandlers.Insert(0, avmVisibility);
             }
 
             if ((this._basicHandlers.Count == 0 && this._advancedHandlers.Count > 0)|| (ElementCategory == CategoryType.Relay || ElementCategory == CategoryType.OutputAdvanced))
