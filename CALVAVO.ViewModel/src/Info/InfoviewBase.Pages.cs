@@ -1,7 +1,6 @@
-// Out of the build (Compile Remove): these two helpers, moved here from InfoviewBase.cs, rest on
-// stored reference placements (GridPlacement, Owner.ReferenceLocations, Page.HasReferenceEntry /
-// HasElementEntry) that the model does not have (FunctionalPageVM computes a page's references),
-// and nothing calls them.
+// Out of the build (Compile Remove): these two helpers rest on stored reference placements
+// (GridPlacement, Owner.ReferenceLocations, Page.HasReferenceEntry / HasElementEntry) that the
+// model does not have (FunctionalPageVM computes a page's references), and nothing calls them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
