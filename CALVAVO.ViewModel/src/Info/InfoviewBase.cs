@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using System;
 using System.Windows.Input;
 using CALVAVO.Model;
-using CollectionsHelper = System.Linq.Enumerable;
 using System.Collections.Generic;
 using CALVAVO.Model.Functional;
 using CALVAVO.Model.Element;
