@@ -75,8 +75,6 @@ namespace CALVAVO.ViewModel
     }
 
     public void ShowHelp(HelpTopic? helpTopic) {
-      Boolean test = File.Exists(HelpFilePath);
-
       if (!helpTopic.HasValue) {
         helpTopic = HelpTopic.ABOUT_THIS_DOCUMENT;
       }
