@@ -438,12 +438,12 @@ namespace CALVAVO.ViewModel.Communication
 
 		public void OnXMRead ()
 		{
-			// A NO answer saves before continuing and stops when nothing was written; CANCEL stops. The same pattern is used
+			// A SAVE answer saves before continuing and stops when nothing was written; CANCEL stops. The same pattern is used
 			// before every operation that replaces the model.
 			if (!RootVM.ModelIsSaved)
 			{
 				var result = RootVM.DialogProvider.AskSaveDontCancel();
-				if (result == SaveCancelResult.NO)
+				if (result == SaveCancelResult.SAVE)
 				{
 					if (!RootVM.OnSave())
 					{
@@ -970,7 +970,7 @@ namespace CALVAVO.ViewModel.Communication
 				{
 					var result = RootVM.DialogProvider.AskSaveDontCancel();
 
-					if (result == SaveCancelResult.NO)
+					if (result == SaveCancelResult.SAVE)
 					{
 						if (!RootVM.OnSave())
 						{
@@ -1338,7 +1338,7 @@ namespace CALVAVO.ViewModel.Communication
 					{
 						var result = root.DialogProvider.AskSaveDontCancel();
 
-						if (result == SaveCancelResult.NO)
+						if (result == SaveCancelResult.SAVE)
 						{
 							if (!root.OnSave())
 							{
@@ -2138,7 +2138,7 @@ namespace CALVAVO.ViewModel.Communication
 					{
 						var result = root.DialogProvider.AskSaveDontCancel();
 
-						if (result == SaveCancelResult.NO)
+						if (result == SaveCancelResult.SAVE)
 						{
 							if (!root.OnSave())
 							{
