@@ -880,7 +880,7 @@ namespace CALVAVO.ViewModel.Communication
 		}
 
 		private StandardCommand _resetFactoryDefaultCommand;
-		public StandardCommand ResetFactoryDefaultCommnad
+		public StandardCommand ResetFactoryDefaultCommand
 		{
 			get
 			{
@@ -1138,14 +1138,14 @@ namespace CALVAVO.ViewModel.Communication
 				return NIDCveLveState.CONTINUE;
 			}
 			bool isNetworkPasswordSecured = false;
-			bool isNetworkConfigDesiredến = false;
+			bool isCveOrLveEnabled = false;
 			var srNetworkSettingsReadProperties = _device.NetworkSettingsReadProperties();
 			if (srNetworkSettingsReadProperties.Success)
 			{
 				var networkSettings = srNetworkSettingsReadProperties.ReturnValue;
 				if (networkSettings.EthernetSettings.CveEnabled || networkSettings.EthernetSettings.LveEnabled)
 				{
-					isNetworkConfigDesiredến = true;
+					isCveOrLveEnabled = true;
 				}
 			}
 
@@ -1169,7 +1169,7 @@ namespace CALVAVO.ViewModel.Communication
 				return NIDCveLveState.CANCEL;
 			}
 
-			if(!isNetworkPasswordSecured && iscno && isNetworkConfigDesiredến)
+			if(!isNetworkPasswordSecured && iscno && isCveOrLveEnabled)
             {
 				var opt = RootVM.DialogProvider.AskSecureNetworkPasswordWriteConfigAttempt();
 				switch(opt)
@@ -2163,14 +2163,14 @@ namespace CALVAVO.ViewModel.Communication
 					bool doLiveReadAfterEmulation = false;
 					if (isEmulationResetEnabled)
                     {
-						TextVM x1 = new KeyTextVM(TextKey.EnterLiveModeResetWarning);
+						TextVM question = new KeyTextVM(TextKey.EnterLiveModeResetWarning);
 						TextVM btn_doNotReadContinue = new KeyTextVM(TextKey.EnterLiveModeResetNoReadbutton);
 						TextVM btn_readContinue = new KeyTextVM(TextKey.EnterLiveModeResetReadbutton);
 
 						// A null result means cancel (the question's own Cancel button). The button
 						// stored as btn_doNotReadContinue leads to the wiring-import path, and the
 						// other choice leads to a full OnRead.
-						TextVM result = root.DialogProvider.AskGenericQuestion(new TextVM[] { btn_doNotReadContinue, btn_readContinue }, x1, null);
+						TextVM result = root.DialogProvider.AskGenericQuestion(new TextVM[] { btn_doNotReadContinue, btn_readContinue }, question, null);
 						if (result == null)
 						{
 							return;
