@@ -594,7 +594,7 @@ namespace CALVAVO.ViewModel
             SelectedItems.SelectedItems.Clear();
             ModelConfirmed = null;
             ModelIsSaved = true;
-            IsSC10 = _model != null && _model.MasterId == 4;
+            IsSC10 = _model != null && _model.MasterId == Communication.ReadModelInformationService.SC10_MASTER_ID;
             ReplaceEquipment();
         }
 

@@ -1652,12 +1652,12 @@ namespace CALVAVO.ViewModel.Communication
 				var deviceProperties = readProperitesResponse.ReturnValue;
 
 				// For projects with this MasterId, CVE and LVE are always imported as disabled.
-				if(project.MasterId == 4)
+				if(project.MasterId == ReadModelInformationService.SC10_MASTER_ID)
                 {
 					if(deviceProperties.EthernetSettings.CveEnabled || deviceProperties.EthernetSettings.LveEnabled)
                     {
-						deviceProperties.EthernetSettings.CveEnabled = ((false));
-						deviceProperties.EthernetSettings.LveEnabled = ((false));
+						deviceProperties.EthernetSettings.CveEnabled = false;
+						deviceProperties.EthernetSettings.LveEnabled = false;
 					}
 				}
 
@@ -1861,8 +1861,6 @@ namespace CALVAVO.ViewModel.Communication
 									isConfirmed = rcrResponse.ReturnValue.Confirmed;
 									isReadable = rcrResponse.ReturnValue.Readable;
 
-									uint crc = rcrResponse.ReturnValue.CRC;
-
 									if (!isReadable)
 									{
 										ShowDialog(new AlertVM(new KeyTextVM(TextKey.LiveModeNotReadable)));
@@ -1885,9 +1883,7 @@ namespace CALVAVO.ViewModel.Communication
 											// rule-check errors surface as dialogs before
 											// monitoring starts. It is only tried when the model
 											// has no build errors.
-											var bProj = BinaryProject.CreateFromProject(RootVM.Model);
-
-											var modelCRC = bProj.ConfigurationCRC;
+											BinaryProject.CreateFromProject(RootVM.Model);
                                         }
                                         catch (BinaryProject.ParseProjectException parseException)
 										{
@@ -2569,8 +2565,6 @@ namespace CALVAVO.ViewModel.Communication
 			{
 				if (e.Success)
 				{
-					RootVM.Find(MessengerInstance);
-
 					MemoryStream bin = new MemoryStream();
 					e.Result.WriteToStream(bin);
 					

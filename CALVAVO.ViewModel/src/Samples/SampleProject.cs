@@ -129,7 +129,7 @@ namespace CALVAVO.ViewModel.Samples
             this.RootVM.SampleProjectPath = GetSampleProjectResourceDisplayPath();
             this.RootVM.Model = model;
             // A master id of 4 marks the loaded project as SC10.
-            this.RootVM.IsSC10 = (this.RootVM.Model.MasterId == 4);
+            this.RootVM.IsSC10 = (this.RootVM.Model.MasterId == Communication.ReadModelInformationService.SC10_MASTER_ID);
             // The file is cleared so a later save does not overwrite a file with the embedded
             // sample.
             this.RootVM.ModelFile = null;
