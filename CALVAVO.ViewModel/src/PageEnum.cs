@@ -2,7 +2,7 @@ namespace CALVAVO.ViewModel
 {
     /// <summary>
     /// The tabs of the main window, numbered in the order RootView shows them: a value is the
-    /// RootVM.CurrentTabIndex of its tab. A tab issue puts its tab in RootView at its place here.
+    /// RootVM.CurrentTabIndex of its tab.
     /// </summary>
     public enum PageEnum
     {

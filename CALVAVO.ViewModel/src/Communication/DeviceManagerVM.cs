@@ -35,7 +35,7 @@ namespace CALVAVO.ViewModel.Communication
 {
 	/// <summary>
 	/// ---------------------------------------------
-	/// DeviceManagerVM (uses DeviceInfoView.xaml)
+	/// DeviceManagerVM (the toolbar's controller and XM card commands, ToolbarView.xaml)
 	/// ---------------------------------------------
 	/// </summary>
 	public class DeviceManagerVM : ViewModelBase, IDisposable
