@@ -105,7 +105,7 @@ namespace CALVAVO.ViewModel.Discovery
         }
 
         /// <summary>Takes a controller the user entered off the list.</summary>
-        public void RemoveControllerList(ControllerInformation controllerInformation)
+        public void RemoveFromControllerList(ControllerInformation controllerInformation)
         {
             if (IsItemManualEntryInControllerList(controllerInformation))
             {

@@ -46,7 +46,7 @@ namespace CALVAVO.Views.Discovery
         {
             // Removes whatever row is selected, which may be null when nothing is selected.
             ControllerInformation itemToRemove = (ControllerInformation)Controllers.SelectedItem;
-            ((AvailableControllersVM) DataContext).RemoveControllerList(itemToRemove);
+            ((AvailableControllersVM) DataContext).RemoveFromControllerList(itemToRemove);
         }
 
         private void CMenu_OnOpened(object sender, RoutedEventArgs e)
