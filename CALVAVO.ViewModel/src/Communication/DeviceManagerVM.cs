@@ -53,9 +53,9 @@ namespace CALVAVO.ViewModel.Communication
 				// Each listener serial-port instance becomes an XS26Device. The filtered copy
 				// holds only devices whose model information was read, and only those count for
 				// selection.
-				IBulkObservableCollection<XS26Device> baseCollection = _xs26ListenerService.Instances.CreateTransform<SerialPortInstance, XS26Device>(((SerialPortInstance spi) => XS26Device.Create(spi, MessengerInstance, null)), ((SerialPortInstance spi, XS26Device e) => e));
+				IBulkObservableCollection<XS26Device> baseCollection = _xs26ListenerService.Instances.CreateTransform<SerialPortInstance, XS26Device>(spi => XS26Device.Create(spi, MessengerInstance, null), (spi, e) => e);
 
-				_devicesWithModelInfo = baseCollection.CreateFilteredCopy<XS26Device>(((XS26Device d) => d.ModelInfo != null));
+				_devicesWithModelInfo = baseCollection.CreateFilteredCopy(d => d.ModelInfo != null);
 				_devicesWithModelInfo.CollectionChangedBulk += devicesWithModelInfo_CollectionChangedBulk;
 
 				_xs26ListenerService.StartService();
@@ -1359,7 +1359,7 @@ namespace CALVAVO.ViewModel.Communication
 					});
 					// Once the response-time alert closes, the send runs however the alert was
 					// dismissed.
-					Action act2 = new Action(() =>
+					Action launchAfterResponseTimeAlert = new Action(() =>
 					{
 						if (RootVM.RecentFileProvider.ShowResponseTimeDifferenceAlert)
 						{
@@ -1392,13 +1392,13 @@ namespace CALVAVO.ViewModel.Communication
 							{
 								if (myalert.Continue)
 								{
-									act2();
+									launchAfterResponseTimeAlert();
 								}
 							};
 						}
 						else
 						{
-							act2();
+							launchAfterResponseTimeAlert();
 						}
 					}
 				}
@@ -2188,8 +2188,8 @@ namespace CALVAVO.ViewModel.Communication
 							ShowDialog(new CommFailureVM(sr));
 							return;
 						}
-						var t = new ReceiveConfigurationVM(this, sr.ReturnValue);
-						t.OnImportWiring(passthrough);
+						var receiveConfiguration = new ReceiveConfigurationVM(this, sr.ReturnValue);
+						receiveConfiguration.OnImportWiring(passthrough);
 					}
 					else
                     {
