@@ -1853,7 +1853,7 @@ namespace CALVAVO.ViewModel.Communication
 									var rcrResponse = d.ReadConfigInfo();
 									if(!rcrResponse.Success)
 									{
-										// ShowDialog ... already done by Exception Handling
+										// Unlike the reads around it, a failure here shows no dialog.
 										_functionalMonitor = null;
 										return;
 									}
@@ -1902,9 +1902,7 @@ namespace CALVAVO.ViewModel.Communication
 
 									}
 
-									// We check that our model contains the same number of modules numModules as the connected device.  This is so that ModelExpansionIndex
-									//  from XMLMonitorService can link to a proper Module in Project.Modules.  MasterID does not need to be checked because 
-									//  it will contains FFFFFFFF if there is no XM, and BoolFields#10 already makes reppurposing behave accoringly.
+									// The project's modules are compared with those of the connected controller.
 
 									var readModelInformationResponse =  d.ReadDeviceInformation();
 									if(!readModelInformationResponse.Success)		
