@@ -160,8 +160,8 @@ namespace CALVAVO.ViewModel.Samples
         {
             get
             {
-                // The parent is every part but the last, which for a resource is the file
-                // extension.
+                // The parent is every part but the last, which is the project's own name (NameParts
+                // leaves out the extension).
                 String path = String.Join(".", NameParts.Take(NameParts.Length - 1).ToArray());
                 if (path == "")
                 {
