@@ -241,10 +241,10 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                             int isd;
                             if (_project.HasISDInput() && _EightIsdChains && int.TryParse(_IsdAddress, out isd))
                             {
-                                Profinet.ExportDataIsd21AsXml(writer, _ControllerName, _IsdOutputAddress);
-                                Profinet.ExportDataIsd21IAsXml(writer, _ControllerName, _IsdAddress);
-                                Profinet.ExportDataIsd22AsXml(writer, _ControllerName, (isd + 24).ToString());
-                                Profinet.ExportDataIsd23AsXml(writer, _ControllerName, (isd + 24 + 8 * 32).ToString());
+                                Profinet.ExportIsdRequestsAsXml(writer, _ControllerName, _IsdOutputAddress);
+                                Profinet.ExportIsdResponsesAsXml(writer, _ControllerName, _IsdAddress);
+                                Profinet.ExportIsdEightChainsAsXml(writer, _ControllerName, (isd + 24).ToString());
+                                Profinet.ExportIsdDetectedDevicesAsXml(writer, _ControllerName, (isd + 24 + 8 * 32).ToString());
                             }
                             else if (_project.HasISDInput())
                             {

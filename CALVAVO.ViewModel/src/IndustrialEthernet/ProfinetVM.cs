@@ -218,7 +218,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 hmiIncVal = hmiIncVal + 4;
             }
         }
-        public void ExportDataIsd21IAsXml(XmlWriter w, String controllerName, String address)
+        public void ExportIsdResponsesAsXml(XmlWriter w, String controllerName, String address)
         {
             int addressVal;
 
@@ -258,7 +258,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             w.WriteValue(str1);
             w.WriteEndElement();
         }
-        public void ExportDataIsd21AsXml(XmlWriter w, String controllerName, String address)
+        public void ExportIsdRequestsAsXml(XmlWriter w, String controllerName, String address)
         {
             int addressVal;
 
@@ -274,7 +274,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             addressVal = addressVal + 2;
             WriteXMLElement2(w, addressVal, "%QW", controllerName, "ISD Device Requested", UINT_DATATYPE);
         }
-        public void ExportDataIsd22AsXml(XmlWriter w, String controllerName, String addressStr)
+        public void ExportIsdEightChainsAsXml(XmlWriter w, String controllerName, String addressStr)
         {
             if ((_project.ISDInputs == null) || (_project.ISDDeviceNames == null))
             {
@@ -336,7 +336,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 addressVal = addressVal + 4;
             }
         }
-        public void ExportDataIsd23AsXml(XmlWriter w, String controllerName, String address)
+        public void ExportIsdDetectedDevicesAsXml(XmlWriter w, String controllerName, String address)
         {
             int addressVal;
 
