@@ -478,14 +478,14 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
             return address;
         }
-        private void WriteIsdBoolIndividualAsXml(XmlWriter w, int address, string controllerName, string[] channelNames, int count, TextKey textKey)
+        private void WriteIsdBoolIndividualAsXml(XmlWriter w, int address, string chainName, string[] deviceNames, int count, TextKey textKey)
         {
             var culture = Translations.GetCultureInfo();
 
             for (int i = 0; i < count; i++)
             {
-                String chanName = channelNames[i] + " " + TextVM.Create(textKey).Translate(culture);
-                String str1 = String.Format("{0} {1}", controllerName, chanName);
+                String deviceText = deviceNames[i] + " " + TextVM.Create(textKey).Translate(culture);
+                String str1 = String.Format("{0} {1}", chainName, deviceText);
                 // The bit number is i % 8, and the byte moves on after every eighth bit (see
                 // below). With count 32, the tags span 4 bytes from the given address.
                 String str3 = String.Format("{0}{1}.{2}", ADDRESS_PREFIX_STRING, address, i % 8);
