@@ -12,7 +12,8 @@ using System.Globalization;
 namespace CALVAVO.ViewModel.IndustrialEthernet
 {
     /// <summary>
-    /// Class EIPAssembliesVM.
+    /// The EtherNet/IP assembly table: a row for every virtual status output slot, and the
+    /// exports of the PLC tag comments (CSV) and module (L5X) for a connection.
     /// </summary>
     public class EIPAssembliesVM : IndustrialEthernetBaseVM
     {
@@ -30,7 +31,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         }
 
         /// <summary>
-        /// Projects the updated.
+        /// Reloads the rows when the model changes.
         /// </summary>
         /// <param name="message">The message.</param>
         private void project_Updated(Messages.ModelUpdatedMessage message)
@@ -58,35 +59,35 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         /// </summary>
         private const string VENDOR_CALVAVO_STRING = "Northwind SafetyController";
         /// <summary>
-        /// The STATU s OF CONNECTIO n string
+        /// The description of the connection's status tag
         /// </summary>
         private const string STATUS_OF_CONNECTION_STRING = "Status of Connection";
         /// <summary>
-        /// The DAT a FRO m CALVAVO string
+        /// The description of the input tag's data
         /// </summary>
         private const string DATA_FROM_CALVAVO_STRING = "Data from SafetyController";
         /// <summary>
-        /// The XS2 6 STATU s DAT a string
+        /// The description of each word of status data
         /// </summary>
         private const string CALVAVO_STATUS_DATA_STRING = "Status Data";
         /// <summary>
-        /// The EMPT y string
+        /// An empty field
         /// </summary>
         private const string EMPTY_STRING = "";
         /// <summary>
-        /// The ATTRIBUT e VALU e string
+        /// The access the PLC has to the tag
         /// </summary>
         private const string ATTRIBUTE_VALUE_STRING = "(ExternalAccess := Read/Write)";
         /// <summary>
-        /// The CONNECTIONFAULTE d string
+        /// The tag member telling whether the connection faulted
         /// </summary>
         private const string CONNECTIONFAULTED_STRING = ".CONNECTIONFAULTED";
         /// <summary>
-        /// The DAT a string
+        /// The tag member holding the data
         /// </summary>
         private const string DATA_STRING = ".DATA";
         /// <summary>
-        /// The I1 DAT a 0 string
+        /// The start of an operand naming one word of the data
         /// </summary>
         private const string I1_DATA_0_STRING = ".DATA[";
         /// <summary>
