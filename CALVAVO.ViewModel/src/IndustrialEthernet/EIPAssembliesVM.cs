@@ -99,13 +99,13 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         /// </summary>
         private const string OPERAND = "Operand";
         /// <summary>
-        /// The size0
+        /// How many virtual status outputs the FID1 assemblies carry (instances 100 and 101)
         /// </summary>
-        private const int SIZE0 = 64;
+        private const int FID1_OUTPUTS = 64;
         /// <summary>
-        /// The size1
+        /// How many virtual status outputs the FID2 assemblies carry (instances 103 to 105)
         /// </summary>
-        private const int SIZE1 = 256;
+        private const int FID2_OUTPUTS = 256;
         #endregion
 
         #region "Instance Definitions"
@@ -293,7 +293,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                     // first 64 outputs and from EIPAss_StatFID2 above that. A part that isn't
                     // numeric makes Convert.ToInt32 throw. A string without a colon makes bytes[1]
                     // throw.
-                    var bytes = (i < SIZE0 ? dataItem.ProtocolData.EIPAss_Stat : dataItem.ProtocolData.EIPAss_StatFID2).Split(':');
+                    var bytes = (i < FID1_OUTPUTS ? dataItem.ProtocolData.EIPAss_Stat : dataItem.ProtocolData.EIPAss_StatFID2).Split(':');
                     int currentState = Convert.ToInt32(bytes[0]);
                     int currentBitAddress = Convert.ToInt32(bytes[1]);
 
@@ -328,14 +328,14 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 case 1:
                 case 3:
                 case 4:
-                    return SIZE0;
+                    return FID1_OUTPUTS;
                 case 2:
                 case 5:
                 case 6:
                 case 7:
-                    return SIZE1;
+                    return FID2_OUTPUTS;
                 default:
-                    return SIZE0;
+                    return FID1_OUTPUTS;
             }
         }
 
@@ -793,10 +793,10 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
         private void ExportData0(XmlWriter writer)
         {
-            WriteVos(writer, SIZE0);
+            WriteVos(writer, FID1_OUTPUTS);
             // With 64 outputs the state bits fill words 0-3, so the fault bits start at word 4 and
             // fill words 4-7.
-            WriteFault(writer, SIZE0, 4);
+            WriteFault(writer, FID1_OUTPUTS, 4);
         }
 
         private void ExportData1(XmlWriter writer)
@@ -806,7 +806,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             // Index, covering words 40 to 103.
             WriteReserved(writer, "reserved", 8, 40);
 
-            for (int i = 0; i < SIZE0; i++)
+            for (int i = 0; i < FID1_OUTPUTS; i++)
             {
                 if (Data[i].ShowFaultInfo)
                 {
@@ -821,10 +821,10 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
         private void ExportData2(XmlWriter writer, VirtualInputsVM inputsVM)
         {
-            WriteVos(writer, SIZE1);
+            WriteVos(writer, FID2_OUTPUTS);
             // With 256 outputs the state bits fill words 0-15 and the faults fill words 16-31. The
             // reset/cancel/delay word at 32 follows directly.
-            WriteFault(writer, SIZE1, 16);
+            WriteFault(writer, FID2_OUTPUTS, 16);
 
             WriteVRCD(writer, inputsVM, 32, CALVAVO_STATUS_DATA_STRING, "Feedback");
 
