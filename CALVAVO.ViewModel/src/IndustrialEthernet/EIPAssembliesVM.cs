@@ -826,7 +826,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             // reset/cancel/delay word at 32 follows directly.
             WriteFault(writer, FID2_OUTPUTS, 16);
 
-            WriteVRCD(writer, inputsVM, 32, CALVAVO_STATUS_DATA_STRING, "Feedback");
+            WriteVRCD(writer, inputsVM, VirtualInputsVM.RESET_FEEDBACK_WORD, CALVAVO_STATUS_DATA_STRING, "Feedback");
 
             WriteOperand(writer, 33, "reserved");
             WriteOperand(writer, 34, "Actuation Code Feedback");
@@ -1250,7 +1250,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 {
                     writer.WriteStartElement("Comment");
                     string str = $".DATA[{i}].{j}";
-                    writer.WriteAttributeString("Operand", str);
+                    writer.WriteAttributeString(OPERAND, str);
                     writer.WriteCData(this.GetVirtual(j + i * 16, inputsVM));
                     writer.WriteEndElement();
                 }
@@ -1263,7 +1263,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             // Words 4-7 are reserved and word 8 carries reset/cancel/delay control. Word 9 is
             // reserved and word 10 holds the actuation code.
             this.WriteReserved(writer, "reserved", 4, 8);
-            this.WriteVRCD(writer, inputsVM, 8, "Control Data", string.Empty);
+            this.WriteVRCD(writer, inputsVM, VirtualInputsVM.RESET_CONTROL_WORD, "Control Data", string.Empty);
             this.WriteOperand(writer, 9, "reserved");
             WriteOperand(writer, 10, "Actuation Code");
         }
