@@ -256,12 +256,11 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         {
             List<string> lines = new List<string>();
 
-            string instanceDataTypeString = instanceDataType;
             string controllerDataName = $"{controllerName}{I1_STRING}";
 
             // Header
             string line = $"{TAG_STRING},{EMPTY_STRING},{controllerDataName}," +
-                $"{VENDOR_CALVAVO_STRING},{instanceDataTypeString},{EMPTY_STRING},{ATTRIBUTE_VALUE_STRING}";
+                $"{VENDOR_CALVAVO_STRING},{instanceDataType},{EMPTY_STRING},{ATTRIBUTE_VALUE_STRING}";
             lines.Add(line);
 
             // STATUS OF CONNECTION
@@ -1055,17 +1054,14 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
         private void WriteStatus(XmlWriter writer, int index, string chain, Language.TextKey textKey)
         {
-            // first level comment dividing 16 line
             string str = "";
-            str = $"{chain} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} 1-16";
 
-            // second level comment dividing 16 line
             for (int i = 0; i < 2; i++)
             {
                 // Pass 0 labels the word for devices 1-16 and pass 1 labels the next word for
                 // devices 17-32. The device number is j + 1 + 16·i, so bit 3 of the second word is
                 // device 20.
-                str = i == 0 ? $"{chain} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} {"1-16"}" : $"{chain} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} {"17-32"}";
+                str = i == 0 ? $"{chain} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} 1-16" : $"{chain} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} 17-32";
                 WriteOperand(writer, index + i, str);
 
                 for (int j = 0; j < 16; j++)
@@ -1073,7 +1069,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                     writer.WriteStartElement("Comment");
                     str = $".DATA[{index + i}].{j}";
                     writer.WriteAttributeString(OPERAND, str);
-                    str = $"{chain} {"Device"} {j + 1 + (i * 16)} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)}";
+                    str = $"{chain} Device {j + 1 + (i * 16)} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)}";
                     writer.WriteCData(str);
                     writer.WriteEndElement();
                 }
