@@ -635,14 +635,14 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         /// <summary>
         /// Gets the description.
         /// </summary>
-        /// <param name="s1">The s1.</param>
+        /// <param name="name">The name of the chain or device.</param>
         /// <param name="textKey">The text key.</param>
-        /// <param name="s3">The s3.</param>
+        /// <param name="range">The devices the word holds, e.g. "1-16"; empty for none.</param>
         /// <returns>System.String.</returns>
-        private string GetDescription(string s1, Language.TextKey textKey, string s3 = "")
+        private string GetDescription(string name, Language.TextKey textKey, string range = "")
         {
-            // When s3 is empty the result ends with a trailing space.
-            return $"{s1} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} {s3}";
+            // When range is empty the result ends with a trailing space.
+            return $"{name} {TextVM.Create(textKey).Translate(this.RootVM.CurrentLanguage)} {range}";
         }
 
         /// <summary>
@@ -1146,7 +1146,8 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             writer.WriteStartElement("Comment");
             string operand = $"{DATA_STRING}[{(dataItem.Index / 16) + delta}].{dataItem.Index % 16}";
             writer.WriteAttributeString(OPERAND, operand);
-            // Slightly different process for extended IDs
+            // A fault bit takes the output's label where fault data applies, a state bit wherever
+            // an output is assigned; other bits take the slot's name.
             if ((delta > 0) ? dataItem.ShowFaultInfo : dataItem.HasItem)
             {
                 writer.WriteCData(dataItem.LabelFunction.Translate(culInfo) + symbol);
