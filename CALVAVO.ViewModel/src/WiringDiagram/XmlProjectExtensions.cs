@@ -14,7 +14,8 @@ namespace CALVAVO.ViewModel.WiringDiagram
     /// </summary>
     public static Project ToWiringDiagramProject(this XmlProject xmlProject)
     {
-      return xmlProject.ToProject((p, sm, sd, b1) => new WiringDiagramProject(p, sm, sd, b1, ModuleDescriptor.Lookup(sm.ModuleType.Value).MasterId));
+      return xmlProject.ToProject((projectProperties, controllerProperties, ethernetProperties, autoCreateSafetyOutputs) =>
+        new WiringDiagramProject(projectProperties, controllerProperties, ethernetProperties, autoCreateSafetyOutputs, ModuleDescriptor.Lookup(controllerProperties.ModuleType.Value).MasterId));
     }
   }
 }
