@@ -1105,8 +1105,8 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             }
             // With an empty symbol there is no separator. For example, index 2 gives "RCD 3" on
             // the output side and "RCD 3 Feedback" on the input side.
-            string symbol2 = symbol == string.Empty ? symbol : " ";
-            str = str == string.Empty ? "RCD " + (index + 1).ToString() + symbol2 + symbol : str;
+            string separator = symbol == string.Empty ? symbol : " ";
+            str = str == string.Empty ? "RCD " + (index + 1).ToString() + separator + symbol : str;
             return str;
         }
 
@@ -1122,7 +1122,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         {
             for (int i = 0; i < size; i++)
             {
-                WriteOperandIndividual2(writer, Data[i], CALVAVO_STATUS_DATA_STRING, EMPTY_STRING, 0);
+                WriteStatusOutputBit(writer, Data[i], CALVAVO_STATUS_DATA_STRING, EMPTY_STRING, 0);
             }
         }
 
@@ -1130,11 +1130,11 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         {
             for (int i = 0; i < size; i++)
             {
-                WriteOperandIndividual2(writer, Data[i], CALVAVO_STATUS_DATA_STRING, "_Fault", delta);
+                WriteStatusOutputBit(writer, Data[i], CALVAVO_STATUS_DATA_STRING, "_Fault", delta);
             }
         }
 
-        private void WriteOperandIndividual2(XmlWriter writer, EIPAssData dataItem, string label, string symbol, int delta)
+        private void WriteStatusOutputBit(XmlWriter writer, EIPAssData dataItem, string label, string symbol, int delta)
         {
             CultureInfo culInfo = this.RootVM.CurrentLanguage;
             // The word-level label is written once, on bit 0 of each group of 16. For example,
