@@ -102,7 +102,7 @@ namespace CALVAVO.Device
     }
 
     ///<summary>Returns index of module</summary>
-    public byte ModelIndex {
+    public byte ModuleIndex {
       get {
         return _ModuleIndex;
       }

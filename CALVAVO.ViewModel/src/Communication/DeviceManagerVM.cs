@@ -1594,10 +1594,10 @@ namespace CALVAVO.ViewModel.Communication
 
 				foreach (ModuleInformation info in modelInformation.ExpansionModules)
 				{
-					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModelIndex.ToString() + ": Model Number"), new StringTextVM(info.ModuleDescriptor.TextID), null));
-					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModelIndex.ToString() + ": Micro A Version"), new StringTextVM(info.MicroAVersion.AsText), null));
-					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModelIndex.ToString() + ": Micro B Version"), new StringTextVM(info.MicroBVersion.AsText), null));
-					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModelIndex.ToString() + ": Format ID"), new StringTextVM(info.FormatID.ToString("X")), null));
+					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModuleIndex.ToString() + ": Model Number"), new StringTextVM(info.ModuleDescriptor.TextID), null));
+					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModuleIndex.ToString() + ": Micro A Version"), new StringTextVM(info.MicroAVersion.AsText), null));
+					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModuleIndex.ToString() + ": Micro B Version"), new StringTextVM(info.MicroBVersion.AsText), null));
+					infoItems.Add(new KVPInfo(new StringTextVM("M" + info.ModuleIndex.ToString() + ": Format ID"), new StringTextVM(info.FormatID.ToString("X")), null));
 				}
 
 				commands.Add(new StandardCommand(infoVM.Close) { Label = TextVM.FromTextKey(TextKey.OkayButton) });

@@ -362,7 +362,7 @@ namespace CALVAVO.ViewModel.Text
         {
             // This produces the module index and the model text, for example index 2 gives "M2:"
             // followed by the model's TextID.
-            return new FormatTextVM(new StringTextVM("M{0}:{1}"), new TextVM[2] { new StringTextVM(moduleInformation.ModelIndex.ToString()), FromModelType(moduleInformation.ModuleDescriptor) });
+            return new FormatTextVM(new StringTextVM("M{0}:{1}"), new TextVM[2] { new StringTextVM(moduleInformation.ModuleIndex.ToString()), FromModelType(moduleInformation.ModuleDescriptor) });
         }
 
         public static TextVM FromModelType(ModuleDescriptor moduleDescriptor)
