@@ -57,10 +57,9 @@ namespace CALVAVO.Device
         _IsCorporatePassword = false;
 
         for (uint index = 0; index < PASSWORD_SIZE_BYTES; index++) {
-          char[] dash = value.ToCharArray();
           // Convert.ToByte throws for a character above 255, after earlier bytes have been
           // written.
-          _PasswordBytes[index] = Convert.ToByte(dash[index]);
+          _PasswordBytes[index] = Convert.ToByte(value[(int)index]);
         }
 
         // A fifth character other than '*' is accepted and dropped, so "abcdx" stores "abcd" and
