@@ -110,26 +110,25 @@ namespace CALVAVO.Networking
           throw (new ArgumentNullException("value"));
         }
 
-        String valueString = value;
         // Needs exactly four dot-separated parts; "1.2.3" or "1.2.3.4.5" throws before any octet
         // changes.
-        String[] ipElements = valueString.Split('.');
+        String[] ipElements = value.Split('.');
         int index;
 
-        if (ipElements.Length != 4) {
+        if (ipElements.Length != ADDRESS_SIZE_BYTES) {
           throw (new Exception("Expecting standard numerical ip address string"));
         }
 
         for (index = 0; index < ADDRESS_SIZE_BYTES; index++) {
           // Convert.ToInt32 throws on text that is not a number; octets parsed before the failing
           // part have already been written, so a failed set can leave the address partly changed.
-          int intApiPart = Convert.ToInt32(ipElements[index]);
+          int octet = Convert.ToInt32(ipElements[index]);
 
-          if (intApiPart < 0 || intApiPart > 255) {
+          if (octet < 0 || octet > 255) {
             throw (new ArgumentOutOfRangeException("invalid IP address octet value"));
           }
 
-          _AddressBytes[index] = Convert.ToByte(intApiPart);
+          _AddressBytes[index] = Convert.ToByte(octet);
         }
       }
     }
