@@ -163,12 +163,10 @@ namespace CALVAVO.GaldeNo
 
     public override void Write(byte[] buffer, int offset, int count) {
       CheckOpen();
-      var temp = new byte[count];
-      Array.Copy(buffer, offset, temp, 0, count);
       int done = 0;
       while (done < count) {
         var rest = new byte[count - done];
-        Array.Copy(temp, done, rest, 0, rest.Length);
+        Array.Copy(buffer, offset + done, rest, 0, rest.Length);
         long written = (long)write(_Fd, rest, (UIntPtr)rest.Length);
         if (written < 0) {
           if (Marshal.GetLastWin32Error() == EINTR) {
