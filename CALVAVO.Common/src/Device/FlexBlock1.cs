@@ -47,7 +47,7 @@ namespace CALVAVO.Device
       _NetworkPasswordSecured = _Block1Buffer[0] == NETWORK_PASSWORD_SET;
     }
 
-    ///<summary>Keeps what the controller told about the block (number, size, CRC) with the block read from it</summary>
+    ///<summary>Keeps the block's FlexBlockInfo with the block read from it</summary>
     public void SetBlockInfo(FlexBlockInfo blockInfo) {
       _BlockInfo = blockInfo;
     }

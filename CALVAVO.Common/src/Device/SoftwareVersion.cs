@@ -3,7 +3,7 @@ namespace CALVAVO.Device
   ///<summary>Specifies a software version</summary>
   public class SoftwareVersion
   {
-    ///<summary>Local data containing the major version portion fo the software version</summary>
+    ///<summary>Local data containing the major version portion of the software version</summary>
     private readonly byte _MajorVersion;
 
     ///<summary>Local data containing the minor version portion of the software version</summary>
@@ -26,7 +26,7 @@ namespace CALVAVO.Device
       }
     }
 
-    ///<summary>Returns the minor version portion of the packaage</summary>
+    ///<summary>Returns the minor version portion of the package</summary>
     public byte MinorVersion {
       get {
         return _MinorVersion;

@@ -2,9 +2,9 @@ namespace CALVAVO.GaldeNo
 {
     /// <summary>
     /// The operating mode a controller reports while it is monitored. The names follow the
-    /// CONTROLMODETYPE_ texts; the values are the program's own, not the controller's codes, so a
-    /// reader of the controller's answer maps its code to a member. UNKNOWN (0) is the mode before
-    /// anything was read.
+    /// CONTROLMODETYPE_ texts. The values are the declaration order and go on the wire as one byte
+    /// (the controller status answer and live mode's state frames), so new members go at the end.
+    /// UNKNOWN (0) is the mode before anything was read.
     /// </summary>
     public enum ControlModeType
     {

@@ -119,8 +119,7 @@ namespace CALVAVO.GaldeNo
         }
 
         /// <summary>
-        /// Named outcome derived from NumericID; never null because every path through the
-        /// constructor assigns it.
+        /// Named outcome derived from NumericID; every path through the constructor sets it.
         /// </summary>
         public SuccessCodeType Type
         {

@@ -10,7 +10,7 @@ namespace CALVAVO.GaldeNo
 {
   ///<summary>
   /// Finds controllers on the serial (USB) ports. Once started it looks at the port names every
-  /// PollInterval: a new port is opened and asked for its model information, and is added to
+  /// POLL_INTERVAL: a new port is opened and asked for its model information, and is added to
   /// Instances when it answers; a port that did not answer is asked again at the next look. A port
   /// whose name is gone, or whose link was ended, is closed and removed. Instances changes on the
   /// listener's own thread (a thread-pool thread).
