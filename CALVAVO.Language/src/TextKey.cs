@@ -1561,8 +1561,8 @@ namespace CALVAVO.Language
         XM_WRITE_TABLE_OF_CONTENTS,
         CALVAVO_PASSWORD_OVERWRITTEN_WARNING,
         /// <summary>
-        /// This was the last member of the first list. Keys added later follow it, so that no
-        /// existing numeric value shifts; that breaks the rough alphabetical ordering used above.
+        /// The last member in rough alphabetical order. The keys below follow it in groups of
+        /// their own, so that no numeric value above shifts.
         /// </summary>
         CALVAVO_SC26_SERIES,
 
@@ -1717,8 +1717,8 @@ namespace CALVAVO.Language
         XS_ResetRequired,
 
         // Keys the enum maps of TextVM look up by pattern ("ELEMENTTYPE_{0}" and the like), one
-        // per enum member that had none. The lookup ignores case, so each key repeats the member
-        // name as written.
+        // for each enum member that no key above covers. The lookup ignores case, so each key
+        // repeats the member name as written.
         MUTINGMODETYPE_Parallel,
         ISDNODETYPE_Unknown,
         ISDNODETYPE_EmergencyStop,
