@@ -123,7 +123,7 @@ namespace CALVAVO.Model.Services
             return CreateFromXml(new XmlProject(project, xmlConfigurationWriter));
         }
 
-        private static byte[] CovertToBytes(byte[] source)
+        private static byte[] DigitsToAscii(byte[] source)
         {
             byte[] converted = new byte[source.Length];
             for (int i = 0; i < source.Length; i++)
@@ -135,9 +135,9 @@ namespace CALVAVO.Model.Services
         public BinaryProject(byte[] binaryBuffer, uint binaryBufferSize, uint binaryCRC, byte[] notesBuffer, uint notesBufferSize, uint notesCRC, CALVAVO.XM.ScConfigH.SC_DeviceConfiguration_t deviceConfig)
             : this(binaryBuffer, binaryBufferSize, binaryCRC, notesBuffer, notesBufferSize, notesCRC)
         {
-            User1.Password.Value = Encoding.ASCII.GetString(CovertToBytes(deviceConfig.Passwords[0].Password));
-            User2.Password.Value = Encoding.ASCII.GetString(CovertToBytes(deviceConfig.Passwords[1].Password));
-            User3.Password.Value = Encoding.ASCII.GetString(CovertToBytes(deviceConfig.Passwords[2].Password));
+            User1.Password.Value = Encoding.ASCII.GetString(DigitsToAscii(deviceConfig.Passwords[0].Password));
+            User2.Password.Value = Encoding.ASCII.GetString(DigitsToAscii(deviceConfig.Passwords[1].Password));
+            User3.Password.Value = Encoding.ASCII.GetString(DigitsToAscii(deviceConfig.Passwords[2].Password));
 
             CALVAVO.XM.ScConfigH.PrivilegeFlags userPrivileges;
             userPrivileges = (CALVAVO.XM.ScConfigH.PrivilegeFlags)deviceConfig.PasswordPrivilege[0];
