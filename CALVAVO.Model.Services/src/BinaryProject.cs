@@ -358,7 +358,7 @@ namespace CALVAVO.Model.Services
                     writer.Write((byte)eipPCCCs.NumericalFormat32Bit);
                     writer.Write((byte)eipPCCCs.StringLengthType);
 
-                    writer.Write((int)this.EthernetProperties.ActuationCode.Value);
+                    writer.Write(this.EthernetProperties.ActuationCode.Value);
                     writer.Write((byte)(this.EthernetProperties.NetworkTimeout.Enabled ? 1 : 0));
                     writer.Write((int)this.EthernetProperties.NetworkTimeout.Value.TotalMilliseconds);
                 }
@@ -388,13 +388,13 @@ namespace CALVAVO.Model.Services
                 // XCC-16 additional network settings written in the .xcc file
                 if (_fbHandler != null)
                 {
-                    _additionalNWSettings.get_settings(this.EthernetProperties as Owner);
-                    XCC_records temp = new XCC_records(RecordType_t.XCC_ADDED_NETWORK_SETTINGS, (ushort)_additionalNWSettings.size, _additionalNWSettings.crc);
+                    _additionalNWSettings.get_settings(this.EthernetProperties);
+                    XCC_records temp = new XCC_records(RecordType_t.XCC_ADDED_NETWORK_SETTINGS, _additionalNWSettings.size, _additionalNWSettings.crc);
                     writer.Write(temp.BinaryImage);
                     writer.Write(_additionalNWSettings.BinaryImage);
 
                     _controllerName.Value = this.EthernetProperties.EthernetSettings.ControllerName;
-                    temp = new XCC_records(RecordType_t.XCC_CONTROLLER_NAME, (ushort)_controllerName.size, _controllerName.crc);
+                    temp = new XCC_records(RecordType_t.XCC_CONTROLLER_NAME, _controllerName.size, _controllerName.crc);
                     writer.Write(temp.BinaryImage);
                     writer.Write(_controllerName.BinaryImage);
 
