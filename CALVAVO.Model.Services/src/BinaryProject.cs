@@ -716,8 +716,7 @@ namespace CALVAVO.Model.Services
 
             using (var xmlStream = new MemoryStream(xmlBuffer, 0, xmlBuffer.Length))
             {
-                var xmlProject = new XmlProject(xmlStream);
-                return xmlProject;
+                return new XmlProject(xmlStream);
             }
         }
 

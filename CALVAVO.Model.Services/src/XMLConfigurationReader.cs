@@ -209,8 +209,7 @@ namespace CALVAVO.Model.Services
             switch ((string)node.Attribute("Kind"))
             {
                 case "Delay":
-                    var delay = new Delay(Time(node, "Lower"), Time(node, "Upper"), Parse<DelayType>(node, "Value"), Time(node, "Time"));
-                    return delay;
+                    return new Delay(Time(node, "Lower"), Time(node, "Upper"), Parse<DelayType>(node, "Value"), Time(node, "Time"));
                 case "EthernetSettings":
                     return new EthernetSettings
                     {
