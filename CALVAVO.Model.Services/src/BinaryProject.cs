@@ -509,13 +509,13 @@ namespace CALVAVO.Model.Services
                             binaryProject.User2.Password.Value = ConvertToPasswordFromBytes(br.ReadBytes(8));
                             binaryProject.User3.Password.Value = ConvertToPasswordFromBytes(br.ReadBytes(8));
                         }
-                        binaryProject.User1.RequirePasswordToViewConfiguration = (br.ReadByte() == 0) ? false : true;
-                        binaryProject.User2.AllowChangeConfiguration = (br.ReadByte() == 0) ? false : true;
-                        binaryProject.User2.AllowChangeNetworkSettings = (br.ReadByte() == 0) ? false : true;
-                        binaryProject.User2.AllowViewConfiguration = (br.ReadByte() == 0) ? false : true;
-                        binaryProject.User3.AllowChangeConfiguration = (br.ReadByte() == 0) ? false : true;
-                        binaryProject.User3.AllowChangeNetworkSettings = (br.ReadByte() == 0) ? false : true;
-                        binaryProject.User3.AllowViewConfiguration = (br.ReadByte() == 0) ? false : true;
+                        binaryProject.User1.RequirePasswordToViewConfiguration = br.ReadByte() != 0;
+                        binaryProject.User2.AllowChangeConfiguration = br.ReadByte() != 0;
+                        binaryProject.User2.AllowChangeNetworkSettings = br.ReadByte() != 0;
+                        binaryProject.User2.AllowViewConfiguration = br.ReadByte() != 0;
+                        binaryProject.User3.AllowChangeConfiguration = br.ReadByte() != 0;
+                        binaryProject.User3.AllowChangeNetworkSettings = br.ReadByte() != 0;
+                        binaryProject.User3.AllowViewConfiguration = br.ReadByte() != 0;
 
                         remaining = br.BaseStream.Length - br.BaseStream.Position;
                         if (remaining > 0)
