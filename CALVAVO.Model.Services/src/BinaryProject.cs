@@ -599,7 +599,7 @@ namespace CALVAVO.Model.Services
                 }
             }
 
-            // attempt to read from file
+            // read the project from that resource
             using (var br = new BinaryReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(defDataString)))
             {
                 var marker = br.ReadBytes(16);
