@@ -14,9 +14,9 @@ namespace CALVAVO
 	/// </summary>
 	public class RecentFileProvider : ISettingsProvider
 	{
-		const string SETTING_FILE_NAME = "BSCXRecentFiles.xml";
+		const string RECENT_FILES_FILE_NAME = "BSCXRecentFiles.xml";
 		const string SETTINGS_FILE_NAME = "BSCXSettings.xml";
-		const int MAGIC_NUMBER = 10;
+		const int MAX_RECENT_FILES = 10;
 
     public RecentFileProvider()
     {
@@ -78,7 +78,7 @@ namespace CALVAVO
 
       // Trims from the end so the oldest entries drop out; with ten entries, recording a new path
       // removes the former tenth.
-      while (_files.Count > MAGIC_NUMBER)
+      while (_files.Count > MAX_RECENT_FILES)
       {
         _files.RemoveAt(_files.Count - 1);
       }
@@ -299,7 +299,7 @@ namespace CALVAVO
 			}
 		}
 
-		readonly FileInfo _repositoryInfo = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), SETTING_FILE_NAME));
+		readonly FileInfo _repositoryInfo = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), RECENT_FILES_FILE_NAME));
 		readonly FileInfo _settingsRepositoryInfo = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), SETTINGS_FILE_NAME));
 
 		readonly List<string> _files;
