@@ -278,7 +278,7 @@ namespace CALVAVO.Adorners
         private void DraggedElement_SizeOrOffsetChange(object sender, EventArgs e)
         {
             // We only want to show it when we are either 'IsDraggingProperty'
-            bool isDragging = DragDropProperties.GetIsDraggingProperty(_adornedElement);
+            bool isDragging = DragDropProperties.GetIsDragging(_adornedElement);
             Vector currentDragOffsetVector = DragDropProperties.GetDragOffset(_adornedElement);
             // A drag with zero offset in both axes counts as not dragging, so no snapshot appears
             // before the pointer has moved.

@@ -195,7 +195,7 @@ namespace CALVAVO.Adorners
         private void DraggedElement_SizeOrOffsetChange(object sender, EventArgs e)
         {
             // We only want to show it when we are either 'IsDraggingProperty'
-            bool isDragging = DragDropProperties.GetIsDraggingProperty(_adornedElement);
+            bool isDragging = DragDropProperties.GetIsDragging(_adornedElement);
             if (isDragging)
             {
                 Vector currentDragOffsetVector = DragDropProperties.GetDragOffset(_adornedElement);

@@ -91,7 +91,7 @@ namespace CALVAVO.Common.WPF.Drag
         }
 
         /// <summary>Whether the element is being dragged.</summary>
-        public static bool GetIsDraggingProperty(UIElement target)
+        public static bool GetIsDragging(UIElement target)
         {
             return (bool)target.GetValue(IsDraggingProperty);
         }
@@ -144,7 +144,7 @@ namespace CALVAVO.Common.WPF.Drag
             }
 
             Vector offset = e.GetPosition(element) - pressPoint.Value;
-            if (!GetIsDraggingProperty(element))
+            if (!GetIsDragging(element))
             {
                 if (offset.Length < DragThreshold)
                 {
@@ -159,7 +159,7 @@ namespace CALVAVO.Common.WPF.Drag
         private static void Element_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             var element = (UIElement)sender;
-            if (!GetIsDraggingProperty(element))
+            if (!GetIsDragging(element))
             {
                 element.ClearValue(PressPointProperty);
                 return;
@@ -219,7 +219,7 @@ namespace CALVAVO.Common.WPF.Drag
         private static void EndDrag(UIElement element)
         {
             element.ClearValue(PressPointProperty);
-            if (GetIsDraggingProperty(element))
+            if (GetIsDragging(element))
             {
                 element.SetValue(IsDraggingProperty, false);
                 element.SetValue(DragOffsetProperty, new Vector());
