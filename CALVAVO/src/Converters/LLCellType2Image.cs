@@ -32,31 +32,31 @@ namespace CALVAVO.Converters
 			switch (type) {
 				case LadderCellType.TopT:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLTopT"}{widthExt}";
+					imageResourceName = $"LLTopT{widthExt}";
 					break;
 				case LadderCellType.LeftT:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLLeftT"}{widthExt}";
+					imageResourceName = $"LLLeftT{widthExt}";
 					break;
 				case LadderCellType.RightT:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLRightT"}{widthExt}";
+					imageResourceName = $"LLRightT{widthExt}";
 					break;
 				case LadderCellType.LeftElbow:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLLeftElbow"}{widthExt}";
+					imageResourceName = $"LLLeftElbow{widthExt}";
 					break;
 				case LadderCellType.RightElbow:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLRightElbow"}{widthExt}";
+					imageResourceName = $"LLRightElbow{widthExt}";
 					break;
 				case LadderCellType.Horizontal:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLHorizontal"}{widthExt}";
+					imageResourceName = $"LLHorizontal{widthExt}";
 					break;
 				case LadderCellType.Vertical:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"LLVertical"}{widthExt}";
+					imageResourceName = $"LLVertical{widthExt}";
 					break;
 			}
 			// Cell types without a case return null.

@@ -36,86 +36,86 @@ namespace CALVAVO.Converters
 				case LLElementVM.LadderElementType.NormallyOpenContact:
 				case LLElementVM.LadderElementType.NormallyOpenContactNAND:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"SingleContact"}{widthExt}";
+					imageResourceName = $"SingleContact{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.PressControl:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"PressControl"}{widthExt}";
+					imageResourceName = $"PressControl{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.SafetyOutput:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"SafetyOutput"}{widthExt}";
+					imageResourceName = $"SafetyOutput{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.SafetyOutputA:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"SafetyOutputA"}{widthExt}";
+					imageResourceName = $"SafetyOutputA{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.SafetyOutputB:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"SafetyOutputB"}{widthExt}";
+					imageResourceName = $"SafetyOutputB{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.NormallyClosedContact:
 				case LLElementVM.LadderElementType.NormallyClosedContactNAND:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"SingleInvertedContact"}{widthExt}";
+					imageResourceName = $"SingleInvertedContact{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.DualContact:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"DualContact"}{widthExt}";
+					imageResourceName = $"DualContact{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.DualInvertedContact:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"DualInvertedContact"}{widthExt}";
+					imageResourceName = $"DualInvertedContact{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.PushButton:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"PushButton"}{widthExt}";
+					imageResourceName = $"PushButton{widthExt}";
 					break;
 				// All four bypass time limit types share the one BypassTimeLimit template.
 				case LLElementVM.LadderElementType.BypassTimeLimit1:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"BypassTimeLimit"}{widthExt}";
+					imageResourceName = $"BypassTimeLimit{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.BypassTimeLimit2:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"BypassTimeLimit"}{widthExt}";
+					imageResourceName = $"BypassTimeLimit{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.BypassTimeLimit3:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"BypassTimeLimit"}{widthExt}";
+					imageResourceName = $"BypassTimeLimit{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.BypassTimeLimit4:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"BypassTimeLimit"}{widthExt}";
+					imageResourceName = $"BypassTimeLimit{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.TimedOffValue:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"TimedOffValue"}{widthExt}";
+					imageResourceName = $"TimedOffValue{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.TimedOnValue:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"TimedOnValue"}{widthExt}";
+					imageResourceName = $"TimedOnValue{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.DelayTimeLimit:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"DelayTimeLimit"}{widthExt}";
+					imageResourceName = $"DelayTimeLimit{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.XORGate:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"XORGate"}{widthExt}";
+					imageResourceName = $"XORGate{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.SRFlipFlop:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"SRFlipFlop"}{widthExt}";
+					imageResourceName = $"SRFlipFlop{widthExt}";
 					break;
 				case LLElementVM.LadderElementType.RSFlipFlop:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"RSFlipFlop"}{widthExt}";
+					imageResourceName = $"RSFlipFlop{widthExt}";
 					break;
 				// LinkVertical uses the CoilRelay template.
 				case LLElementVM.LadderElementType.LinkVertical:
 					if (width > 40) widthExt = width.ToString();
-					imageResourceName = $"{"CoilRelay"}{widthExt}";
+					imageResourceName = $"CoilRelay{widthExt}";
 					break;
 			}
 			// Element types without a case return null.
