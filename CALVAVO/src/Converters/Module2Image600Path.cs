@@ -21,11 +21,6 @@ namespace CALVAVO.Converters
                 ModuleType vr = (ModuleType)value;
 
                 string v = "";
-                double pDouble = double.MaxValue;
-                if (parameter != null)
-                {
-                    double.TryParse(parameter.ToString(), out pDouble);
-                }
 
                 // The paths are relative to the application's resource root and must match the
                 // image file names exactly, including case-sensitive mixed spellings like

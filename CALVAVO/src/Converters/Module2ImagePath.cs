@@ -22,12 +22,6 @@ namespace CALVAVO.Converters
 
                 string v = "";
 
-                double pDouble = double.MaxValue;
-                if (parameter != null)
-                {
-                    double.TryParse(parameter.ToString(), out pDouble);
-                }
-
                 // The strings are resource keys and must match the template keys in the
                 // application resources exactly. Several differ from the enum name; for example,
                 // XC26_8di uses "XS8ni".
