@@ -82,7 +82,7 @@ namespace CALVAVO.Adorners
             AddVisualChild(_help);
 
             // hide manual info for certain texts
-            if (label != null && (label as KeyTextVM) is KeyTextVM keyTextVM)
+            if (label is KeyTextVM keyTextVM)
             {
                 var textKey = keyTextVM.TextKey;
                 if (textKey == CALVAVO.Language.TextKey.InfoTproPopup || textKey == CALVAVO.Language.TextKey.InfoFilterPopup)
