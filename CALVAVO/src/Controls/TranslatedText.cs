@@ -59,7 +59,7 @@ namespace CALVAVO.Controls
                 foreach (var key in this.TextKeyContext) {
 
                     var item = new MenuItem();
-                    string shortKeyValue = (string)translation[key];
+                    string shortKeyValue = translation[key];
                     // Labels are held to 20 characters. A 25-character value becomes its first 17
                     // characters plus "...".
                     if (shortKeyValue.Length>20) {
