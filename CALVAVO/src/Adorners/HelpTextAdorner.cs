@@ -109,8 +109,8 @@ namespace CALVAVO.Adorners
             AddVisualChild(_help);
 
             // Handle help text specific texts like manual info
-            if (label != null && label is KeyTextVM && (((KeyTextVM)label).TextKey == TextKey.HELP_TEXT_CALCULATION_BASKETRISKPOINTS || 
-                                                        ((KeyTextVM)label).TextKey == TextKey.HELP_TEXT_CALCULATION_DROP_DOWN))
+            if (label is KeyTextVM keyTextVM && (keyTextVM.TextKey == TextKey.HELP_TEXT_CALCULATION_BASKETRISKPOINTS ||
+                                                 keyTextVM.TextKey == TextKey.HELP_TEXT_CALCULATION_DROP_DOWN))
             {
                 // Help for these two calculation topics hides the manual hint.
                 _help.ShowManualInfo = false;
