@@ -221,7 +221,7 @@ namespace CALVAVO.ViewModel.Dialogs
 
                 // Over Ethernet the network login prompt is used; its callback also supplies
                 // AuthData, which limits what may be changed below.
-                if( _device.GaldeNoClient.Type == CALVAVO.GaldeNo.ClientType.Ethernet )
+                if( _device.GaldeNoClient.Type == CALVAVO.GaldeNo.ClientType.TCPClient )
                 {
                     UserPasswordVM.PromptForNetworkPassword(passType, (string pwd, AuthData authData) => OnSendConfiguration(sendNetwork, pwd, setModelWorkerThread, authData), _device, MessengerInstance);
                 }
@@ -631,7 +631,7 @@ namespace CALVAVO.ViewModel.Dialogs
             if (configModePassword == null)
             {
                 PasswordDemandType passType = PasswordDemandType.RESET_FACTORY_DEFAULT;
-                if (_device.GaldeNoClient.Type == CALVAVO.GaldeNo.ClientType.Ethernet)
+                if (_device.GaldeNoClient.Type == CALVAVO.GaldeNo.ClientType.TCPClient)
                 {
                     UserPasswordVM.PromptForNetworkPassword(passType, (string pwd, AuthData lData) => OnFactoryDefault(pwd), _device, MessengerInstance);
                 }
