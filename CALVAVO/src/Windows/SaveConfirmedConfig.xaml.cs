@@ -11,20 +11,20 @@ namespace CALVAVO.Windows
         public SaveConfirmedConfig()
         {
             InitializeComponent();
-            ReturnResult = SaveCancelResult.DontSave;
+            ReturnResult = SaveCancelResult.DONT_SAVE;
         }
 
         public SaveCancelResult ReturnResult { get; set; }
 
         private void ButtonSave_Click(object sender, RoutedEventArgs e)
         {
-            ReturnResult = SaveCancelResult.Save;
+            ReturnResult = SaveCancelResult.SAVE;
             Close();
         }
 
         private void ButtonDontSave_Click(object sender, RoutedEventArgs e)
         {
-            ReturnResult = SaveCancelResult.DontSave;
+            ReturnResult = SaveCancelResult.DONT_SAVE;
             Close();
         }
     }
