@@ -89,7 +89,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
         /// <summary>
         /// The start of an operand naming one word of the data
         /// </summary>
-        private const string I1_DATA_0_STRING = ".DATA[";
+        private const string DATA_WORD_STRING = ".DATA[";
         /// <summary>
         /// The O1 string
         /// </summary>
@@ -300,7 +300,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                     if (first || currentVso != currentState)
                     {
                         line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName}," +
-                                $"{CALVAVO_STATUS_DATA_STRING},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{currentState}]";
+                                $"{CALVAVO_STATUS_DATA_STRING},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{currentState}]";
                         lines.Add(line);
                         currentVso = currentState;
                         first = false;
@@ -308,7 +308,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
 
                     string vsoName = dataItem.LabelFunction.Translate(ci);
                     line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName}," +
-                        $"{vsoName},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{currentVso}].{currentBitAddress}";
+                        $"{vsoName},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{currentVso}].{currentBitAddress}";
                     lines.Add(line);
                 }
             }
@@ -394,24 +394,24 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             string description = GetTextKeyString(Language.TextKey.ISD_Operand_ReadRequestAcknowledge);
             // The acknowledges use words 100 to 102. The nine device-specific words that follow
             // use 103 to 111, leaving the address at 112 for the eight-chain block.
-            string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
             address++;
 
             description = GetTextKeyString(Language.TextKey.ISD_Operand_ChainRequestedAcknowledge);
-            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
             address++;
 
             description = GetTextKeyString(Language.TextKey.ISD_Operand_DeviceRequestedAcknowledge);
-            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
             address++;
 
             description = GetTextKeyString(Language.TextKey.ISD_Operand_DeviceSpecific);
             for (int i = 0; i < 9; i++)
             {
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
                 lines.Add(line);
                 address++;
             }
@@ -448,17 +448,17 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             int address = 11;
 
             var description = GetTextKeyString(Language.TextKey.ISD_Operand_ReadRequest);
-            var line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            var line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
             address++;
 
             description = GetTextKeyString(Language.TextKey.ISD_Operand_ChainRequested);
-            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
             address++;
 
             description = GetTextKeyString(Language.TextKey.ISD_Operand_DeviceRequested);
-            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
             return lines;
         }
@@ -478,7 +478,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             // space.
             string deviceName = Project.ISDDeviceNames == null ? string.Empty : Project.ISDDeviceNames[channel];
             string description = GetDescription(deviceName, textKey, "1-16");
-            string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
 
             // The first word takes at most 16 inputs, on bits 0-15. The rest go to the next word
@@ -491,13 +491,13 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 // ISDInputsArr must hold an entry for every channel used. In eight-chain mode that
                 // means channels 0 to 7.
                 description = GetDescription(Project.ISDInputsArr[channel].ElementAt(i).NodeName, textKey);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{i}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{i}";
                 lines.Add(line);
             }
             address++;
 
             description = GetDescription(deviceName, textKey, "17-32");
-            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
 
             totalLimit = Math.Max(0, Project.ISDInputsArr[channel].Count - 16);
@@ -505,7 +505,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             for (int i = 16; i < Project.ISDInputsArr[channel].Count; i++)
             {
                 description = GetDescription(Project.ISDInputsArr[channel].ElementAt(i).NodeName, textKey);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{i - 16}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{i - 16}";
                 lines.Add(line);
             }
         }
@@ -527,7 +527,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             string deviceName = Project.ISDDeviceNames == null ? "Chain" + (channel + 1).ToString() : Project.ISDDeviceNames[channel];
 
             string description = GetDescription(deviceName, textKey);
-            string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
 
             // Only the further-information header gets bit-level entries. It uses bits 0, 1, 2, 5,
@@ -535,46 +535,46 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
             if (textKey == Language.TextKey.ISD_Header_FurtherInformation)
             {
                 description = GetDescription(deviceName, Language.TextKey.OPERATING_VOLTAGE_WARNING);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{0}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{0}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.OPERATING_VOLTAGE_ERROR);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{1}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{1}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.PowerCycleRequiered);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{2}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{2}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.ActuationCode);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{5}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{5}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.INTERNAL_TEMPERATURE);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{6}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{6}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.ACTUATOR_DISTANCE);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{7}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{7}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.SUPPLY_VOLTAGE);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{8}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{8}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.OUTPUT_SWITCH_OFF_TIME);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{9}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{9}";
                 lines.Add(line);
 
                 description = GetDescription(deviceName, Language.TextKey.RANGE_WARNING_COUNT);
-                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}].{12}";
+                line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{description},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}].{12}";
                 lines.Add(line);
             }
             // The second word of every reserve pair is always labelled as reserved.
             address++;
 
             var culInfo = Language.Translations.GetCultureInfo();
-            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{TextVM.Create(Language.TextKey.Reserved).Translate(culInfo)},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address}]";
+            line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{TextVM.Create(Language.TextKey.Reserved).Translate(culInfo)},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address}]";
             lines.Add(line);
         }
 
@@ -591,7 +591,7 @@ namespace CALVAVO.ViewModel.IndustrialEthernet
                 // Each word holds the codes of two devices. For example, i = 0 gives devices 1 and
                 // 2 at the start address, and i = 15 gives devices 31 and 32 at start + 15.
                 string text = "Device " + (2 * i + 1).ToString() + " and " + (2 * i + 2).ToString() + " code";
-                string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{text},{EMPTY_STRING},{controllerDataName}{I1_DATA_0_STRING}{address + i}]";
+                string line = $"{COMMENT_STRING},{EMPTY_STRING},{controllerDataName},{text},{EMPTY_STRING},{controllerDataName}{DATA_WORD_STRING}{address + i}]";
                 lines.Add(line);
             }
         }
