@@ -5,6 +5,6 @@ namespace CALVAVO.Model
     /// </summary>
     public interface IModuleDescriptor
     {
-        ModuleDescriptor GetModuleDescriptpr();
+        ModuleDescriptor GetModuleDescriptor();
     }
 }

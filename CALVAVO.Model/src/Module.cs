@@ -166,7 +166,7 @@ namespace CALVAVO.Model
 
         #region Methods
 
-        public ModuleDescriptor GetModuleDescriptpr()
+        public ModuleDescriptor GetModuleDescriptor()
         {
             return Descriptor;
         }
