@@ -132,7 +132,7 @@ namespace CALVAVO.Model
         }
 
         /// <summary>Puts the inputs in the order of their module and first terminal.</summary>
-        public void RearrangPhysicalInputs()
+        public void RearrangePhysicalInputs()
         {
             List<Input> ordered = _Inputs
                 .OrderBy(i => i.Properties.Module != null && i.Properties.Module.Value != null ? i.Properties.Module.Value.SlotNumber : 0)

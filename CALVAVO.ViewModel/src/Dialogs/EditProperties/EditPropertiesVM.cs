@@ -1789,7 +1789,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                     && !DoesCircuitTypeMatch(_orginalCircuitType, _propertyOwner.Circuit.CircuitValue.Type)
                     && !DoTerminalsMatch(_propertyOwner.Circuit.TerminalsValue))
                 {
-                    _project.RearrangPhysicalInputs();
+                    _project.RearrangePhysicalInputs();
                 }
             }
             if(this._originalTerminals != null)
