@@ -159,7 +159,7 @@ namespace CALVAVO.Model.Property
         /// element to element (through every output node of a block) until they end at a safety
         /// output. Each element is visited once, so a loop in the wiring ends the walk.
         /// </summary>
-        public IEnumerable<Element.SafetyOutput> SafetyOutputsContolled()
+        public IEnumerable<Element.SafetyOutput> SafetyOutputsControlled()
         {
             var controlled = new List<Element.SafetyOutput>();
             var visited = new HashSet<Element.Base>();

@@ -41,7 +41,7 @@ namespace CALVAVO.ViewModel.Text
     {
       // Distinct and sorting by full name make the result order-stable, so the sequence comparison
       // below only detects real changes.
-      var outputsControlled = this._safetyInput.Properties.OutputNodePrimary.SafetyOutputsContolled().Distinct().OrderBy(so => so.FullName).ToArray();
+      var outputsControlled = this._safetyInput.Properties.OutputNodePrimary.SafetyOutputsControlled().Distinct().OrderBy(so => so.FullName).ToArray();
 
       // Skips the rebuild when the controlled set is unchanged, unless an output itself changed,
       // since its name may have changed while the set did not.
