@@ -183,7 +183,7 @@ namespace CALVAVO.Model
         #region Safety outputs
 
         /// <summary>A dual-channel (TwoC) safety output that may be single-channel can be split in two.</summary>
-        public bool IsSafetyOutputSplitable(SafetyOutput output)
+        public bool IsSafetyOutputSplittable(SafetyOutput output)
         {
             Circuit circuit = output != null ? output.Properties.Circuit : null;
             return circuit != null && circuit.Value == CircuitType.TwoC && circuit.Choices.Contains(CircuitType.OneC);
@@ -201,7 +201,7 @@ namespace CALVAVO.Model
         /// </summary>
         public void SplitSafetyOutput(SafetyOutput output)
         {
-            if (!IsSafetyOutputSplitable(output))
+            if (!IsSafetyOutputSplittable(output))
             {
                 throw new InvalidOperationException(output.FullName + " cannot be split");
             }

@@ -1613,7 +1613,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
         public bool CanSplit()
         {
             return !this.IsNew && ExistingElement is SafetyOutput &&
-                (this._project.IsSafetyOutputSplitable(this.ExistingElement as SafetyOutput)
+                (this._project.IsSafetyOutputSplittable(this.ExistingElement as SafetyOutput)
                 && _invalidHandlers.Count == 0);
         }
 
