@@ -275,7 +275,7 @@ namespace CALVAVO.Model
         }
 
         /// <summary>The mode block wired to the press control named.</summary>
-        public Block ConnectModeFunctionBlock(TextString pressControlName)
+        public Block FindModeFunctionBlock(TextString pressControlName)
         {
             return PressBlock(FindPressControl(pressControlName), PropertyType.InputNodePressControlMode);
         }

@@ -478,7 +478,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                 }
                 else
                 {
-                    var modeFunctionBlock = _project.ConnectModeFunctionBlock(_propertyOwner.Name);
+                    var modeFunctionBlock = _project.FindModeFunctionBlock(_propertyOwner.Name);
 
                     if (modeFunctionBlock != null)
                     {
