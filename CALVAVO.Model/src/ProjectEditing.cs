@@ -295,7 +295,7 @@ namespace CALVAVO.Model
         }
 
         /// <summary>The inputs block wired to the press control named.</summary>
-        public Block ConnectPressControlInputsFunctionBlock(TextString pressControlName)
+        public Block FindPressControlInputsFunctionBlock(TextString pressControlName)
         {
             return PressBlock(FindPressControl(pressControlName), PropertyType.InputNodePressControlInputs);
         }

@@ -511,7 +511,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                 }
                 else
                 {
-                    var pressControlInputsFunctionBlock = _project.ConnectPressControlInputsFunctionBlock(_propertyOwner.Name);
+                    var pressControlInputsFunctionBlock = _project.FindPressControlInputsFunctionBlock(_propertyOwner.Name);
                     if (pressControlInputsFunctionBlock is PressControlInputsWithSQS)
                     {
                         ((PressControlInputsWithSQS)pressControlInputsFunctionBlock).ParentFunctionSingleSignalInitiation = (bool)parentElement.Properties.IsSingleSignalInitiation.Value;
