@@ -133,7 +133,7 @@ namespace CALVAVO.Model.Services
             }
 
             ReadChains(Required(root, "IsdChains"), project.ISDInputsArr);
-            ReadChains(Required(root, "IsdChainsAuto"), project.ISDInputsArr2);
+            ReadChains(Required(root, "IsdChainsAuto"), project.ISDInputsArrAuto);
             string[] names = Required(root, "IsdDeviceNames").Elements("Name").Select(n => n.Value).ToArray();
             for (int index = 0; index < project.ISDDeviceNames.Count && index < names.Length; index++)
             {

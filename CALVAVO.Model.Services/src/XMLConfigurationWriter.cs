@@ -52,7 +52,7 @@ namespace CALVAVO.Model.Services
                     new XAttribute("ToNode", c.Input.Type),
                     SourceSettings(c)))),
                 WriteChains("IsdChains", project.ISDInputsArr),
-                WriteChains("IsdChainsAuto", project.ISDInputsArr2),
+                WriteChains("IsdChainsAuto", project.ISDInputsArrAuto),
                 new XElement("IsdDeviceNames", project.ISDDeviceNames.Select(n => new XElement("Name", n))));
 
             var stream = new MemoryStream();

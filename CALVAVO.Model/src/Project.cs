@@ -41,7 +41,7 @@ namespace CALVAVO.Model
         private readonly ObservableCollection<Page> _FunctionalPages = new ObservableCollection<Page>();
         private readonly ObservableCollection<Connection> _FunctionalConnections = new ObservableCollection<Connection>();
         private readonly List<ISDInput>[] _ISDInputsArr = Enumerable.Range(0, ISD_CHAINS).Select(i => new List<ISDInput>()).ToArray();
-        private readonly List<ISDInput>[] _ISDInputsArr2 = Enumerable.Range(0, ISD_CHAINS).Select(i => new List<ISDInput>()).ToArray();
+        private readonly List<ISDInput>[] _ISDInputsArrAuto = Enumerable.Range(0, ISD_CHAINS).Select(i => new List<ISDInput>()).ToArray();
         private readonly List<string> _ISDDeviceNames = Enumerable.Repeat(string.Empty, ISD_CHAINS).ToList();
         private readonly int _MasterId;
         private Owner _ProjectProperties;
@@ -180,7 +180,7 @@ namespace CALVAVO.Model
         public List<ISDInput>[] ISDInputsArr { get { return _ISDInputsArr; } }
 
         /// <summary>The devices on each ISD chain when the chains were configured automatically.</summary>
-        public List<ISDInput>[] ISDInputsArr2 { get { return _ISDInputsArr2; } }
+        public List<ISDInput>[] ISDInputsArrAuto { get { return _ISDInputsArrAuto; } }
 
         /// <summary>The name of each ISD chain's device list, one per chain; empty where unnamed.</summary>
         public List<string> ISDDeviceNames { get { return _ISDDeviceNames; } }

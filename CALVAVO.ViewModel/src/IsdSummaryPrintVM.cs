@@ -61,7 +61,7 @@ namespace CALVAVO.ViewModel
         {
             // Auto-configuration reads from a different input array, and the two arrays are
             // indexed the same way.
-            List<ISDInput>[] inputs = _project.AutoConfig ? _project.ISDInputsArr2 : _project.ISDInputsArr;
+            List<ISDInput>[] inputs = _project.AutoConfig ? _project.ISDInputsArrAuto : _project.ISDInputsArr;
             List<IsdSummaryPrintItem> channel = channelindex == 0 ? _Channel0 : _Channel1;
 
             // The order of the terminating items depends on the mode. Auto-config starts at the
