@@ -27,7 +27,7 @@ namespace CALVAVO.Model
         /// The inputs (full names) the SC10 terminal merge changed while a dialog was open, and
         /// their properties before; the dialog puts them back on cancel.
         /// </summary>
-        public readonly List<string> _previousInputsName = new List<string>();
+        public readonly List<string> PreviousInputNames = new List<string>();
 
         public readonly List<Owner> _previousInputsProperties = new List<Owner>();
 

@@ -1655,7 +1655,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                     this._cancelCommand = new StandardCommand(
                         () =>
                         {
-                            if (this.RootVM.IsSC10 && _project._previousInputsName.Count > 0)
+                            if (this.RootVM.IsSC10 && _project.PreviousInputNames.Count > 0)
                             {
                                 this.Rollback();
                             }
@@ -1734,7 +1734,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             }
             
        
-            if (RootVM.IsSC10 && !_project.Modules[0].Properties.DisableTestPulse.Value && _project._previousInputsName.Count > 0)
+            if (RootVM.IsSC10 && !_project.Modules[0].Properties.DisableTestPulse.Value && _project.PreviousInputNames.Count > 0)
             {
                 if (_propertyOwner.Circuit != null)
                 {
@@ -1755,7 +1755,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                         {
                             foreach (Input input in _project.Inputs)
                             {
-                                if (input.FullName == _project._previousInputsName[j])
+                                if (input.FullName == _project.PreviousInputNames[j])
                                 {
                                     var infinite = input.Properties.Circuit.TerminalsValue
                                     .Where(t => t.IsSharing && t.TotalUsers == t.MaximumUsers).Count() == 0;
@@ -1776,7 +1776,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 
 
                 }
-                _project._previousInputsName.Clear();
+                _project.PreviousInputNames.Clear();
                 _project._previousInputsProperties.Clear();
                 _isModifiedCount = 0;
             }
@@ -1859,14 +1859,14 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
         }
         private void Rollback()
         {
-            if (RootVM.IsSC10 && _project._previousInputsName.Count > 0)
+            if (RootVM.IsSC10 && _project.PreviousInputNames.Count > 0)
             {
-                for (int j = 0; j < _project._previousInputsName.Count; j++)
+                for (int j = 0; j < _project.PreviousInputNames.Count; j++)
                 {
 
                     foreach (Input input in _project.Inputs)
                     {
-                        if (input.FullName == _project._previousInputsName[j])
+                        if (input.FullName == _project.PreviousInputNames[j])
                         {
                             if (_project._previousInputsProperties[j] == null)
                             {
@@ -1878,7 +1878,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 
                 }
 
-                _project._previousInputsName.Clear();
+                _project.PreviousInputNames.Clear();
                 _project._previousInputsProperties.Clear();
                 _isModifiedCount = 0;
                 if (this._originalTerminals != null)
@@ -1920,7 +1920,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
         }
         private void PreMerge()
         {
-            _project._previousInputsName.Clear();
+            _project.PreviousInputNames.Clear();
             _project._previousInputsProperties.Clear();
 
             List<Terminals.Terminal> mixedTerm = new List<Terminals.Terminal>();
@@ -2066,7 +2066,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                     {
                         if (alterationOwner[i] != null)
                         {
-                            _project._previousInputsName.Add(multiInputs[i].FullName);
+                            _project.PreviousInputNames.Add(multiInputs[i].FullName);
                             _project._previousInputsProperties.Add(multiInputs[i].Properties.CreateCopy());
                             _project.UpdateElementProperties(multiInputs[i], alterationOwner[i]);
                         }
