@@ -29,7 +29,7 @@ namespace CALVAVO.Model
         /// </summary>
         public readonly List<string> PreviousInputNames = new List<string>();
 
-        public readonly List<Owner> _previousInputsProperties = new List<Owner>();
+        public readonly List<Owner> PreviousInputProperties = new List<Owner>();
 
         #endregion Fields
 

@@ -1738,11 +1738,11 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             {
                 if (_propertyOwner.Circuit != null)
                 {
-                    for (int j = 0; j < _project._previousInputsProperties.Count; j++)
+                    for (int j = 0; j < _project.PreviousInputProperties.Count; j++)
                     {
                         bool circuitMatch = false;
 
-                        foreach (Terminals.Terminal term in _project._previousInputsProperties[j].Circuit.TerminalsValue)
+                        foreach (Terminals.Terminal term in _project.PreviousInputProperties[j].Circuit.TerminalsValue)
                         {
                             if (_propertyOwner.Circuit.TerminalsValue.Contains(term))
                             {
@@ -1761,12 +1761,12 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                                     .Where(t => t.IsSharing && t.TotalUsers == t.MaximumUsers).Count() == 0;
                                     if (infinite)
                                     {
-                                        if (_project._previousInputsProperties[j] == null)
+                                        if (_project.PreviousInputProperties[j] == null)
                                         {
                                             throw new Exception("EditPropertiesVM.OnClose: properties not found.");
                                         }
 
-                                        _project.UpdateElementProperties(input, _project._previousInputsProperties[j]);
+                                        _project.UpdateElementProperties(input, _project.PreviousInputProperties[j]);
                                     }
 
                                 }
@@ -1777,7 +1777,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
 
                 }
                 _project.PreviousInputNames.Clear();
-                _project._previousInputsProperties.Clear();
+                _project.PreviousInputProperties.Clear();
                 _isModifiedCount = 0;
             }
 
@@ -1868,18 +1868,18 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                     {
                         if (input.FullName == _project.PreviousInputNames[j])
                         {
-                            if (_project._previousInputsProperties[j] == null)
+                            if (_project.PreviousInputProperties[j] == null)
                             {
                                 throw new Exception("EditPropertiesVM.OnClose: properties not found.");
                             }
-                            _project.UpdateElementProperties(input, _project._previousInputsProperties[j]);
+                            _project.UpdateElementProperties(input, _project.PreviousInputProperties[j]);
                         }
                     }
 
                 }
 
                 _project.PreviousInputNames.Clear();
-                _project._previousInputsProperties.Clear();
+                _project.PreviousInputProperties.Clear();
                 _isModifiedCount = 0;
                 if (this._originalTerminals != null)
                 {
@@ -1921,7 +1921,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
         private void PreMerge()
         {
             _project.PreviousInputNames.Clear();
-            _project._previousInputsProperties.Clear();
+            _project.PreviousInputProperties.Clear();
 
             List<Terminals.Terminal> mixedTerm = new List<Terminals.Terminal>();
 
@@ -2067,7 +2067,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
                         if (alterationOwner[i] != null)
                         {
                             _project.PreviousInputNames.Add(multiInputs[i].FullName);
-                            _project._previousInputsProperties.Add(multiInputs[i].Properties.CreateCopy());
+                            _project.PreviousInputProperties.Add(multiInputs[i].Properties.CreateCopy());
                             _project.UpdateElementProperties(multiInputs[i], alterationOwner[i]);
                         }
 
