@@ -137,8 +137,7 @@ namespace CALVAVO.Model.Property.Enumerations
         {
             // The object initializer sets the type and copies the stored value directly, skipping
             // the setter's checks, rounding and events.
-            var newCopy = new Delay(_LowerLimit,_UpperLimit,DelayType.NONE, _DelayValue) {Value = Value, _DelayValue = _DelayValue};
-            return newCopy;
+            return new Delay(_LowerLimit,_UpperLimit,DelayType.NONE, _DelayValue) {Value = Value, _DelayValue = _DelayValue};
         }
 
         #endregion Methods
