@@ -66,11 +66,13 @@ namespace CALVAVO.Model
         MagnetRelease,
         ModeSelection,
         MuteSensor,
+        /// <summary>The muting block (names MU1, MU2, ...).</summary>
         MutingB,
         MutingFunction,
         MutingSensor,
         MutingSettings,
         MutingSystem,
+        /// <summary>The bypass block (names BP1, BP2, ...), not a muting one.</summary>
         Mutting,
         NAND,
         NOR,

@@ -17,7 +17,7 @@ namespace CALVAVO.Model
 
         public CircuitType Type { get; private set; }
 
-        /// <summary>The terminals the circuit takes, as its name counts them (TwoNc: 2); 0 for output circuits.</summary>
+        /// <summary>The terminals the circuit takes, as its name counts them (TwoNc: 2); 0 where the name counts none (TransOneAStdHigh).</summary>
         public int TerminalCount
         {
             get { return PhysicalElementDescriptor.TerminalCount(Type); }
