@@ -194,7 +194,7 @@ namespace CALVAVO.Model
         /// <summary>Whether the ISD chains were configured automatically.</summary>
         public bool AutoConfig { get; set; }
 
-        /// <summary>Set by the editor when no further module can be added.</summary>
+        /// <summary>True when no further module can be added: set once a module added fills the project, and by the editor.</summary>
         public bool IsFull { get; set; }
 
         /// <summary>
