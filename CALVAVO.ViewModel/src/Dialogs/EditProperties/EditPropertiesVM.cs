@@ -81,7 +81,7 @@ namespace CALVAVO.ViewModel.Dialogs.EditProperties
             {
                 RootVM.IsSC10 = false;
             }
-            if (project.MasterId == 4 && !RootVM.IsSC10)
+            if (project.MasterId == Communication.ReadModelInformationService.SC10_MASTER_ID && !RootVM.IsSC10)
             {
                 RootVM.IsSC10 = true;
             }
